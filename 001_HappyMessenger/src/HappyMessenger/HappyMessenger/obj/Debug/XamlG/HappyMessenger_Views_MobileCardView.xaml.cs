@@ -1,0 +1,34 @@
+using System.Threading.Tasks;
+using HappyMessenger.Constants;
+using HappyMessengerLibrary.Controllers;
+using HappyMessengerLibrary.Models;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace HappyMessenger.Views
+{
+    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class MobileCardView : global::Xamarin.Forms.ContentPage
+    {
+        public MobileCardView()
+        {
+            InitializeComponent();
+            loadBarcode();
+        }
+
+        private void loadBarcode()
+        {
+            Task.Run(() =>
+            {
+                CommonController commonController = new CommonController();
+                var barcode = commonController.GetBarcode();
+                var memoryStream = new System.IO.MemoryStream(barcode);
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    barcodeImage.Source = ImageSource.FromStream(() => memoryStream);
+                });
+            });
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Xamarin.Forms;
+using HappyMessengerLibrary.Models;
+using HappyMessengerLibrary;
+
+namespace HappyMessenger.TemplateSelectors
+{
+    public class MessageTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate opTemplate { get; set; }
+
+        public DataTemplate meTemplate { get; set; }
+
+        protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+        {
+            if (((MessagesModel)item).From == HappyMessengerLibrary.Base.Constants.USERPHONENUMBER)
+            {
+                return meTemplate;
+            }
+
+			return opTemplate;
+        }
+    }
+}

@@ -1,0 +1,252 @@
+using FFImageLoading.Forms;
+using HappyMessenger.CustomControls;
+using HappyMessenger.DependencyInterfaces;
+using HappyMessenger.Views.Converters;
+using HappyMessengerLibrary.Base;
+using HappyMessengerLibrary.Controllers;
+using HappyMessengerLibrary.Interfaces;
+using HappyMessengerLibrary.Models;
+using ImageCircle.Forms.Plugin.Abstractions;
+using Plugin.Geolocator;
+using Plugin.MediaManager;
+using Plugin.MediaManager.Forms;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
+using System;
+using Telerik.XamarinForms.Input;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using HappyMessengerLibrary.Controllers.LocalActions;
+using HappyMessenger.Views.Partials;
+using HappyMessengerLibrary.ViewModels;
+using Branding = HappyMessenger.Constants.BRAND;
+using HappyMessenger.Constants;
+
+namespace HappyMessenger.Views
+{
+    public partial class MessagesView : MessagePage, IRefreshable, IImageRefreshor
+    {
+        private async void closeAttachments()
+        {
+            msgInput.Unfocus();
+            try
+            {
+                await atCloseBtn.RotateTo(-360, 100);
+                await attachmentPanel.ScaleTo(0, 100);
+                await attachmentPanel.FadeTo(0, 100);
+            }
+            catch { }
+
+            attachmentPanel.IsVisible = false;
+        }
+
+        private async void doCameraClick()
+        {
+            while (!cameraCompleted)
+            {
+                try
+                {
+                    await cameraBtn.RotateTo(360, 200);
+                    await cameraBtn.RotateTo(0, 0);
+                }
+                catch
+                {
+                    return;
+                }
+            }
+        }
+
+        private async void doGalleryClick()
+        {
+            while (!galleryCompleted)
+            {
+                try
+                {
+                    await imageBtn.RotateTo(360, 200);
+                    await imageBtn.RotateTo(0, 0);
+                }
+                catch
+                {
+                    return;
+                }
+            }
+        }
+
+        private async void doLocationClick()
+        {
+            while (!locationCompleted)
+            {
+                try
+                {
+                    await locationBtn.RotateTo(360, 200);
+                    await locationBtn.RotateTo(0, 0);
+                }
+                catch
+                {
+                    return;
+                }
+            }
+        }
+
+        private async void doMicrophoneClick()
+        {
+            while (!audioRecorded)
+            {
+                try
+                {
+                    await microphoneBtn.FadeTo(0, 250);
+                    await microphoneBtn.FadeTo(1, 0);
+                }
+                catch
+                {
+                    return;
+                }
+            }
+        }
+        private async void doMicrophoneStopClick()
+        {
+            while (!audioUploaded)
+            {
+                try
+                {
+                    await microphoneBtn.RotateTo(360, 250);
+                    await microphoneBtn.RotateTo(0, 0);
+                }
+                catch
+                {
+                    return;
+                }
+            }
+        }
+
+        private async void OnAttachmentTapEvent(object sender, EventArgs e)
+        {
+            if (deletePanel.IsVisible)
+            {
+                await deletePanel.ScaleTo(0, 100);
+                await deletePanel.FadeTo(0, 100);
+                deletePanel.IsVisible = false;
+                deleteEnabled = false;
+            }
+            else
+            {
+                deleteEnabled = true;
+                deletePanel.IsVisible = true;
+                await deletePanel.ScaleTo(1, 100);
+                await deletePanel.FadeTo(1, 100);
+
+
+                await translatePanel.ScaleTo(0,100);
+                await translatePanel.FadeTo(0, 100);
+                translatePanel.IsVisible = false;
+                translateEnabled = false;
+                isSendTranslateSwitch.IsToggled = false;
+            }
+        }
+
+        private async void OnSendTapEvent(object sender, EventArgs e)
+        {
+            sendBtn.IsEnabled = false;
+            if (string.IsNullOrEmpty(msgInput.Text) && isImage == false && isLocation == false && isAudio == false && isVideo == false)
+            {
+                sendBtn.IsEnabled = true;
+                return;
+            }
+
+            MessagesController msgController = new MessagesController();
+            MessagesModel li = new MessagesModel();
+            li.AudioFile = audioFileName;
+            li.Date = DateTime.Now;
+            li.From = HappyMessengerLibrary.Base.Constants.USERPHONENUMBER;
+            li.FromName = HappyMessengerLibrary.Base.Constants.USERDISPLAYNAME;
+            li.To = _messageData.PhoneNumber;
+            li.GroupID = _messageData.ID;
+            li.ID = Guid.NewGuid();
+            li.ImageFile = attachmentFileName;
+            li.IsAudio = isAudio;
+            li.IsGroup = _messageData.IsGroup;
+            li.IsImage = isImage;
+            li.IsLocation = isLocation;
+            li.IsMe = true;
+            li.IsVideo = isVideo;
+            li.LocationData = locationData;
+            li.Message = msgInput.Text;
+            li.Readed = true;
+            li.VideoFile = attachmentFileName;
+
+            if (isSendTranslateSwitch.IsToggled == true)
+            {
+                li.Message = translate(li.Message).Text;
+            }
+
+            msgController.SendMessage(li, (MessagesViewModel)BindingContext, this);
+
+
+            reset();
+        }
+
+        private async void OnDeleteTapEvent(object sender, EventArgs e)
+        {
+            try
+            {
+
+                bool ok = false;
+                string sms;
+                if (gridList.SelectedItems.Count == 1)
+                {
+                    sms = HappyMessengerResource.Localize("MessagesView_OnDeleteTapEvent_Warning");
+                }
+                else
+                {
+                    sms = gridList.SelectedItems.Count.ToString() + HappyMessengerResource.Localize("MessagesView_OnDeleteTapEvent_Warning2");
+                }
+                
+
+                _headerPanel.IsVisible = false;
+                _footerPanel.IsVisible = false;
+                _headerGrid.IsVisible = true;
+
+                _selectedItems.Visibility = MessageItemsPanel.GridVisible.Visible;
+                _selectedItems.changeVisibility();
+                ok = await this.ShowStandartDialog(
+                    Branding.AppIdentifier + " - " + HappyMessengerResource.Localize("PageErrorDefaultTitleKey"),
+                    sms,
+                    HappyMessengerResource.Localize("buttonOkKey"),
+                    HappyMessengerResource.Localize("buttonCancelKey"));
+                if (ok)
+                {
+                    MessagesController msgController = new MessagesController();
+                    MessagesList li = new MessagesList();
+                    foreach (MessagesModel item in gridList.SelectedItems)
+                    {
+                        string filePath = (
+                                           item.IsLocation == false &&
+                                           item.IsAudio == false &&
+                                           item.IsImage == false &&
+                                           item.IsVideo == false
+                                           ) ? item.Message : item.AudioFile ?? item.ImageFile ?? item.VideoFile ?? item.LocationData.latitude + "," + item.LocationData.longitude;
+                        li.Add(item);
+                    }
+                    msgController.DeleteLocalMessages(li);
+                }
+
+                await deletePanel.ScaleTo(0, 100);
+                await deletePanel.FadeTo(0, 100);
+                deletePanel.IsVisible = false;
+                deleteEnabled = false;
+
+                await translatePanel.ScaleTo(0, 100);
+                await translatePanel.FadeTo(0, 100);
+                translatePanel.IsVisible = false;
+                translateEnabled = false;
+                isSendTranslateSwitch.IsToggled = false;
+
+            }
+            catch
+            {
+
+            }
+        }
+
+    }
+}

@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using HappyMessengerLibrary.Controllers;
+using HappyMessengerLibrary.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using System.Threading.Tasks;
+using HappyMessengerLibrary.Base;
+using Plugin.MediaManager;
+using Plugin.MediaManager.Abstractions;
+using Plugin.MediaManager.Abstractions.Implementations;
+using Plugin.MediaManager.Abstractions.EventArguments;
+using HappyMessengerLibrary.CriticalControllers;
+using Plugin.MediaManager.Forms;
+using Telerik.XamarinForms.Input;
+using HappyMessenger.Enums;
+using HappyMessenger.Views.Channels;
+using HappyMessenger.Dependencies;
+using HappyMessenger.Actions;
+using HappyMessengerLibrary.Utils;
+using HappyMessengerLibrary.Interfaces;
+using Plugin.Geolocator;
+
+namespace HappyMessenger.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TaskDetailView : TabbedPage, IRefreshable, IImageRefreshor
+    {
+        public async void LoadTask()
+        {
+            TasksModel loadedTask = await new TaskController().GetTask(_taskID);
+            ContactsController contacts = new ContactsController();
+            if (loadedTask == null)
+            {
+                await Task.Delay(100);
+                await DisplayAlert("Hata", "Görev bilgileri alınamadı! Görev silinmiş olabilir", "Tamam");
+                await Task.Delay(100);
+                Navigation.RemovePage(this);
+                return;
+            }
+            _loadedTask = loadedTask;
+
+            title.Text = loadedTask.Title;
+            startDate.Text = loadedTask.StartDate.ToString("dd MMM yyyy HH:mm");
+            endDate.Text = loadedTask.EndDate.ToString("dd MMM yyyy HH:mm");
+            remainig.Text = await Util.GetDueString(loadedTask.StartDate, loadedTask.EndDate, loadedTask.IsCompleted);
+            assigner.Text = loadedTask.Assigner == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME : contacts.getDisplayName(loadedTask.Assigner, 0, loadedTask.Assigner);
+            assigned.Text = loadedTask.Assigned == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME : contacts.getDisplayName(loadedTask.Assigned, 0, loadedTask.Assigner);
+            description.Text = loadedTask.Description;
+            Title = loadedTask.Title;
+
+            if (loadedTask.IsCompleted) { completeTaskBtn.Icon = "undo.png"; } else { completeTaskBtn.Icon = "completed.png"; };
+
+            FollowersListView.ItemsSource = loadedTask.Followers.Select(x => new ListModel
+            {
+                title = contacts.getDisplayNameKEclipse(x.Contact) == Constants.USERDISPLAYNAME ? Constants.USERDISPLAYNAME + " (" + x.Contact + ")" : contacts.getDisplayNameKEclipse(x.Contact),
+                OrderDate = x.AddedDate,
+            });
+            if(loadedTask.Attachments != null) { AttachmentsListView.ItemsSource = loadedTask.Attachments.Select(x => new ListModel
+            {
+                title = x.AddedBy == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME + " (" + x.AddedBy + ")" : contacts.getDisplayNameKEclipse(x.AddedBy),
+                value = x.FileName,
+                fixedText = Constants.TASKATTACHMENTURI + x.FileName,
+                image = Util.ConvertExtensionToIcon(x.FileName),
+                OrderDate = x.AddedDate,
+            }).OrderByDescending(x => x.OrderDate); }
+
+            if(loadedTask.Comments != null)
+            {
+                CommentsListView.ItemsSource = loadedTask.Comments.Select(x => new ListModel
+                {
+                    title = x.AddedBy == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME + " (" + x.AddedBy + ")" : contacts.getDisplayNameKEclipse(x.AddedBy),
+                    value = x.Comment,
+                    OrderDate = x.AddedDate
+                }).OrderByDescending(x => x.OrderDate);
+            }
+            detailCompleted = true;
+            detailLoadingPanel.IsVisible = false;
+        }
+
+        public async void AddAttachment()
+        {
+            if (_loadedTask.Attachments == null)
+            {
+                _loadedTask.Attachments = new List<TaskAttachmentsModel>();
+            }
+            _loadedTask.Attachments.Add(new TaskAttachmentsModel
+            {
+                AddedBy = Constants.USERPHONENUMBER,
+                AddedDate = DateTime.Now,
+                FileName = selectedFileName
+            });
+            await new TaskController().AddTask(_loadedTask, "addattachment");
+            attachmentsCompleted = true;
+            attachmentsLoadingPanel.IsVisible = false;
+            refresh();
+        }
+
+        public async void tabChanged(string activeTab)
+        {
+            if (activeTab == "detail")
+            {
+                while (detailCompleted == false)
+                {
+                    try
+                    {
+                        await detailLoadingPanel.FadeTo(0, 600);
+                        await detailLoadingPanel.FadeTo(1, 0);
+                    }
+                    catch { break; }
+                }
+            }
+
+            if (activeTab == "followers")
+            {
+                while (followersCompleted == false)
+                {
+                    try
+                    {
+                        await followersLoadingPanel.FadeTo(0, 600);
+                        await followersLoadingPanel.FadeTo(1, 0);
+                    }
+                    catch { break; }
+                }
+            }
+
+            if (activeTab == "attachments")
+            {
+                while (attachmentsCompleted == false)
+                {
+                    try
+                    {
+                        await attachmentsLoadingPanel.FadeTo(0, 600);
+                        await attachmentsLoadingPanel.FadeTo(1, 0);
+                    }
+                    catch { break; }
+                }
+            }
+
+            if (activeTab == "comments")
+            {
+                while (commentsCompleted == false)
+                {
+                    try
+                    {
+                        await commentsLoadingPanel.FadeTo(0, 600);
+                        await commentsLoadingPanel.FadeTo(1, 0);
+                    }
+                    catch { break; }
+                }
+            }
+        }
+    }
+}
