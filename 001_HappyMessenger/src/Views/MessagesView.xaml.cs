@@ -75,7 +75,7 @@ namespace HappyMessenger.Views
             MessageListView.ItemTapped += MessageListView_ItemTapped;
             translateBtn.Clicked += TranslateBtn_Clicked;
             switchBtn.Clicked += SwitchBtn_Clicked;
-            locationBtn.Clicked += LocationBtn_Clicked;
+            locationBtn.Clicked += locationBtn_Clicked;
             microphoneBtn.Clicked += MicrophoneBtn_Clicked;
         }
 
@@ -132,9 +132,6 @@ namespace HappyMessenger.Views
         private async void CameraBtn_Clicked(object sender, EventArgs e)
         {
 
-            if (!cameraCompleted)
-            {
-                animateCamera();
                 _ = await CrossMedia.Current.Initialize();
 
                 if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
@@ -142,30 +139,11 @@ namespace HappyMessenger.Views
                     await DisplayAlert("No Camera", ":( No camera available.", "OK");
                     return;
                 }
-                string fileName = Guid.NewGuid().ToString() + ".jpg";
-                var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
-                {
-                    SaveToAlbum = true,
-                    PhotoSize = PhotoSize.Custom,
-                    Name = fileName,
-                    CustomPhotoSize = 20,
-                    MaxWidthHeight = 500
-                });
-
-                if (file == null)
-                    return;
-
-                cameraCompleted = true;
-                attachmentFileName = fileName;
-                AmazonHelper.UploadImage(fileName, file.GetStream(), (IImageRefreshor)this);
-            }
+                cameraBtn_Clicked(sender, e);
         }
 
         private async void ImageBtn_Clicked(object sender, EventArgs e)
         {
-            if (!galleryCompleted)
-            {
-                animateGallery();
                 _ = await CrossMedia.Current.Initialize();
 
                 if (!CrossMedia.Current.IsPickPhotoSupported)
@@ -173,23 +151,7 @@ namespace HappyMessenger.Views
                     await DisplayAlert("Photos Not Supported", ":( Permission not granted to photos.", "OK");
                     return;
                 }
-                var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
-                {
-                    PhotoSize = PhotoSize.Custom,
-                    CustomPhotoSize = 20,
-                    MaxWidthHeight = 500
-
-                });
-
-                if (file == null)
-                    return;
-
-                string fileName = Guid.NewGuid().ToString() + ".jpg";
-                isVideo = false;
-                galleryCompleted = true;
-                attachmentFileName = fileName;
-                AmazonHelper.UploadImage(fileName, file.GetStream(), (IImageRefreshor)this);
-            }
+                imageBtn_Clicked(sender, e);
         }
 
         private void CloseSelectedPanelBtn_Clicked(object sender, EventArgs e)
@@ -286,37 +248,6 @@ namespace HappyMessenger.Views
         }
 
 
-        private async void MessageListView_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            var item = e.Item as MessageModel;
-
-            if (deleteEnabled && !item.isSeenOnly)
-            {
-                var answer = await DisplayAlert("confirmation", "are you sure ?", LanguageHelper.getString("LBL_YES"), LanguageHelper.getString("LBL_NO"));
-                if (answer)
-                {
-                    new MessagesController().DeleteMessage(_messageData.IsGroup, item.Key);
-                    toggleDeletePanel();
-                }
-            }
-            else if (translateEnabled && item.isSeenOnly != true)
-            {
-                translatingPanel.IsVisible = true;
-                translateCompleted = false;
-                animateTranslate();
-                TranslateModel _newItem = translate(item.Message);
-                _newItem.Message = _newItem.Text + "-" + item.Key;//Translated Text + Message Key
-                _newItem.isSeenOnly = item.isSeenOnly;
-                if (_newItem.Text != "Error" && _newItem.Text != "")
-                {
-                    MessagesList.Messages.Insert(MessagesList.Messages.Count, _newItem);
-                }
-                translatingPanel.IsVisible = false;
-                translateCompleted = true;
-                toggleTranslatePanel();
-            }
-        }
-
         private void SwitchBtn_Clicked(object sender, EventArgs e)
         {
             var sourceItem = source.SelectedItem;
@@ -403,6 +334,7 @@ namespace HappyMessenger.Views
             isLocation = false;
             isAudio = false;
             isImage = false;
+            isVideo = false;
             audioFileName = null;
         }
 
@@ -449,17 +381,15 @@ namespace HappyMessenger.Views
 
         private async void openAttachmentPanel()
         {
-            StackLayout attachmentPanel = this.FindByName<StackLayout>("attachmentPanel");
             attachmentPanel.IsVisible = true;
-            await attachmentPanel.ScaleYTo(1d, 500, Easing.Linear);
+            await attachmentPanel.ScaleTo(1d, 500, Easing.Linear);
             await attachmentPanel.FadeTo(1, 250);
         }
 
 
         private async void closeAttachmentPanel()
         {
-            StackLayout attachmentPanel = this.FindByName<StackLayout>("attachmentPanel");
-            await attachmentPanel.ScaleYTo(0d, 500, Easing.Linear);
+            await attachmentPanel.ScaleTo(0d, 500, Easing.Linear);
             await attachmentPanel.FadeTo(0, 250);
             attachmentPanel.IsVisible = false;
         }
@@ -469,7 +399,7 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Image cameraImage = this.FindByName<Image>("cameraImage");
+                    Button cameraImage = cameraBtn;
                     await cameraImage.RotateTo(-360, 500, Easing.Linear);
                     cameraImage.Rotation = 0;
                 });
@@ -480,7 +410,7 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Image galleryImage = this.FindByName<Image>("imageImage");
+                    Button galleryImage = imageBtn;
                     await galleryImage.RotateTo(360, 500, Easing.Linear);
                     galleryImage.Rotation = 0;
                 });
@@ -492,7 +422,7 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Image locationImage = this.FindByName<Image>("locationImage");
+                    Button locationImage = locationBtn;
                     await locationImage.RotateTo(360, 500, Easing.Linear);
                     locationImage.Rotation = 0;
                 });
@@ -504,7 +434,7 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Image microphoneImage = this.FindByName<Image>("microphoneImage");
+                    Button microphoneImage = microphoneBtn;
                     await microphoneImage.RotateTo(45, 100, Easing.Linear);
                     microphoneImage.Rotation = 0;
                 });
@@ -515,7 +445,7 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Image microphoneImage = this.FindByName<Image>("microphoneImage");
+                    Button microphoneImage = microphoneBtn;
                     await microphoneImage.RotateTo(360, 1000, Easing.Linear);
                     microphoneImage.Rotation = 0;
                 });
@@ -537,49 +467,7 @@ namespace HappyMessenger.Views
             }
             else
             {
-                if (_messageData.IsGroup == 0)
-                {
-
-                    ChatModel _model = new ChatModel
-                    {
-                        Date = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"),
-                        IsImage = isImage,
-                        IsVideo = isVideo,
-                        IsLocation = isLocation,
-                        IsAudio = isAudio,
-                        MessageText = TextNormalizer.NormalizeWhiteSpaces((msgInput.Text ?? "").Trim()),
-                        Attachment = attachmentFileName,
-                        LocationData = locationData,
-                        AudioData = audioFileName,
-                        UserFrom = Settings.PhoneNumber,
-                        UserTo = _messageData.PhoneNumber
-                    };
-
-                    new MessagesController().AddMessage(_model, this);
-                }
-                else
-                {
-                    GroupChatModel _model = new GroupChatModel
-                    {
-                        Date = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"),
-                        IsImage = isImage,
-                        IsVideo = isVideo,
-                        IsLocation = isLocation,
-                        IsAudio = isAudio,
-                        MessageText = TextNormalizer.NormalizeWhiteSpaces((msgInput.Text ?? "").Trim()),
-                        Attachment = attachmentFileName,
-                        LocationData = locationData,
-                        AudioData = audioFileName,
-                        UserFrom = Settings.PhoneNumber,
-                        GroupID = _messageData.ID,
-                        FromInfo = Settings.ProfileName + " " + Settings.ProfileSurname
-
-
-                    };
-
-                    new MessagesController().AddGroupMessage(_model, this);
-                }
-
+                OnSendTapEvent(sendBtn, EventArgs.Empty);
             }
         }
 
@@ -594,8 +482,8 @@ namespace HappyMessenger.Views
                 msgInput.IsVisible = false;
                 attachmentBtn.IsVisible = false;
                 microphoneBtn.IsVisible = false;
-                selectedAttachment.Source = isVideo ? @"fakevideo.png" : "https://firebasestorage.googleapis.com/v0/b/YOUR_STORAGE_BUCKET/o/Attachments%2F" + attachmentFileName + "_thumb.jpg?alt=media";
-                attachmentFileName = "https://firebasestorage.googleapis.com/v0/b/YOUR_STORAGE_BUCKET/o/Attachments%2F" + attachmentFileName + "_thumb.jpg?alt=media";
+                selectedAttachment.Source = isVideo ? @"fakevideo.png" : Constants.STORAGEURL + "Attachments%2F" + attachmentFileName + "_thumb.jpg?alt=media";
+                attachmentFileName = Constants.STORAGEURL + "Attachments%2F" + attachmentFileName + "_thumb.jpg?alt=media";
                 locationData = null;
                 isImage = !isVideo;
                 isLocation = false;
@@ -611,7 +499,7 @@ namespace HappyMessenger.Views
                 attachmentBtn.IsVisible = false;
                 microphoneBtn.IsVisible = false;
                 selectedAttachment.Source = "fakeaudioblack.png";
-                audioFileName = "https://firebasestorage.googleapis.com/v0/b/YOUR_STORAGE_BUCKET/o/Attachments%2F" + audioFileName + "?alt=media";
+                audioFileName = Constants.STORAGEURL + "Attachments%2F" + audioFileName + "?alt=media";
                 attachmentFileName = null;
                 locationData = null;
                 isImage = false;
@@ -633,6 +521,8 @@ namespace HappyMessenger.Views
             {
                 deleteEnabled = true;
                 deletePanel.IsVisible = true;
+                await deletePanel.ScaleTo(1, 100);
+                await deletePanel.FadeTo(1, 100);
             }
         }
 
@@ -647,6 +537,8 @@ namespace HappyMessenger.Views
             {
                 translateEnabled = true;
                 translatePanel.IsVisible = true;
+                await translatePanel.ScaleTo(1, 100);
+                await translatePanel.FadeTo(1, 100);
             }
         }
 
@@ -667,8 +559,8 @@ namespace HappyMessenger.Views
                    {
                        while (!translateCompleted)
                        {
-                           await translatingIcon.RotateTo(360, 500, Easing.Linear);
-                           translatingIcon.Rotation = 0;
+                           await translatingPanel.FadeTo(0, 250);
+                           await translatingPanel.FadeTo(1, 0);
                        }
                    });
         }
@@ -687,7 +579,7 @@ namespace HappyMessenger.Views
                 audioCode = "tr";
             }
             string encodedMessage = System.Net.WebUtility.UrlEncode(message);
-            string audio_url = "https://translate.google.com/translate_tts?ie=UTF-8&q=" + encodedMessage + "&tl=" + audioCode + "&client=tw-ob";
+            string audio_url = Constants.SERVER + "translate_tts?ie=UTF-8&q=" + encodedMessage + "&tl=" + audioCode + "&client=tw-ob";
 
             DependencyService.Get<IMultimediaUtil>().playAudio(audio_url, false);
         }
@@ -720,7 +612,7 @@ namespace HappyMessenger.Views
         
         private async void checkDisablity()
         {
-            isDisabledUser = await new UserContactController().IsThereAnyClass(Settings.PhoneNumber, _messageData.PhoneNumber);
+            isDisabledUser = await new ContactsController().IsDisabledMe(_messageData.PhoneNumber);
         }
 
 

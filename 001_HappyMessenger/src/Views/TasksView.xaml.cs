@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.Controllers;
+using HappyMessengerLibrary.ViewModels;
 
 namespace HappyMessenger.Views
 {
@@ -74,6 +75,13 @@ namespace HappyMessenger.Views
         public void refresh()
         {
             loadTasks();
+        }
+
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            if (BindingContext is CommonViewModel viewModel)
+                new TaskController().listenTasks(viewModel.List);
         }
     }
 }

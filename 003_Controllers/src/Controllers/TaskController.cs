@@ -268,7 +268,8 @@ namespace HappyMessengerLibrary.Controllers
             }
             else
             {
-              _sqlite.GetQueriedItems<TaskDBModel>("DELETE FROM TaskDB WHERE ID = ?", data.Object.ID);
+              _sqlite.GetQueriedItems<TaskDBModel>("DELETE FROM TaskDB WHERE ID = ?", Guid.Parse(data.Key));
+              Device.BeginInvokeOnMainThread(() => _listReference.Remove(_listReference.Where(x => x.ID == Guid.Parse(data.Key)).FirstOrDefault()));
             }
           });
         });

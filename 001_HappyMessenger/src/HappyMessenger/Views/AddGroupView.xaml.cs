@@ -152,7 +152,7 @@ namespace HappyMessenger.Views
 
         public void ImageUploadedRefresh()
         {
-            addGroupImageBtn.Source = "https://firebasestorage.googleapis.com/v0/b/sample-bucket.example/o/Profile%2F" + groupID.ToString() + "_thumb.jpg?alt=media&ignoreCache=" + Guid.NewGuid().ToString();
+            addGroupImageBtn.Source = Constants.STORAGEURL + "Profile%2F" + groupID.ToString() + "_thumb.jpg?alt=media&ignoreCache=" + Guid.NewGuid().ToString();
         }
     }
 }

@@ -4,13 +4,10 @@ using Plugin.MediaManager.Abstractions;
 using Xamarin.Forms;
 using HappyMessenger.Views;
 using HappyMessengerLibrary.Interfaces;
-using HappyMessenger.API;
-using HappyMessengerLibrary.Entity;
 using Plugin.MediaManager.Abstractions.Enums;
 using Plugin.MediaManager.Abstractions.EventArguments;
 using FFImageLoading.Forms;
 using Xamarin.Forms.Xaml;
-using HappyMessenger.Resources;
 using Plugin.MediaManager.Forms;
 
 namespace HappyMessenger.Views

@@ -20,6 +20,7 @@ namespace HappyMessenger.Views
         public ForwardView()
         {
             InitializeComponent();
+            _messageToBeForwarded = null;
 
             loadContacts();
             bindEvents();
@@ -72,6 +73,8 @@ namespace HappyMessenger.Views
         public static bool isVideo = false;
         public static bool isAudio = false;
         public static string attachmentFile;
+        public static MessagesModel _messageToBeForwarded;
+        MessagesModel forwarded = _messageToBeForwarded;
 
         async void sendMessages()
         {
@@ -81,6 +84,14 @@ namespace HappyMessenger.Views
             }
 
             string msg = "";
+            if (forwarded != null)
+            {
+                msg = forwarded.Message;
+                isImage = forwarded.IsImage;
+                isVideo = forwarded.IsVideo;
+                isAudio = forwarded.IsAudio;
+                attachmentFile = forwarded.IsImage ? forwarded.ImageFile : forwarded.IsVideo ? forwarded.VideoFile : forwarded.AudioFile;
+            }
             
 
 

@@ -36,7 +36,7 @@ namespace HappyMessenger.Views
 
         public void OnProfileImageTapped(View view,object sender)
         {
-            AttachmentViewerView._imageFile = "https://firebasestorage.googleapis.com/v0/b/messenger-app.example/o/Profile%2F" + _groupID.ToString()+ ".jpg?alt=media";
+            AttachmentViewerView._imageFile = Constants.STORAGEURL + "Profile%2F" + _groupID.ToString()+ ".jpg?alt=media";
             AttachmentViewerView.isProfile = true;
             this.Navigation.PushAsync(new AttachmentViewerView());
         }
@@ -90,7 +90,7 @@ namespace HappyMessenger.Views
            
            
             profileDisplayName.Text = result.GroupName;
-             profileImage.Source = "https://firebasestorage.googleapis.com/v0/b/messenger-app.example/o/Profile%2F" + _groupID.ToString() + ".jpg?alt=media&random=" +Guid.NewGuid();
+             profileImage.Source = Constants.STORAGEURL + "Profile%2F" + _groupID.ToString() + ".jpg?alt=media&random=" +Guid.NewGuid();
 
             groupController.LoadGroupMembers(_groupID,this);
 
@@ -164,7 +164,7 @@ namespace HappyMessenger.Views
 
         public void ImageUploadedRefresh()
         {
-            profileImage.Source = "https://firebasestorage.googleapis.com/v0/b/messenger-app.example/o/Profile%2F" + _groupID.ToString() + ".jpg?alt=media&random="+Guid.NewGuid();
+            profileImage.Source = Constants.STORAGEURL + "Profile%2F" + _groupID.ToString() + ".jpg?alt=media&random="+Guid.NewGuid();
         }
     }
 }

@@ -2,7 +2,6 @@ using FFImageLoading.Forms;
 using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
-using HappyMessengerLibrary.Engines;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.ViewModels;
@@ -118,7 +117,7 @@ namespace HappyMessenger.Views
 
         private void AttachmentBtn_Clicked(object sender, EventArgs e)
         {
-            openAttachmentPanel();
+            attachmentBtn_Clicked(sender, e);
         }
 
         private void AtCloseBtn_Clicked(object sender, EventArgs e)
@@ -128,12 +127,12 @@ namespace HappyMessenger.Views
 
         private async void CameraBtn_Clicked(object sender, EventArgs e)
         {
-            await DependencyService.Get<IMultimediaUtil>().camera(this);
+            cameraBtn_Clicked(sender, e);
         }
 
         private async void ImageBtn_Clicked(object sender, EventArgs e)
         {
-            await DependencyService.Get<IMultimediaUtil>().gallery(this);
+            imageBtn_Clicked(sender, e);
         }
 
         private void CloseSelectedPanelBtn_Clicked(object sender, EventArgs e)
@@ -217,22 +216,50 @@ namespace HappyMessenger.Views
 
         private void DeleteBtn_Clicked(object sender, EventArgs e)
         {
-            toggleDeletePanel();
+            togglePanel();
         }
 
         private void TranslateBtn_Clicked(object sender, EventArgs e)
         {
-            toggleTranslatePanel();
+            OnSendTranslateButtonClicked(sender, e);
         }
 
         private async void MessageListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             if (isAudio || isDisabledUser)
             {
-                Message message = (Message)e.Item;
-                if (message.AudioLink != null)
+                MessagesModel message = (MessagesModel)e.Item;
+                if (message.AudioFile != null)
                 {
-                    playAudio(message.AudioLink);
+                    playAudio(message.AudioFile);
+                }
+            }
+            else if (deleteEnabled || translateEnabled)
+            {
+                msgInput.Unfocus();
+                var message = (MessagesModel)e.Item;
+
+                if (deleteEnabled)
+                {
+                    new MessagesController().RemoveMessage(message.ID, message.Key, (MessagesViewModel)BindingContext);
+                }
+
+                if (translateEnabled)
+                {
+                    animateTranslate();
+                    translatingPanel.IsVisible = true;
+                    await Task.Delay(200);
+
+                    var targetLanguage = (LanguageModel)target.SelectedItem;
+                    translateCompleted = false;
+                    TranslateModel translated = translate(message.Message);
+                    translateCompleted = true;
+                    translatingPanel.IsVisible = false;
+
+                    if (await DisplayAlert("", translated.Text, "Dinle", "Kapat"))
+                    {
+                        playText(translated.Text, targetLanguage.Code);
+                    }
                 }
             }
             else
@@ -241,7 +268,7 @@ namespace HappyMessenger.Views
                 switch (action)
                 {
                     case "forward":
-                        Message message = (Message)e.Item;
+                        MessagesModel message = (MessagesModel)e.Item;
                         ForwardView._messageToBeForwarded = message;
                         this.Navigation.PushAsync(new ForwardView());
                         break;
@@ -249,8 +276,8 @@ namespace HappyMessenger.Views
                         reset();
                         AttachmentViewerView.isProfile = false;
                         msgInput.Text = "";
-                        msgInput.Text = ((Message)e.Item).userName + ": " + (((Message)e.Item).Text.Contains("please") ? "translate" : ((Message)e.Item).Text) + Environment.NewLine;
-                        msgInput.CursorPosition = msgInput.Text.Length;
+                        msgInput.Text = ((MessagesModel)e.Item).FromName + ": " + (((MessagesModel)e.Item).Message.Contains("please") ? "translate" : ((MessagesModel)e.Item).Message) + Environment.NewLine;
+                        msgInput.Focus();
                         scrollBottom(false);
                         break;
                 }
@@ -267,7 +294,7 @@ namespace HappyMessenger.Views
 
         private async void LocationBtn_Clicked(object sender, EventArgs e)
         {
-            await DependencyService.Get<IMultimediaUtil>().location(this);
+            locationBtn_Clicked(sender, e);
         }
 
         private void MicrophoneBtn_Clicked(object sender, EventArgs e)
@@ -352,6 +379,7 @@ namespace HappyMessenger.Views
 
         private async void scrollBottom(bool requiredTimeout = true)
         {
+            scrollToEnd(requiredTimeout);
         }
 
         private async void openAttachmentPanel()
@@ -359,13 +387,6 @@ namespace HappyMessenger.Views
             attachmentPanel.IsVisible = true;
             await attachmentPanel.TranslateTo(0, 100, 50);
             await attachmentPanel.TranslateTo(0, 50, 50);
-        }
-
-        private async void closeAttachmentPanel()
-        {
-            await attachmentPanel.TranslateTo(0, 100, 50);
-            await attachmentPanel.TranslateTo(0, Height, 50);
-            attachmentPanel.IsVisible = false;
         }
 
         private async void animateCamera()
@@ -421,16 +442,9 @@ namespace HappyMessenger.Views
         {
             sendBtn.IsEnabled = false;
             MessagesController controller = new MessagesController();
-            if (msgInput.Text != null && msgInput.Text.Trim() != "" && Constants.BadWords.Where(a => msgInput.Text.Contains(a)).ToList().Count == 0)
+            if (Constants.BadWords.Where(a => (msgInput.Text ?? "").Contains(a)).ToList().Count == 0)
             {
-                if (MessagesIOSView._messageData.IsGroup == 0)
-                {
-                    await controller.sendMessage(this.msgInput.Text, MessagesIOSView._messageData.PhoneNumber, MessagesIOSView._messageData.IsGroup, null, attachmentFileName, isImage, isVideo, isLocation, locationData, isAudio, audioFileName);
-                }
-                else
-                {
-                    await controller.sendMessage(this.msgInput.Text, MessagesIOSView._messageData.ID.ToString(), MessagesIOSView._messageData.IsGroup, Models.User.CURRENT.telNo, attachmentFileName, isImage, isVideo, isLocation, locationData, isAudio, audioFileName);
-                }
+                sendTap(sendBtn, EventArgs.Empty);
                 reset();
             }
         }
@@ -445,8 +459,8 @@ namespace HappyMessenger.Views
                 msgInput.IsVisible = false;
                 attachmentBtn.IsVisible = false;
                 microphoneBtn.IsVisible = false;
-                selectedAttachment.Source = isVideo ? "fakevideo.png" : "https://firebasestorage.googleapis.com/v0/b/YOUR_STORAGE_BUCKET/o/Attachments%2F" + attachmentFileName + "_thumb.jpg?alt=media";
-                attachmentFileName = "https://firebasestorage.googleapis.com/v0/b/YOUR_STORAGE_BUCKET/o/Attachments%2F" + attachmentFileName + "_thumb.jpg?alt=media";
+                selectedAttachment.Source = isVideo ? "fakevideo.png" : Constants.STORAGEURL + "Attachments%2F" + attachmentFileName + "_thumb.jpg?alt=media";
+                attachmentFileName = Constants.STORAGEURL + "Attachments%2F" + attachmentFileName + "_thumb.jpg?alt=media";
                 locationData = null;
                 isImage = isVideo ? false : true;
                 isLocation = false;
@@ -456,13 +470,14 @@ namespace HappyMessenger.Views
             else
             {
                 audioUploaded = true;
+                microphoneBtn.Image = "microphone.png";
                 closeAttachmentPanel();
                 selectedPanel.IsVisible = true;
                 msgInput.IsVisible = false;
                 attachmentBtn.IsVisible = false;
                 microphoneBtn.IsVisible = false;
                 selectedAttachment.Source = "fakeaudioblack.png";
-                audioFileName = "https://firebasestorage.googleapis.com/v0/b/YOUR_STORAGE_BUCKET/o/Attachments%2F"  + audioFileName + "?alt=media";
+                audioFileName = Constants.STORAGEURL + "Attachments%2F"  + audioFileName + "?alt=media";
                 attachmentFileName = null;
                 locationData = null;
                 isImage = false;
@@ -498,15 +513,11 @@ namespace HappyMessenger.Views
 
         private async void animateTranslate()
         {
-            isSendTranslateSwitch.Toggled -= IsSendLocation_Toggled;
-            await translateBtn.TranslateTo(0, 0, 100);
             toggleTranslatePanel();
-            await translateBtn.TranslateTo(0, Height, 100);
             if (isSendTranslateSwitch.IsToggled)
             {
                 await translatingPanel.TranslateTo(0, 0, 100);
             }
-            isSendTranslateSwitch.Toggled += IsSendLocation_Toggled;
         }
         #endregion
 
@@ -526,7 +537,7 @@ namespace HappyMessenger.Views
                 audioCode = "tr";
             }
             string encoded = WebUtility.UrlEncode(message);
-            string myUrl = "https://translate.google.com/translate_tts?ie=UTF-8&q=" + encoded + "&tl=" + audioCode + "&client=tw-ob";
+            string myUrl = Constants.SERVER + "translate_tts?ie=UTF-8&q=" + encoded + "&tl=" + audioCode + "&client=tw-ob";
             DependencyService.Get<IMultimediaUtil>().playAudio(myUrl, false);
         }
 
@@ -564,7 +575,7 @@ namespace HappyMessenger.Views
 
         private async void checkDisablity()
         {
-            if (await IRestConnector.CURRENT.checkForDisability(Models.User.CURRENT.telNo, MessagesIOSView._messageData.PhoneNumber))
+            if (await new ContactsController().IsDisabledMe(MessagesIOSView._messageData.PhoneNumber))
             {
                 isDisabledUser = true;
                 microphoneBtn.IsVisible = false;

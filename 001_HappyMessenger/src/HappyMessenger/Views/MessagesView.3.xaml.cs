@@ -1,7 +1,5 @@
 using FFImageLoading.Forms;
 using HappyMessenger.CustomControls;
-using HappyMessenger.DependencyInterfaces;
-using HappyMessenger.Views.Converters;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Interfaces;
@@ -16,11 +14,7 @@ using System;
 using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using HappyMessengerLibrary.Controllers.LocalActions;
-using HappyMessenger.Views.Partials;
 using HappyMessengerLibrary.ViewModels;
-using Branding = HappyMessenger.Constants.BRAND;
-using HappyMessenger.Constants;
 
 namespace HappyMessenger.Views
 {
@@ -183,69 +177,6 @@ namespace HappyMessenger.Views
 
 
             reset();
-        }
-
-        private async void OnDeleteTapEvent(object sender, EventArgs e)
-        {
-            try
-            {
-
-                bool ok = false;
-                string sms;
-                if (gridList.SelectedItems.Count == 1)
-                {
-                    sms = HappyMessengerResource.Localize("MessagesView_OnDeleteTapEvent_Warning");
-                }
-                else
-                {
-                    sms = gridList.SelectedItems.Count.ToString() + HappyMessengerResource.Localize("MessagesView_OnDeleteTapEvent_Warning2");
-                }
-                
-
-                _headerPanel.IsVisible = false;
-                _footerPanel.IsVisible = false;
-                _headerGrid.IsVisible = true;
-
-                _selectedItems.Visibility = MessageItemsPanel.GridVisible.Visible;
-                _selectedItems.changeVisibility();
-                ok = await this.ShowStandartDialog(
-                    Branding.AppIdentifier + " - " + HappyMessengerResource.Localize("PageErrorDefaultTitleKey"),
-                    sms,
-                    HappyMessengerResource.Localize("buttonOkKey"),
-                    HappyMessengerResource.Localize("buttonCancelKey"));
-                if (ok)
-                {
-                    MessagesController msgController = new MessagesController();
-                    MessagesList li = new MessagesList();
-                    foreach (MessagesModel item in gridList.SelectedItems)
-                    {
-                        string filePath = (
-                                           item.IsLocation == false &&
-                                           item.IsAudio == false &&
-                                           item.IsImage == false &&
-                                           item.IsVideo == false
-                                           ) ? item.Message : item.AudioFile ?? item.ImageFile ?? item.VideoFile ?? item.LocationData.latitude + "," + item.LocationData.longitude;
-                        li.Add(item);
-                    }
-                    msgController.DeleteLocalMessages(li);
-                }
-
-                await deletePanel.ScaleTo(0, 100);
-                await deletePanel.FadeTo(0, 100);
-                deletePanel.IsVisible = false;
-                deleteEnabled = false;
-
-                await translatePanel.ScaleTo(0, 100);
-                await translatePanel.FadeTo(0, 100);
-                translatePanel.IsVisible = false;
-                translateEnabled = false;
-                isSendTranslateSwitch.IsToggled = false;
-
-            }
-            catch
-            {
-
-            }
         }
 
     }

@@ -16,12 +16,6 @@ namespace HappyMessenger.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MessagesView : MessagePage, IRefreshable, IImageRefreshor
     {
-        public MessagesView()
-        {
-            InitializeComponent();
-            ListView.ItemTapped += (sender, args) => ListView.SelectedItem = null;
-        }
-
         private static string MessageFontFamily
         {
             get
@@ -203,98 +197,5 @@ namespace HappyMessenger.Views
             return new ViewCell { View = frame };
         }
 
-        public void RefreshData(object sender, EventArgs e)
-        {
-            Influence data = (Influence)sender;
-            if (data.Type == "InProgress")
-            {
-                if ((data.Current == 0) && (data.Total == 0))
-                {
-                    this.ActivityIndicator.IsVisible = data.Show;
-                }
-                else
-                {
-                    this.ActivityIndicator.IsVisible = true;
-                    string text = $"{(data.Current/(1024*1024)).ToString("#.00")} MB of {(data.Total / (1024 * 1024)).ToString("#.00")} loaded";
-                    this.ActivityIndicator_Label.Text = text;
-                }
-            }
-            else if(data.Type == "Done")
-            {
-                this.ActivityIndicator.IsVisible = false;
-                this.Audio_Editor.Text = string.Empty;
-            }
-        }
-
-        private void Listen_Tapped(object sender, System.EventArgs e)
-        {
-            Image img = (Image)sender;
-            if (string.Format(img.Source.ToString()).EndsWithExt(Constants.SupportedAudioFile))
-            {
-                Task.Run(async () =>
-                {
-                    string AudioFile = string.Format(img.Source.ToString()).GetMediaSource();
-                    string imageFile = Path.GetFileNameWithoutExtension(AudioFile).Replace("Audio", "image");
-                    await HappyMessengerServices.Instance.PlayAudio(AudioFile, imageFile);
-                });
-            }
-        }
-
-        private async void TapGestureRecognizer_Tapped(object sender, System.EventArgs e)
-        {
-            var image = (CachedImage)sender;
-            var loader = DependencyService.Get<ILoad>();
-
-#if __ANDROID__
-            await Navigation.PushModalAsync(new CachedImagePage(image));
-#elif __IOS__
-            loader.ViewImage(image, await Color.FromHex("#2DB37C").ToUIColorAsync());
-#endif
-        }
-
-        private void VideoImage_Tapped(object sender, System.EventArgs e)
-        {
-            Image VideoImage = (Image)sender;
-            var media = DependencyService.Get<IMediaHelper>();
-            var tag = VideoImage.GetValue(TagSetter.TagProperty);
-            string VideoFile = string.Format(tag.ToString()).GetMediaSource();
-            media.ViewVideo(VideoFile);
-        }
-
-        private void LocationImage_Tapped(object sender, EventArgs e)
-        {
-            Image LocationImage = (Image)sender;
-            var tag = LocationImage.GetValue(TagSetter.TagProperty);
-            string loc = tag.ToString();
-            double latitude = double.Parse(loc.Split(',')[0]);
-            double longitude = double.Parse(loc.Split(',')[1]);
-
-            Place place = HappyMessengerServices.Instance.GetPlaceAsync(latitude, longitude).Result;
-            double lat = place.results[place.results.Length - 1].geometry.location.lat;
-            double Long = place.results[place.results.Length - 1].geometry.location.lng;
-
-            try
-            {
-                var supportedLocationProvider = SupportedLocationProvider.HuaweiLocationProvider;
-                ILocation location = DependencyService.Get<ILocation>();
-                location.DisplayInMaps(lat, Long, supportedLocationProvider, lat + " " + Long);
-            }
-            catch (Exception ex)
-            {
-                Debugger.Log(0, "Error", ex.Message);
-            }
-        }
-
-        private void AudioImage_Tapped(object sender, EventArgs e)
-        {
-            Image img = (Image)sender;
-            string tag = Convert.ToString(img.GetValue(TagSetter.TagProperty));
-            if (string.Format(tag).EndsWithExt(Constants.SupportedAudioFile))
-            {
-                string AudioFile = string.Format(tag).GetMediaSource();
-                string imageFile = Path.GetFileNameWithoutExtension(AudioFile).Replace("Audio", "image");
-                HappyMessengerServices.Instance.PlayAudio(AudioFile, imageFile);
-            }
-        }
     }
 }

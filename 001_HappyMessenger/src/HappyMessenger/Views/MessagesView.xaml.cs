@@ -1,31 +1,44 @@
 using System.Collections.Generic;
 using Xamarin.Forms.Xaml;
-using HappyMessenger.Extensions;
-using HappyMessenger.ViewModels;
 using Xamarin.Forms;
-using HappyMessengerLibrary.Models.Dtos;
 using HappyMessenger.CustomControls;
 using HappyMessenger.TemplateSelectors;
 using HappyMessengerLibrary.Utils;
-using HappyMessenger.Models.Dtos;
-using HappyMessengerLibrary.Models.Messages.Headers.Requests.Responses;
-using HappyMessengerLibrary.Models.Messages.Headers.Requests;
-using HappyMessengerLibrary.Models.Messages.Bodies;
 using System.Windows.Input;
 using HappyMessengerLibrary.Interfaces;
 using Plugin.Permissions.Abstractions;
 using Plugin.Geolocator;
 using Plugin.Permissions;
-using HappyMessengerLibrary.Services;
-using HappyMessengerLibrary.Models.Dtos.ApiRequests;
-using HappyMessengerLibrary.Models.Dtos.ApiResponses;
-using HappyMessengerLibrary.Models.Dtos.Translate;
 
 namespace HappyMessenger.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MessagesView : CustomControls.MessagePage, IRefreshable,IImageRefreshor
     {
+        private ToolbarItem deleteBtn;
+        private ToolbarItem translateBtn;
+        private ToolbarItem userInfo;
+        private StackLayout deletePanel;
+        private StackLayout translatePanel;
+        private CustomPicker source;
+        private Button switchBtn;
+        private CustomPicker target;
+        private Switch isSendTranslateSwitch;
+        private StackLayout translatingPanel;
+        private ListView MessageListView;
+        private StackLayout attachmentPanel;
+        private Button cameraBtn;
+        private Button imageBtn;
+        private Button locationBtn;
+        private Button atCloseBtn;
+        private Button attachmentBtn;
+        private Button microphoneBtn;
+        private StackLayout selectedPanel;
+        private Image selectedAttachment;
+        private Button closeSelectedPanelBtn;
+        private CustomEditor msgInput;
+        private Button sendBtn;
+
         private void InitializeComponent()
         {
             Color pageBackground = Color.FromRgb(239, 239, 239);
@@ -38,14 +51,10 @@ namespace HappyMessenger.Views
 
             var resources = new ResourceDictionary();
 
-            var opTemplateLoader = new OpTemplateLoader { root = this };
-            var opTemplate = new DataTemplate(opTemplateLoader.LoadDataTemplate);
-            opTemplateLoader.parentValues = new object[] { opTemplate, resources, this };
+            var opTemplate = new DataTemplate(CreateMessageCell);
             resources.Add("op", opTemplate);
 
-            var meTemplateLoader = new MeTemplateLoader { root = this };
-            var meTemplate = new DataTemplate(meTemplateLoader.LoadDataTemplate);
-            meTemplateLoader.parentValues = new object[] { meTemplate, resources, this };
+            var meTemplate = LoadDataTemplate();
             resources.Add("me", meTemplate);
 
             var messageTemplateSelector = new MessageTemplateSelector

@@ -11,13 +11,8 @@ using Plugin.MediaManager;
 using Plugin.MediaManager.Abstractions;
 using Plugin.MediaManager.Abstractions.Implementations;
 using Plugin.MediaManager.Abstractions.EventArguments;
-using HappyMessengerLibrary.CriticalControllers;
 using Plugin.MediaManager.Forms;
 using Telerik.XamarinForms.Input;
-using HappyMessenger.Enums;
-using HappyMessenger.Views.Channels;
-using HappyMessenger.Dependencies;
-using HappyMessenger.Actions;
 using HappyMessengerLibrary.Utils;
 using HappyMessengerLibrary.Interfaces;
 using Plugin.Geolocator;
@@ -46,7 +41,7 @@ namespace HappyMessenger.Views
             endDate.Text = loadedTask.EndDate.ToString("dd MMM yyyy HH:mm");
             remainig.Text = await Util.GetDueString(loadedTask.StartDate, loadedTask.EndDate, loadedTask.IsCompleted);
             assigner.Text = loadedTask.Assigner == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME : contacts.getDisplayName(loadedTask.Assigner, 0, loadedTask.Assigner);
-            assigned.Text = loadedTask.Assigned == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME : contacts.getDisplayName(loadedTask.Assigned, 0, loadedTask.Assigner);
+            assigned.Text = loadedTask.Assigned == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME : contacts.getDisplayName(loadedTask.Assigned, 0, loadedTask.Assigned);
             description.Text = loadedTask.Description;
             Title = loadedTask.Title;
 
@@ -54,15 +49,15 @@ namespace HappyMessenger.Views
 
             FollowersListView.ItemsSource = loadedTask.Followers.Select(x => new ListModel
             {
-                title = contacts.getDisplayNameKEclipse(x.Contact) == Constants.USERDISPLAYNAME ? Constants.USERDISPLAYNAME + " (" + x.Contact + ")" : contacts.getDisplayNameKEclipse(x.Contact),
-                OrderDate = x.AddedDate,
+                Title = contacts.getDisplayName(x.PhoneNumber, 0, x.DisplayName) == Constants.USERDISPLAYNAME ? Constants.USERDISPLAYNAME + " (" + x.PhoneNumber + ")" : contacts.getDisplayName(x.PhoneNumber, 0, x.DisplayName),
+                PhoneNumber = x.PhoneNumber,
+                Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.PhoneNumber),
             });
             if(loadedTask.Attachments != null) { AttachmentsListView.ItemsSource = loadedTask.Attachments.Select(x => new ListModel
             {
-                title = x.AddedBy == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME + " (" + x.AddedBy + ")" : contacts.getDisplayNameKEclipse(x.AddedBy),
-                value = x.FileName,
-                fixedText = Constants.TASKATTACHMENTURI + x.FileName,
-                image = Util.ConvertExtensionToIcon(x.FileName),
+                Title = x.AddedBy == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME + " (" + x.AddedBy + ")" : contacts.getDisplayName(x.AddedBy, 0, x.AddedBy),
+                Summary = x.FileName,
+                Image = Constants.TASKATTACHMENTURI + x.FileName + "_thumb.jpg?alt=media",
                 OrderDate = x.AddedDate,
             }).OrderByDescending(x => x.OrderDate); }
 
@@ -70,8 +65,9 @@ namespace HappyMessenger.Views
             {
                 CommentsListView.ItemsSource = loadedTask.Comments.Select(x => new ListModel
                 {
-                    title = x.AddedBy == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME + " (" + x.AddedBy + ")" : contacts.getDisplayNameKEclipse(x.AddedBy),
-                    value = x.Comment,
+                    Title = x.AddedBy == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME + " (" + x.AddedBy + ")" : contacts.getDisplayName(x.AddedBy, 0, x.AddedBy),
+                    Summary = x.Comment,
+                    Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.AddedBy),
                     OrderDate = x.AddedDate
                 }).OrderByDescending(x => x.OrderDate);
             }

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static HappyMessenger.Base.Helper;
 using static Plugin.Permissions.CrossPermissions;
 using Permission = Plugin.Permissions.Abstractions.Permission;
 
@@ -109,7 +108,7 @@ namespace HappyMessenger.Views
                     if (await new TaskController().RemoveTaskForAll(this._loadedTask))
                     {
                         await DisplayAlert("", "Görev başarıyla silindi!", "Tamam");
-                        _indexReference.refresh();
+                        _indexReference?.refresh();
                         Navigation.RemovePage(this);
                     }
                     else

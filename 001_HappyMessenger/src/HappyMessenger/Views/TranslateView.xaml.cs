@@ -117,7 +117,7 @@ namespace HappyMessenger.Views
 
 			string text2Speech = WebUtility.UrlEncode (this.translateResult.Text);
 
-			string url = "https://translate.google.com/translate_tts?ie=UTF-8&q=" + text2Speech + "&tl=" + targetLanguageCode + "&client=tw-ob";
+			string url = HappyMessengerLibrary.Base.Constants.SERVER + "translate_tts?ie=UTF-8&q=" + text2Speech + "&tl=" + targetLanguageCode + "&client=tw-ob";
 
 			DependencyService.Get<IMultimediaUtil> ().playAudio (url, false);
 		}

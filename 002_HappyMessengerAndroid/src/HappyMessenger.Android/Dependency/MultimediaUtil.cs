@@ -188,7 +188,7 @@ namespace HappyMessenger.Droid.Dependency
         {
             try
             {
-                var result = FirebaseStorage.Instance.GetReferenceFromUrl("gs://chat-media.example")
+                var result = FirebaseStorage.Instance.GetReferenceFromUrl(HappyMessengerLibrary.Base.Constants.STORAGEURL)
                                .Child(isProfile ? "Profile" : "Attachments")
                                .Child(fileName)
                                .PutBytes(fileByte);
@@ -278,7 +278,7 @@ namespace HappyMessenger.Droid.Dependency
                 try
                 {
                     HttpClient httpClient = new HttpClient();
-                    var httpData = httpClient.GetAsync("https://firebasestorage.googleapis.com/v0/b/chat-media.example/o/Profile%2F" + profileId + "_thumb.jpg?alt=media&nocache=" + Guid.NewGuid().ToString());
+                    var httpData = httpClient.GetAsync(HappyMessengerLibrary.Base.Constants.STORAGEURL + "Profile%2F" + profileId + "_thumb.jpg?alt=media&nocache=" + Guid.NewGuid().ToString());
                     if ((int)httpData.Result.StatusCode != 200)
                         return;
                     var root = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures).AbsolutePath + "/BradaVo/";

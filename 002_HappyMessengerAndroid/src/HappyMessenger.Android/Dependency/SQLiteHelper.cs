@@ -10,7 +10,7 @@ namespace HappyMessenger.Droid.Dependency
     {
         public string GetSqliteFile(string dbName)
         {
-            var dbPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            var dbPath = Android.App.Application.Context.FilesDir.AbsolutePath;
             var path = Path.Combine(dbPath, dbName);
             return path;
         }

@@ -70,7 +70,7 @@ namespace HappyMessengerLibrary.Controllers
                             _sqlite.SaveItem(group.Object);
                             if (observableReference.Where(x => x.ID.ToString() == group.Key.ToString()).Count() == 0)
                             {
-                                observableReference.Add(new ListModel { Title = group.Object.GroupName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(group.Object.ID.ToString()), IsGroup = 1, PhoneNumber = null, Summary = null, Readed = true });
+                                observableReference.Add(new ListModel { Title = group.Object.GroupName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(group.Object.ID.ToString()), IsGroup = 1, PhoneNumber = null, ID = group.Object.ID, Summary = null, Readed = true });
                             }
                             var members = (await _client.Child("Groups" + "\\" + group.Object.ID.ToString() + "\\" + "GroupMembers").OnceAsync<GroupMembersModel>()).ToList();
                             foreach (var member in members)

@@ -9,7 +9,6 @@ using Plugin.Geolocator.Abstractions;
 using FFImageLoading.Forms;
 
 using HappyMessenger.CustomControls;
-using HappyMessenger.CustomCells;
 
 using HappyMessengerLibrary.ViewModels;
 using HappyMessengerLibrary.Controllers;

@@ -1,5 +1,4 @@
 using HappyMessengerLibrary.Controllers;
-using HappyMessengerLibrary.Helpers;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.ViewModels;

@@ -30,7 +30,7 @@ namespace HappyMessenger.Views
 
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            MultimediaModel image=await DependencyService.Get<IMultimediaUtil>().uploadImage(Constants.USERPHONENUMBER);
+            MultimediaModel image=await DependencyService.Get<IMultimediaUtil>().uploadImage(Constants.USERPHONENUMBER, true, false);
             if (image != null)
             {
                 await DependencyService.Get<IMultimediaUtil>().ResizeAndUploadImage(image.FileBytes, Constants.USERPHONENUMBER, true, false, this);
@@ -47,7 +47,7 @@ namespace HappyMessenger.Views
             ProfileModel model=await new ProfileController().GetProfile(Constants.USERPHONENUMBER);
             profileDisplayName.Text = model.DisplayName;
             profileStatus.Text = model.Status;
-            profileImage.Source = "https://firebasestorage.googleapis.com/v0/b/demo-project.appspot.com/o/Profile%2F" + model.PhoneNumber + "_thumb.jpg?alt=media&ignoreCache=" + Guid.NewGuid().ToString();
+            profileImage.Source = Constants.STORAGEURL + "Profile%2F" + model.PhoneNumber + "_thumb.jpg?alt=media&ignoreCache=" + Guid.NewGuid().ToString();
         }
 
         private async void saveProfile()
@@ -81,7 +81,7 @@ namespace HappyMessenger.Views
 
         public void ImageUploadedRefresh()
         {
-          profileImage.Source= "https://firebasestorage.googleapis.com/v0/b/demo-project.appspot.com/o/Profile%2F" + Constants.USERPHONENUMBER + ".jpg?alt=media&ignoreCache=" + Guid.NewGuid().ToString();
+          profileImage.Source= Constants.STORAGEURL + "Profile%2F" + Constants.USERPHONENUMBER + ".jpg?alt=media&ignoreCache=" + Guid.NewGuid().ToString();
         }
 
         private async void animate()

@@ -6,7 +6,6 @@ using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.ViewModels;
 using HappyMessengerLibrary.Models;
-using static HappyMessengerLibrary.HappyMessengerLibraryMethods;
 using HappyMessengerLibrary.Interfaces;
 using Plugin.Permissions.Abstractions;
 using Plugin.Permissions;
@@ -75,35 +74,6 @@ namespace HappyMessenger.Views
             {
                 DependencyService.Get<IMultimediaUtil>().ResizeAndUploadImage(result.FileBytes, attachmentFileName, false, isVideo, this);
             });
-        }
-
-        private async void MessageListView_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            msgInput.Unfocus();
-            var message = (MessagesModel)e.Item;
-
-            if (deleteEnabled)
-            {
-                new MessagesController().RemoveMessage(message.ID, message.Key, (MessagesViewModel)BindingContext);
-            }
-
-            if (translateEnabled)
-            {
-                animateTranslate();
-                translatingPanel.IsVisible = true;
-                await Task.Delay(200);
-
-                var targetLanguage = (LanguageModel)target.SelectedItem;
-                translateCompleted = false;
-                TranslateModel translated = translate(message.Message);
-                translateCompleted = true;
-                translatingPanel.IsVisible = false;
-
-                if (await DisplayAlert("", translated.Text, "Dinle", "Kapat"))
-                {
-                    playText(translated.Text, targetLanguage.Code);
-                }
-            }
         }
 
         private async void locationBtn_Clicked(object sender, EventArgs e)

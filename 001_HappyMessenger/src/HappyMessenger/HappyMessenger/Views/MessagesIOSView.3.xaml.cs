@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using HappyMessengerLibrary.Interfaces;
 using Xamarin.Forms;
-using HappyMessengerLibrary.DTO;
 using HappyMessengerLibrary.ViewModels;
-using HappyMessengerLibrary.JsonObjects;
 
 namespace HappyMessenger.Views
 {

@@ -1,7 +1,6 @@
 using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Interfaces;
 using System;
-using ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -11,6 +10,8 @@ namespace HappyMessenger.Views
     {
         private sealed partial class br
         {
+            internal MessagesIOSView root;
+
             internal object LoadDataTemplate()
             {
                 string messageFont = Device.RuntimePlatform == Device.Android

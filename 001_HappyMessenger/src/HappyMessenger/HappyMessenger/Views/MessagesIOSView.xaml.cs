@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Net.Http;
 using HappyMessenger.CustomControls;
-using HappyMessenger.Helpers;
 using HappyMessenger.TemplateSelectors;
-using HappyMessenger.ViewModels;
 using HappyMessengerLibrary.Interfaces;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
@@ -39,12 +37,6 @@ namespace HappyMessenger.Views
         private CustomEditor msgInput;
         private Button sendBtn;
 
-        public MessagesIOSView ()
-		{
-			InitializeComponent ();
-
-        }
-
         private static string PrintFontFamily()
         {
             switch (Device.RuntimePlatform)
@@ -66,8 +58,8 @@ namespace HappyMessenger.Views
 
             // Resources
             var resources = new ResourceDictionary();
-            var opTemplate = new DataTemplate(LoadOpTemplate);
-            var meTemplate = new DataTemplate(LoadMeTemplate);
+            var opTemplate = new DataTemplate(new br { root = this }.LoadDataTemplate);
+            var meTemplate = new DataTemplate(CreateOwnMessageCell);
             resources.Add("op", opTemplate);
             resources.Add("me", meTemplate);
             var messageDataTemplateSelector = new MessageTemplateSelector();

@@ -32,7 +32,7 @@ namespace HappyMessenger.Views
 
         public void OnProfileImageTapped(View view, object sender)
         {
-            AttachmentViewerView._imageFile = $"https://firebasestorage.googleapis.com/v0/b/YOUR_FIREBASE_BUCKET/o/Profile%2F{_phoneNumber}.jpg?alt=media";
+            AttachmentViewerView._imageFile = $"{HappyMessengerLibrary.Base.Constants.STORAGEURL}Profile%2F{_phoneNumber}.jpg?alt=media";
             AttachmentViewerView.isProfile = true;
             Navigation.PushAsync(new AttachmentViewerView());
         }
@@ -49,7 +49,7 @@ namespace HappyMessenger.Views
             profilePhone.Text = profile.PhoneNumber;
             profileStatus.Text = profile.Status;
             profileDisplayName.Text = profile.DisplayName;
-            profileImage.Source = ($"https://firebasestorage.googleapis.com/v0/b/YOUR_FIREBASE_BUCKET/o/Profile%2F{_phoneNumber}.jpg?alt=media&ignoreCache={Guid.NewGuid().ToString()}");
+            profileImage.Source = ($"{HappyMessengerLibrary.Base.Constants.STORAGEURL}Profile%2F{_phoneNumber}.jpg?alt=media&ignoreCache={Guid.NewGuid().ToString()}");
             Title = profile.DisplayName;
         }
 

@@ -41,6 +41,10 @@ namespace HappyMessenger.Views
 					Navigation.PushAsync(new FeedbackView());
 
 					break;
+				case "findPhone":
+					Navigation.PushAsync(new FindPhoneView());
+
+					break;
 				case "about":
 					Navigation.PushAsync(new AboutView());
 
@@ -58,11 +62,12 @@ namespace HappyMessenger.Views
 			profileDisplayName.Text = profileModel.DisplayName;
 			profileStatus.Text = profileModel.Status;
 			profilePhone.Text = profileModel.PhoneNumber;
-			profileImage.Source = "https://firebasestorage.googleapis.com/v0/b/your-project-id.appspot.com/o/Profile%2F" + profileModel.PhoneNumber + "_thumb.jpg?alt=media&ignoreCache=" + Guid.NewGuid().ToString();
+			profileImage.Source = Constants.STORAGEURL + "Profile%2F" + profileModel.PhoneNumber + "_thumb.jpg?alt=media&ignoreCache=" + Guid.NewGuid().ToString();
 
 			var items = new System.Collections.ObjectModel.ObservableCollection<ListModel>();
 			items.Add(new ListModel { Image = "editprofile.png", Title = "Profili Düzenle",PhoneNumber="editProfile" });
 			items.Add(new ListModel { Image = "feedback.png", Title = "Geri Bildirim", PhoneNumber = "feedback" });
+			items.Add(new ListModel { Image = "search.png", Title = "Numara Sorgula", PhoneNumber = "findPhone" });
 			items.Add(new ListModel { Image = "about.png", Title = "Hakkında", PhoneNumber = "about" });
 			var Viewmodels = new CommonViewModel {List = items };
 			

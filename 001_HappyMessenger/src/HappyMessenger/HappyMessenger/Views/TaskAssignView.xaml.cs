@@ -50,7 +50,7 @@ namespace HappyMessenger.Views {
                     if (_taskReference.Followers.Where(x => x.PhoneNumber == selectedItem.PhoneNumber).Count() == 0) {
                         _taskReference.Followers.Add(new TaskFollowersModel { DisplayName = selectedItem.Title, PhoneNumber = selectedItem.PhoneNumber});
                     }
-                    if (await new TaskController().AddTask(_taskReference, actionModel: "changeassigned")) {
+                    if (await new TaskController().AddTask(_taskReference, tab: "changeassigned")) {
                         loadingCompleted = true;
                         loadingPanel.IsVisible = false;
                         isSaving = false;

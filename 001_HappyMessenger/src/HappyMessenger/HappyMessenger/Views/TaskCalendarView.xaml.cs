@@ -88,7 +88,7 @@ namespace HappyMessenger.Views
 
         public void refresh()
         {
-            
+            getAppointments();
         }
     }
 }

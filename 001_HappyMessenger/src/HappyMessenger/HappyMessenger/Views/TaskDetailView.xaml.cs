@@ -2,11 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Threading.Tasks;
 using HappyMessengerLibrary.Interfaces;
-using HappyMessenger.Services;
-using HappyMessenger.ViewModels;
-using HappyMessenger.Service;
-using HappyMessengerLibrary.Resources;
-using HappyMessengerLibrary.Commands;
 
 namespace HappyMessenger.Views
 {

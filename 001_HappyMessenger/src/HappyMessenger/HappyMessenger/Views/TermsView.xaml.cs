@@ -23,5 +23,10 @@ namespace HappyMessenger.Views
         {
             goToLogin();
         }
+
+        private void goToLogin()
+        {
+            Application.Current.MainPage = new LoginView();
+        }
     }
 }

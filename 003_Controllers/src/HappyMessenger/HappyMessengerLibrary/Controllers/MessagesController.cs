@@ -162,6 +162,7 @@ namespace HappyMessengerLibrary.Controllers
 
                 await _client.Child(_userPhoneNumber + @"\Messages\" + (messageData.IsGroup == 0 ? messageData.To : messageData.GroupID.ToString()) + @"\Conversions\" + messageData.ID.ToString()).PutAsync(messageData);
 
+                messageData = JsonConvert.DeserializeObject<MessagesModel>(JsonConvert.SerializeObject(messageData));
                 if(messageData.IsGroup == 0)
                 {
 

@@ -17,7 +17,7 @@ namespace HappyMessengerLibrary.Controllers
                  new RequestParameters {Name = "phoneNumber", Value = phoneNumber}
             };
             JObject jsonParameters = converter.ConvertData(requestParameters);
-            return _webAPI.GetList<PhoneLookupModel>("http://api.messenger.example/FindPerson/FindPersonAll", jsonParameters);
+            return _webAPI.GetList<PhoneLookupModel>(Constants.WEBAPIURL + "FindPerson/FindPersonAll", jsonParameters);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using HappyMessenger.Constants;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Models;
 using Newtonsoft.Json;

@@ -1,0 +1,167 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+
+namespace HappyMessenger.Tests
+{
+    // Runs the server stand-in and the phones (device hosts) as processes, the way a user starts them.
+    public sealed class ServerStandIn : IDisposable
+    {
+        static readonly string Bin = AppContext.BaseDirectory;
+        readonly Process _process;
+        readonly StringBuilder _output = new StringBuilder();
+        public readonly string Url;
+        public readonly HttpClient Http = new HttpClient();
+
+        public ServerStandIn()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Url = $"http://127.0.0.1:{port}/";
+            _process = Start("HappyMessenger.Server.dll", "--urls " + Url.TrimEnd('/'), null, line => { lock (_output) _output.AppendLine(line); });
+            for (int i = 0; ; i++)
+            {
+                try { Http.GetStringAsync(Url + "db/.json").Wait(); break; }
+                catch when (i < 150) { Thread.Sleep(100); }
+            }
+        }
+
+        internal static Process Start(string dll, string args, string server, Action<string> onLine)
+        {
+            var info = new ProcessStartInfo("dotnet", $"\"{Path.Combine(Bin, dll)}\" {args}")
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+                UseShellExecute = false, StandardOutputEncoding = Encoding.UTF8,
+            };
+            if (server != null) info.Environment["HAPPYMESSENGER_SERVER"] = server;
+            var process = new Process { StartInfo = info };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) onLine(e.Data); };
+            process.ErrorDataReceived += (s, e) => { if (e.Data != null) onLine(e.Data); };
+            process.Start();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            return process;
+        }
+
+        public string Output { get { lock (_output) return _output.ToString(); } }
+
+        // The database node at path ("Profile/905551112233"), null when it is empty.
+        public JToken Get(string path)
+        {
+            var token = JToken.Parse(Http.GetStringAsync(Url + "db/" + path + ".json").Result);
+            return token.Type == JTokenType.Null ? null : token;
+        }
+
+        // The notifications sent to a topic.
+        public JArray Pushes(string topic) => JArray.Parse(Http.GetStringAsync(Url + "fcm/topics/" + topic).Result);
+
+        // The last SMS code the server sent to a phone ending in these digits, as the user reads it.
+        public string SmsCode(string phone)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                var matches = Regex.Matches(Output, @"SMS to \+?\d*" + Regex.Escape(phone.TrimStart('0')) + @": (\d+)");
+                if (matches.Count > 0) return matches[matches.Count - 1].Groups[1].Value;
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no SMS to " + phone + "\n" + Output);
+        }
+
+        public Phone Phone(string contacts = null, string platform = null) => new Phone(this, contacts, platform);
+
+        public void Dispose()
+        {
+            try { _process.Kill(true); } catch { }
+            Http.Dispose();
+        }
+    }
+
+    public sealed class Phone : IDisposable
+    {
+        readonly ServerStandIn _server;
+        Process _process;
+        readonly BlockingLines _lines = new BlockingLines();
+        public readonly string DataDir = Path.Combine(Path.GetTempPath(), "hm-phone-" + Guid.NewGuid().ToString("N"));
+        public string Screen { get; private set; }
+
+        // contacts: the phone's address book, one "Name;Phone" a line.
+        public Phone(ServerStandIn server, string contacts = null, string platform = null)
+        {
+            _server = server;
+            Directory.CreateDirectory(DataDir);
+            if (contacts != null) File.WriteAllText(Path.Combine(DataDir, "contacts.txt"), contacts);
+            _platform = platform;
+            Launch();
+        }
+
+        readonly string _platform;
+
+        void Launch()
+        {
+            _process = ServerStandIn.Start("AndroidHost.dll", $"--data \"{DataDir}\"" + (_platform == null ? "" : " --platform " + _platform), _server.Url, _lines.Add);
+            Screen = _lines.ReadScreen();
+        }
+
+        // Closes the app and starts it again on the same phone (the same data folder).
+        public string Restart()
+        {
+            _process.Kill(true);
+            _process.WaitForExit();
+            Launch();
+            return Screen;
+        }
+
+        // Types one command on the device and returns the screen it prints.
+        public string Do(string command)
+        {
+            _process.StandardInput.WriteLine(command);
+            _process.StandardInput.Flush();
+            return Screen = _lines.ReadScreen();
+        }
+
+        // A new user's way in: terms, login, the SMS code the server sent, verification.
+        public string SignIn(string phone, string name)
+        {
+            Do("tap acceptBtn");
+            Do("type phoneTxt " + phone);
+            Do("type displayNameTxt " + name);
+            Do("tap loginBtn");
+            Do("type codeinput " + _server.SmsCode(phone));
+            return Do("tap validateBtn");
+        }
+
+        public void Dispose()
+        {
+            try { _process.Kill(true); _process.WaitForExit(5000); } catch { }
+            try { Directory.Delete(DataDir, true); } catch { }
+        }
+
+        sealed class BlockingLines
+        {
+            readonly System.Collections.Concurrent.BlockingCollection<string> _queue = new System.Collections.Concurrent.BlockingCollection<string>();
+            readonly StringBuilder _all = new StringBuilder();
+            public void Add(string line) => _queue.Add(line);
+
+            public string ReadScreen()
+            {
+                var screen = new StringBuilder();
+                while (_queue.TryTake(out var line, TimeSpan.FromSeconds(60)))
+                {
+                    _all.AppendLine(line);
+                    if (line == ">") return screen.ToString();
+                    screen.AppendLine(line);
+                }
+                throw new TimeoutException("the device printed no screen:\n" + _all);
+            }
+        }
+    }
+}
