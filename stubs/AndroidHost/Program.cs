@@ -52,7 +52,7 @@ namespace AndroidHost
                 if (cmd.Trim() == "quit") { Environment.Exit(0); }
                 try { Run(cmd.Trim()); }
                 catch (Exception ex) { Add("error: " + (ex is TargetInvocationException t ? t.InnerException : ex).Message); }
-                Settle(250, 5000);
+                Settle(400, 8000);
                 Print();
             }
         }
@@ -128,7 +128,6 @@ namespace AndroidHost
                 case Button b: if (b.IsEnabled) b.SendClicked(); else Add("error: button is disabled"); break;
                 case MenuItem m: if (m.IsEnabled) m.Activate(); else Add("error: toolbar item is disabled"); break;
                 case Switch s: s.IsToggled = !s.IsToggled; break;
-                case SearchBar s: s.OnSearchButtonPressed(); break;
                 case Entry e: e.SendCompleted(); break;
                 case View v when v.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                     foreach (var g in v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) g.SendTapped(v);
@@ -139,10 +138,7 @@ namespace AndroidHost
 
         static void Back()
         {
-            var app = Application.Current;
-            var modal = app.ModalStack.LastOrDefault();
-            if (modal != null) { if (!modal.SendBackButtonPressed()) modal.Navigation.PopModalAsync(); }
-            else if (app.MainPage?.SendBackButtonPressed() != true) Add("back: the app would close");
+            if (Application.Current.MainPage?.SendBackButtonPressed() != true) Add("back: the app would close");
         }
 
         static void Answer(string text)
@@ -153,12 +149,12 @@ namespace AndroidHost
             a.Answer(b);
         }
 
-        // The pages shown now, outermost first (main page or top modal, then navigation top, current tab...).
+        // The pages shown now, outermost first (main page, then navigation top, current tab...).
         static List<Page> Pages()
         {
             var list = new List<Page>();
             var app = Application.Current;
-            for (var p = app?.ModalStack.LastOrDefault() ?? app?.MainPage; p != null;)
+            for (var p = app?.MainPage; p != null;)
             {
                 list.Add(p);
                 p = p is NavigationPage n ? n.CurrentPage : p is TabbedPage t ? t.CurrentPage : null;
@@ -201,8 +197,7 @@ namespace AndroidHost
             foreach (var p in pages) foreach (var n in Names(p)) names[n.Key] = n.Value;
             foreach (var p in pages)
             {
-                var modal = Application.Current.ModalStack.Contains(p) ? " (modal)" : "";
-                sb.AppendLine($"== {p.GetType().Name}{modal}: {p.Title}");
+                sb.AppendLine($"== {p.GetType().Name}: {p.Title}");
                 if (p is NavigationPage np && np.Stack.Count > 1) sb.AppendLine("   back stack: " + string.Join(" > ", np.Stack.Select(s => s.GetType().Name)));
                 if (p is TabbedPage tp)
                     sb.AppendLine("   tabs: " + string.Join(" | ", tp.Children.Select((c, i) => $"[{i}] {c.Title}{(c == tp.CurrentPage ? "*" : "")}")));
@@ -278,7 +273,7 @@ namespace AndroidHost
                 case DatePicker d: return d.Date.ToString("yyyy-MM-dd");
                 case TimePicker t: return t.Time.ToString(@"hh\:mm");
                 case Image i: return i.Source?.ToString().Replace("File: ", "");
-                case ListView lv: return lv.Items.Count + " items" + (lv.IsRefreshing ? " (refreshing)" : "");
+                case ListView lv: return lv.Items.Count + " items";
                 case View v when v.GetType().Namespace != "Xamarin.Forms"
                                  && v.GetType().GetMethod("ToString", Type.EmptyTypes).DeclaringType != typeof(object): return v.ToString();
                 default: return null;

@@ -30,7 +30,6 @@ namespace HappyMessenger.Server
         {
             var app = Create(new[] { "--urls", url });
             app.StartAsync().GetAwaiter().GetResult();
-            app.MapGet("/translate_tts", (string q, string tl) => Results.Bytes(System.Text.Encoding.UTF8.GetBytes(tl + ": " + q), "audio/mpeg"));
             return app;
         }
 
@@ -231,6 +230,7 @@ namespace HappyMessenger.Server
                 var row = Phrases.FirstOrDefault(p => (from == "auto" ? p.Values : p.Where(kv => kv.Key == from).Select(kv => kv.Value)).Contains(text.Trim().ToLowerInvariant()));
                 return Results.Json(new { Text = row != null && row.TryGetValue(to, out var t) ? t : $"[{from}->{to}] {text}", Image = (string)null });
             });
+            app.MapGet("/translate_tts", (string q, string tl) => Results.Bytes(System.Text.Encoding.UTF8.GetBytes(tl + ": " + q), "audio/mpeg"));
             return app;
         }
 

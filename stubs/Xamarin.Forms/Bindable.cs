@@ -107,13 +107,6 @@ namespace Xamarin.Forms
 
         public void SetValue(BindableProperty property, object value) => SetValueCore(property, value, false);
 
-        public void ClearValue(BindableProperty property)
-        {
-            var old = GetValue(property);
-            values.Remove(property);
-            if (!Equals(old, property.DefaultValue)) Changed(property, old, property.DefaultValue);
-        }
-
         internal void SetValueCore(BindableProperty p, object value, bool fromBinding)
         {
             value = ValueConverter.To(value, p.ReturnType);
@@ -129,27 +122,20 @@ namespace Xamarin.Forms
             if (Equals(old, value) && values.ContainsKey(p)) return;
             p.Changing?.Invoke(this, old, value);
             values[p] = value;
-            if (!Equals(old, value)) Changed(p, old, value);
+            if (!Equals(old, value))
+            {
+                OnPropertyChanged(p.PropertyName);
+                p.Changed?.Invoke(this, old, value);
+            }
             if (!fromBinding && b != null) b.PushBack(value);
-        }
-
-        void Changed(BindableProperty p, object old, object value)
-        {
-            OnPropertyChanged(p.PropertyName);
-            p.Changed?.Invoke(this, old, value);
         }
 
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)
         {
-            RemoveBinding(targetProperty);
+            if (bindings.Remove(targetProperty, out var old)) old.Detach();
             var e = new BindingExpression(this, targetProperty, (Binding)binding);
             bindings[targetProperty] = e;
             e.Apply();
-        }
-
-        public void RemoveBinding(BindableProperty property)
-        {
-            if (bindings.Remove(property, out var old)) old.Detach();
         }
     }
 
@@ -290,7 +276,6 @@ namespace Xamarin.Forms
             }
         }
 
-        public string StyleId { get; set; }
         internal bool Shown;
 
         internal virtual IEnumerable<Element> LogicalChildren => Enumerable.Empty<Element>();

@@ -7,7 +7,6 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using Xamarin.Forms.Internals;
 using BP = Xamarin.Forms.BindableProperty;
 
@@ -47,20 +46,16 @@ namespace Xamarin.Forms
         INavigation navigation;
         public INavigation Navigation => navigation ??= new NavigationProxy(this);
 
-        public bool IsFocused { get; private set; }
+        bool focused;
         public event EventHandler<FocusEventArgs> Focused;
-        public event EventHandler<FocusEventArgs> Unfocused;
 
         public bool Focus()
         {
-            if (!IsFocused) { IsFocused = true; Focused?.Invoke(this, new FocusEventArgs(this, true)); }
+            if (!focused) { focused = true; Focused?.Invoke(this, new FocusEventArgs(this, true)); }
             return true;
         }
 
-        public void Unfocus()
-        {
-            if (IsFocused) { IsFocused = false; Unfocused?.Invoke(this, new FocusEventArgs(this, false)); }
-        }
+        public void Unfocus() => focused = false;
 
         // Nothing is measured here: sizes are the requested ones.
         protected void InvalidateMeasure() { }
@@ -106,7 +101,6 @@ namespace Xamarin.Forms
     public class StackLayout : Layout<View>
     {
         public StackOrientation Orientation { get; set; }
-        public double Spacing { get; set; } = 6;
     }
 
     public interface IGridList<T> : IList<T> where T : View
@@ -225,12 +219,9 @@ namespace Xamarin.Forms
     {
         public static readonly BP TextProperty = BP.Of<Button>("Text", typeof(string));
         public static readonly BP ImageProperty = BP.Of<Button>("Image", typeof(FileImageSource));
-        public static readonly BP CommandProperty = BP.Of<Button>("Command", typeof(ICommand));
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public FileImageSource Image { get => (FileImageSource)GetValue(ImageProperty); set => SetValue(ImageProperty, value); }
-        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-        public object CommandParameter { get; set; }
         public Color TextColor { get; set; } = Color.Default;
         public Color BorderColor { get; set; } = Color.Default;
         public double BorderWidth { get; set; } = -1;
@@ -240,11 +231,7 @@ namespace Xamarin.Forms
 
         public event EventHandler Clicked;
 
-        internal void SendClicked()
-        {
-            if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
-            Clicked?.Invoke(this, EventArgs.Empty);
-        }
+        internal void SendClicked() => Clicked?.Invoke(this, EventArgs.Empty);
     }
 
     public class InputView : View
@@ -264,7 +251,6 @@ namespace Xamarin.Forms
         public string FontFamily { get; set; }
         public FontAttributes FontAttributes { get; set; }
         public TextAlignment HorizontalTextAlignment { get; set; }
-        public bool IsPassword { get; set; }
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler Completed;
         internal void SendCompleted() => Completed?.Invoke(this, EventArgs.Empty);
@@ -293,14 +279,7 @@ namespace Xamarin.Forms
         public Color TextColor { get; set; } = Color.Default;
         public double FontSize { get; set; } = Device.GetNamedSize(NamedSize.Default, typeof(SearchBar));
         public string FontFamily { get; set; }
-        public ICommand SearchCommand { get; set; }
         public event EventHandler<TextChangedEventArgs> TextChanged;
-        public event EventHandler SearchButtonPressed;
-        internal void OnSearchButtonPressed()
-        {
-            if (SearchCommand?.CanExecute(Text) == true) SearchCommand.Execute(Text);
-            SearchButtonPressed?.Invoke(this, EventArgs.Empty);
-        }
     }
 
     public class Switch : View
@@ -361,21 +340,15 @@ namespace Xamarin.Forms
     public class DatePicker : View
     {
         public static readonly BP DateProperty = BindableProperty.Create("Date", typeof(DateTime), typeof(DatePicker), DateTime.Today, BindingMode.TwoWay,
-            coerceValue: (b, v) => ((DateTime)v).Date,
-            propertyChanged: (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)));
+            coerceValue: (b, v) => ((DateTime)v).Date);
         public DateTime Date { get => (DateTime)GetValue(DateProperty); set => SetValue(DateProperty, value); }
-        public DateTime MinimumDate { get; set; } = new DateTime(1900, 1, 1);
-        public DateTime MaximumDate { get; set; } = new DateTime(2100, 12, 31);
-        public string Format { get; set; } = "d";
         public Color TextColor { get; set; } = Color.Default;
-        public event EventHandler<DateChangedEventArgs> DateSelected;
     }
 
     public class TimePicker : View
     {
         public static readonly BP TimeProperty = BP.Of<TimePicker>("Time", typeof(TimeSpan), null, BindingMode.TwoWay);
         public TimeSpan Time { get => (TimeSpan)GetValue(TimeProperty); set => SetValue(TimeProperty, value); }
-        public string Format { get; set; } = "t";
         public Color TextColor { get; set; } = Color.Default;
     }
 
@@ -409,9 +382,7 @@ namespace Xamarin.Forms
             l.Rebuild();
         });
         public static readonly BP ItemTemplateProperty = BP.Of<ListView>("ItemTemplate", typeof(DataTemplate), changed: (l, o, n) => l.Rebuild(true));
-        public static readonly BP SelectedItemProperty = BP.Of<ListView>("SelectedItem", typeof(object), null, BindingMode.OneWayToSource,
-            (l, o, n) => l.ItemSelected?.Invoke(l, new SelectedItemChangedEventArgs(n)));
-        public static readonly BP IsRefreshingProperty = BP.Of<ListView>("IsRefreshing", typeof(bool), false, BindingMode.TwoWay);
+        public static readonly BP SelectedItemProperty = BP.Of<ListView>("SelectedItem", typeof(object), null, BindingMode.OneWayToSource);
         public static readonly BP HeaderProperty = BP.Of<ListView>("Header", typeof(object), changed: (l, o, n) => Layout.Adopt(l, o, n));
 
         public ListView() : this(ListViewCachingStrategy.RetainElement) { }
@@ -421,22 +392,12 @@ namespace Xamarin.Forms
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
-        public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
         public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
-        public bool IsPullToRefreshEnabled { get; set; }
-        public ICommand RefreshCommand { get; set; }
         public bool HasUnevenRows { get; set; }
-        public int RowHeight { get; set; } = -1;
         public SeparatorVisibility SeparatorVisibility { get; set; }
-        public Color SeparatorColor { get; set; } = Color.Default;
-
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
-        public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
-        public event EventHandler Refreshing;
 
         public void ScrollTo(object item, ScrollToPosition position, bool animated) { }
-        public void BeginRefresh() => IsRefreshing = true;
-        public void EndRefresh() => IsRefreshing = false;
 
         internal readonly List<object> Items = new List<object>();
         internal readonly List<Cell> Cells = new List<Cell>();
@@ -472,13 +433,6 @@ namespace Xamarin.Forms
             cell.Parent = this;
         }
 
-        internal void SendRefreshing()
-        {
-            IsRefreshing = true;
-            if (RefreshCommand?.CanExecute(null) == true) RefreshCommand.Execute(null);
-            Refreshing?.Invoke(this, EventArgs.Empty);
-        }
-
         internal void NotifyRowTapped(int index)
         {
             var item = Items[index];
@@ -493,16 +447,8 @@ namespace Xamarin.Forms
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public FileImageSource Icon { get; set; }
         public bool IsEnabled { get; set; } = true;
-        public bool IsDestructive { get; set; }
-        public ICommand Command { get; set; }
-        public object CommandParameter { get; set; }
         public event EventHandler Clicked;
-
-        internal void Activate()
-        {
-            if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
-            Clicked?.Invoke(this, EventArgs.Empty);
-        }
+        internal void Activate() => Clicked?.Invoke(this, EventArgs.Empty);
     }
 
     public class ToolbarItem : MenuItem
@@ -521,17 +467,13 @@ namespace Xamarin.Forms
         public TapGestureRecognizer() { }
         public TapGestureRecognizer(Action<View, object> tappedCallback) { TappedCallback = tappedCallback; }
         public Action<View, object> TappedCallback { get; set; }
-        public object TappedCallbackParameter { get; set; }
         public int NumberOfTapsRequired { get; set; } = 1;
-        public ICommand Command { get; set; }
-        public object CommandParameter { get; set; }
         public event EventHandler Tapped;
 
         internal void SendTapped(View sender)
         {
-            if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
             Tapped?.Invoke(sender, EventArgs.Empty);
-            TappedCallback?.Invoke(sender, TappedCallbackParameter);
+            TappedCallback?.Invoke(sender, null);
         }
     }
 
@@ -582,13 +524,6 @@ namespace Xamarin.Forms
         public double NewValue { get; }
     }
 
-    public class DateChangedEventArgs : EventArgs
-    {
-        public DateChangedEventArgs(DateTime oldDate, DateTime newDate) { OldDate = oldDate; NewDate = newDate; }
-        public DateTime OldDate { get; }
-        public DateTime NewDate { get; }
-    }
-
     public class FocusEventArgs : EventArgs
     {
         public FocusEventArgs(VisualElement visualElement, bool isFocused) { VisualElement = visualElement; IsFocused = isFocused; }
@@ -603,11 +538,6 @@ namespace Xamarin.Forms
         public object Item { get; }
     }
 
-    public class SelectedItemChangedEventArgs : EventArgs
-    {
-        public SelectedItemChangedEventArgs(object selectedItem) { SelectedItem = selectedItem; }
-        public object SelectedItem { get; }
-    }
 
     // Animations set the end value at once; the task completes after the animation's length.
     public static class ViewExtensions

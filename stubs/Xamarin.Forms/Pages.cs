@@ -17,7 +17,6 @@ namespace Xamarin.Forms
         public Application() { Current = this; }
 
         Page mainPage;
-        internal readonly List<Page> ModalStack = new List<Page>();
 
         public Page MainPage
         {
@@ -25,8 +24,6 @@ namespace Xamarin.Forms
             set
             {
                 if (mainPage == value) return;
-                foreach (var m in ModalStack) { m.SendDisappearing(); m.Parent = null; }
-                ModalStack.Clear();
                 if (mainPage != null) { mainPage.SendDisappearing(); mainPage.Parent = null; }
                 mainPage = value;
                 if (value == null) return;
@@ -38,16 +35,7 @@ namespace Xamarin.Forms
         ResourceDictionary resources;
         public ResourceDictionary Resources { get => resources ??= new ResourceDictionary(); set => resources = value; }
         internal ResourceDictionary ResourcesOrNull => resources;
-        internal override IEnumerable<Element> LogicalChildren => ModalStack.Prepend(mainPage).Where(p => p != null);
-
-        protected virtual void OnStart() { }
-        protected virtual void OnSleep() { }
-        protected virtual void OnResume() { }
-
-        // Called by the platform (activity) when the application starts, goes to the background and comes back.
-        public void SendStart() => OnStart();
-        public void SendSleep() => OnSleep();
-        public void SendResume() => OnResume();
+        internal override IEnumerable<Element> LogicalChildren => mainPage == null ? Enumerable.Empty<Element>() : new Element[] { mainPage };
     }
 
     public class Page : VisualElement
@@ -55,7 +43,6 @@ namespace Xamarin.Forms
         public static readonly BP TitleProperty = BP.Of<Page>("Title", typeof(string));
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
         public FileImageSource Icon { get; set; }
-        public bool IsBusy { get; set; }
         public IList<ToolbarItem> ToolbarItems { get; }
 
         public Page() { ToolbarItems = new ElementCollection<ToolbarItem>(this); }
@@ -130,7 +117,6 @@ namespace Xamarin.Forms
         }
 
         public IList<T> Children => children;
-        public event EventHandler CurrentPageChanged;
 
         public T CurrentPage
         {
@@ -142,7 +128,6 @@ namespace Xamarin.Forms
                 current = value;
                 OnPropertyChanged();
                 OnCurrentPageChanged();
-                CurrentPageChanged?.Invoke(this, EventArgs.Empty);
                 if (HasAppeared) value?.SendAppearing();
             }
         }
@@ -164,7 +149,6 @@ namespace Xamarin.Forms
     {
         public static readonly BP BackButtonTitleProperty = BP.CreateAttached("BackButtonTitle", typeof(string), typeof(NavigationPage));
         public static void SetBackButtonTitle(BindableObject page, string value) => page.SetValue(BackButtonTitleProperty, value);
-        public static string GetBackButtonTitle(BindableObject page) => (string)page.GetValue(BackButtonTitleProperty);
 
         internal readonly List<Page> Stack = new List<Page>();
 
@@ -172,7 +156,6 @@ namespace Xamarin.Forms
         public NavigationPage(Page root) { Stack.Add(root); root.Parent = this; }
 
         public Page CurrentPage => Stack.LastOrDefault();
-        public Page RootPage => Stack.FirstOrDefault();
         internal override Page ShownChild => CurrentPage;
         internal override IEnumerable<Element> LogicalChildren => Stack;
 
@@ -212,18 +195,12 @@ namespace Xamarin.Forms
 
     public interface INavigation
     {
-        IReadOnlyList<Page> NavigationStack { get; }
-        IReadOnlyList<Page> ModalStack { get; }
         Task PushAsync(Page page);
-        Task PushAsync(Page page, bool animated);
         Task<Page> PopAsync();
-        Task<Page> PopAsync(bool animated);
-        Task PushModalAsync(Page page);
-        Task<Page> PopModalAsync();
         void RemovePage(Page page);
     }
 
-    // Navigation of an element: the nearest NavigationPage above it, modal pages on the application.
+    // Navigation of an element: the nearest NavigationPage above it.
     sealed class NavigationProxy : INavigation
     {
         readonly Element owner;
@@ -236,37 +213,9 @@ namespace Xamarin.Forms
             throw new InvalidOperationException("PushAsync is not supported globally on Android, please use a NavigationPage.");
         }
 
-        static Application App => Application.Current ?? throw new InvalidOperationException("No Application");
-
-        public IReadOnlyList<Page> NavigationStack => Nav().Stack;
-        public IReadOnlyList<Page> ModalStack => App.ModalStack;
         public Task PushAsync(Page page) => Nav().Push(page);
-        public Task PushAsync(Page page, bool animated) => Nav().Push(page);
         public Task<Page> PopAsync() => Nav().Pop();
-        public Task<Page> PopAsync(bool animated) => Nav().Pop();
         public void RemovePage(Page page) => Nav().Remove(page);
-
-        public Task PushModalAsync(Page page)
-        {
-            var app = App;
-            (app.ModalStack.LastOrDefault() ?? app.MainPage)?.SendDisappearing();
-            app.ModalStack.Add(page);
-            page.Parent = app;
-            page.SendAppearing();
-            return Task.CompletedTask;
-        }
-
-        public Task<Page> PopModalAsync()
-        {
-            var app = App;
-            var page = app.ModalStack.LastOrDefault();
-            if (page == null) return Task.FromResult<Page>(null);
-            page.SendDisappearing();
-            app.ModalStack.Remove(page);
-            page.Parent = null;
-            (app.ModalStack.LastOrDefault() ?? app.MainPage)?.SendAppearing();
-            return Task.FromResult(page);
-        }
     }
 
     [ContentProperty("Platforms")]
@@ -304,7 +253,6 @@ namespace Xamarin.Forms
         public const string Android = "Android";
 
         public static string RuntimePlatform => UiHost.Platform;
-        public static bool IsInvokeRequired => !UiHost.IsMainThread;
         public static void BeginInvokeOnMainThread(Action action) => UiHost.Post(action);
         public static void OpenUri(Uri uri) => UiHost.Log("OpenUri: " + uri);
 
@@ -323,8 +271,6 @@ namespace Xamarin.Forms
 
         public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
     }
-
-    public enum DependencyFetchTarget { GlobalInstance, NewInstance }
 
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public sealed class DependencyAttribute : Attribute
@@ -346,17 +292,17 @@ namespace Xamarin.Forms
     {
         static readonly Dictionary<Type, object> instances = new Dictionary<Type, object>();
 
-        public static T Get<T>(DependencyFetchTarget fetchTarget = DependencyFetchTarget.GlobalInstance) where T : class
+        public static T Get<T>() where T : class
         {
             lock (instances)
             {
-                if (fetchTarget == DependencyFetchTarget.GlobalInstance && instances.TryGetValue(typeof(T), out var o)) return (T)o;
+                if (instances.TryGetValue(typeof(T), out var o)) return (T)o;
                 var impl = AppDomain.CurrentDomain.GetAssemblies()
                     .SelectMany(a => a.GetCustomAttributes<DependencyAttribute>())
                     .Select(d => d.Implementor).FirstOrDefault(typeof(T).IsAssignableFrom);
                 if (impl == null) return null;
                 var t = (T)Activator.CreateInstance(impl, true);
-                if (fetchTarget == DependencyFetchTarget.GlobalInstance) instances[typeof(T)] = t;
+                instances[typeof(T)] = t;
                 return t;
             }
         }

@@ -16,10 +16,6 @@ namespace Xamarin.Forms
         public static readonly Color Black = FromRgb(0, 0, 0);
         public static readonly Color Red = FromRgb(255, 0, 0);
         public static readonly Color Green = FromRgb(0, 128, 0);
-        public static readonly Color Blue = FromRgb(0, 0, 255);
-        public static readonly Color Gray = FromRgb(128, 128, 128);
-        public static readonly Color Yellow = FromRgb(255, 255, 0);
-        public static readonly Color Orange = FromRgb(255, 165, 0);
 
         public static Color FromRgb(int r, int g, int b) => FromRgba(r, g, b, 255);
         public static Color FromRgb(double r, double g, double b) => new Color(r, g, b, 1);
@@ -127,11 +123,8 @@ namespace Xamarin.Forms
         Keyboard(string name) { this.name = name; }
         public static Keyboard Default { get; } = new Keyboard(nameof(Default));
         public static Keyboard Chat { get; } = new Keyboard(nameof(Chat));
-        public static Keyboard Email { get; } = new Keyboard(nameof(Email));
         public static Keyboard Numeric { get; } = new Keyboard(nameof(Numeric));
         public static Keyboard Telephone { get; } = new Keyboard(nameof(Telephone));
-        public static Keyboard Text { get; } = new Keyboard(nameof(Text));
-        public static Keyboard Url { get; } = new Keyboard(nameof(Url));
         public override string ToString() => name;
     }
 
@@ -148,11 +141,9 @@ namespace Xamarin.Forms
     public abstract class ImageSource
     {
         public static ImageSource FromFile(string file) => new FileImageSource { File = file };
-        public static ImageSource FromUri(Uri uri) => new UriImageSource { Uri = uri };
         public static ImageSource FromStream(Func<Stream> stream) => new StreamImageSource { Stream = stream };
         public static implicit operator ImageSource(string source)
-            => source != null && Uri.TryCreate(source, UriKind.Absolute, out var u) && u.Scheme.StartsWith("http") ? FromUri(u) : FromFile(source);
-        public static implicit operator ImageSource(Uri uri) => uri == null ? null : FromUri(uri);
+            => source != null && Uri.TryCreate(source, UriKind.Absolute, out var u) && u.Scheme.StartsWith("http") ? new UriImageSource { Uri = u } : FromFile(source);
     }
 
     public sealed class FileImageSource : ImageSource

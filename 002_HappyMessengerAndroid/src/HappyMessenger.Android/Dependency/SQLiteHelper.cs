@@ -10,7 +10,7 @@ namespace HappyMessenger.Droid.Dependency
     {
         public string GetSqliteFile(string dbName)
         {
-            var dbPath = Android.App.Application.Context.FilesDir.AbsolutePath;
+            var dbPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             var path = Path.Combine(dbPath, dbName);
             return path;
         }

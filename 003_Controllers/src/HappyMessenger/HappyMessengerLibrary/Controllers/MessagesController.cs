@@ -55,7 +55,7 @@ namespace HappyMessengerLibrary.Controllers
                         _sqlite.SaveItem(m.Object, true);
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                         {
-                            _viewModelReference.List.Add(m.Object);
+                            if (!_viewModelReference.List.Any(x => x.ID == m.Object.ID)) _viewModelReference.List.Add(m.Object);
                             _refreshableReference.refresh();
                         });
                     }
@@ -91,7 +91,7 @@ namespace HappyMessengerLibrary.Controllers
 
                                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                                     {
-                                        _viewModelReference.List.Add(v.Object);
+                                        if (!_viewModelReference.List.Any(x => x.ID == v.Object.ID)) _viewModelReference.List.Add(v.Object);
                                     });
 
                                     if(Constants.CURRENTWINDOW == v.Object.Key)
