@@ -9,6 +9,8 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace HappyMessenger.Tests
 {
     // Runs the server stand-in and the phones (device hosts) as processes, the way a user starts them.
