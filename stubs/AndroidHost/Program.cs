@@ -106,6 +106,7 @@ namespace AndroidHost
                 case "answer": Answer(rest); break;
                 case "file": if (!HostBridge.CompleteWithFile(Path.GetFullPath(rest))) Add("error: no activity is waiting for a file"); break;
                 case "say": if (!HostBridge.CompleteWithSpeech(rest)) Add("error: no activity is waiting for speech"); break;
+                case "push": if (!HostBridge.TapPush(int.Parse(rest))) Add("error: no push " + rest); break;
                 case "alarm": Add(HostBridge.FireDueAlarms(true) + " alarm(s) fired"); break;
                 case "wait":
                     var end = DateTime.UtcNow.AddMilliseconds(int.Parse(rest));

@@ -47,6 +47,7 @@ namespace HappyMessenger.Server
             var files = new Dictionary<string, (byte[] Data, string Type, string Token)>();
             var pushes = new Dictionary<string, JsonArray>();
             var topics = new Dictionary<string, SortedSet<string>>();
+            var inboxes = new Dictionary<string, Channel<string>>();
             var codes = new Dictionary<string, string>();
             var feedback = new JsonArray();
             long pushCount = 0;
@@ -161,8 +162,26 @@ namespace HappyMessenger.Server
                 {
                     if (!pushes.ContainsKey(to)) pushes[to] = new JsonArray();
                     pushes[to].Add(message);
+                    foreach (var token in topics.Where(t => t.Value.Contains(to)).Select(t => t.Key)) Inbox(token).Writer.TryWrite(Json(message));
                     return Results.Json(new { message_id = ++pushCount });
                 }
+            });
+            // Each phone's pushes, one JSON a line, as long as it stays connected (kept for it while it is not).
+            Channel<string> Inbox(string token) => inboxes.TryGetValue(token, out var c) ? c : inboxes[token] = Channel.CreateUnbounded<string>();
+            app.MapGet("/fcm/device/{token}", async (HttpContext ctx, string token) =>
+            {
+                Channel<string> inbox;
+                lock (gate) inbox = Inbox(token);
+                await ctx.Response.StartAsync();
+                try
+                {
+                    await foreach (var push in inbox.Reader.ReadAllAsync(ctx.RequestAborted))
+                    {
+                        await ctx.Response.WriteAsync(push + "\n");
+                        await ctx.Response.Body.FlushAsync();
+                    }
+                }
+                catch (OperationCanceledException) { }
             });
             app.MapGet("/fcm/topics/{topic}", (string topic) => { lock (gate) return Results.Content(Json(pushes.GetValueOrDefault(topic) ?? new JsonArray()), "application/json"); });
             app.MapPost("/iid/v1/{token}/rel/topics/{topic}", (string token, string topic) =>
@@ -228,7 +247,7 @@ namespace HappyMessenger.Server
                 var body = await Body(r);
                 string text = Field(body, "Text"), from = Field(body, "Source"), to = Field(body, "Target");
                 var row = Phrases.FirstOrDefault(p => (from == "auto" ? p.Values : p.Where(kv => kv.Key == from).Select(kv => kv.Value)).Contains(text.Trim().ToLowerInvariant()));
-                return Results.Json(new { Text = row != null && row.TryGetValue(to, out var t) ? t : $"[{from}->{to}] {text}", Image = (string)null });
+                return Results.Json(new { Text = row != null && row.TryGetValue(to, out var t) ? t : text == "" ? "" : $"[{from}->{to}] {text}", Image = (string)null });
             });
             app.MapGet("/translate_tts", (string q, string tl) => Results.Bytes(System.Text.Encoding.UTF8.GetBytes(tl + ": " + q), "audio/mpeg"));
             return app;

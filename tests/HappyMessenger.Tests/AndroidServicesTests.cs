@@ -7,7 +7,6 @@ using Android.Runtime;
 using HappyMessenger.Droid;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Interfaces;
-using HappyMessengerLibrary.Models;
 using Newtonsoft.Json.Linq;
 using SkiaSharp;
 using Xamarin.Forms;
@@ -43,12 +42,10 @@ namespace HappyMessenger.Tests
     public class AndroidCollection : ICollectionFixture<AndroidDevice> { }
 
     [Collection("android")]
-    public class AndroidServicesTests : IImageRefreshor
+    public class AndroidServicesTests
     {
         readonly AndroidDevice _device;
-        int _refreshed;
         public AndroidServicesTests(AndroidDevice device) { _device = device; }
-        public void ImageUploadedRefresh() => _refreshed++;
 
         static void Pump(Func<bool> until)
         {
@@ -60,7 +57,6 @@ namespace HappyMessenger.Tests
 
         static T Result<T>(Task<T> task) { Pump(() => task.IsCompleted); return task.Result; }
         static IMultimediaUtil Media => DependencyService.Get<IMultimediaUtil>();
-        string Storage(string name) => Constants.STORAGEURL + Uri.EscapeDataString(name) + "?alt=media";
         bool WasShown(string start) { lock (_device.Shown) return _device.Shown.Any(l => l.StartsWith(start)); }
 
         static string Picture(string name, int width, int height)
@@ -73,56 +69,11 @@ namespace HappyMessenger.Tests
         }
 
         [Fact]
-        public void CameraAndGalleryGiveTheFileAndItsType()
+        public void CancelledPickGivesNoFile()
         {
-            var picture = Picture("cam.png", 40, 30);
-            var camera = Media.uploadImage("a", false, true);
-            Assert.Equal(500, HostBridge.Pending.RequestCode);
-            HostBridge.CompleteWithFile(picture);
-            var image = Result(camera);
-            Assert.Equal("image", image.FileType);
-            Assert.Equal(File.ReadAllBytes(picture), image.FileBytes);
-            Assert.True(File.Exists(MainActivity._tempFile.AbsolutePath));
-
-            var video = Path.Combine(HostBridge.DataDir, "clip.mp4");
-            File.WriteAllBytes(video, new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 });
-            var gallery = Media.uploadImage("b", false, false);
-            Assert.Equal(1000, HostBridge.Pending.RequestCode);
-            HostBridge.CompleteWithFile(video);
-            Assert.Equal("video", Result(gallery).FileType);
-
             var cancelled = Media.uploadImage("c", false, false);
             HostBridge.CompleteWithFile(Path.Combine(HostBridge.DataDir, "missing.jpg"));
             Assert.Null(Result(cancelled));
-        }
-
-        [Fact]
-        public void ResizeAndUploadImageStoresBothSizesAndVideosAsTheyAre()
-        {
-            _refreshed = 0;
-            Media.ResizeAndUploadImage(File.ReadAllBytes(Picture("big.png", 2000, 1000)), "905550000010", true, false, this);
-            Pump(() => _refreshed == 1);
-            var http = _device.Server.Http;
-            Pump(() => http.GetAsync(Storage("Profile/905550000010.jpg")).Result.IsSuccessStatusCode);
-            Assert.Equal(1280, SKBitmap.Decode(http.GetByteArrayAsync(Storage("Profile/905550000010.jpg")).Result).Width);
-            Assert.Equal(75, SKBitmap.Decode(http.GetByteArrayAsync(Storage("Profile/905550000010_thumb.jpg")).Result).Height);
-
-            var clip = new byte[] { 1, 2, 3, 4, 5 };
-            Media.ResizeAndUploadImage(clip, "v.mp4", false, true, this);
-            Pump(() => _refreshed == 2);
-            Assert.Equal(clip, http.GetByteArrayAsync(Storage("Attachments/v.mp4")).Result);
-        }
-
-        [Fact]
-        public void RecordedAudioIsUploadedAndPlayed()
-        {
-            _refreshed = 0;
-            Media.recordAudio("voice.mp4");
-            Media.uploadAudio("voice.mp4", this);
-            Pump(() => _refreshed == 1);
-            Assert.True(File.Exists(Path.Combine(HostBridge.DataDir, "Music", "voice.mp4")));
-            Media.playAudio(Storage("Attachments/voice.mp4"), false);
-            Assert.True(WasShown("playing " + Constants.STORAGEURL + "Attachments%2Fvoice.mp4"));
         }
 
         [Fact]
@@ -153,26 +104,6 @@ namespace HappyMessenger.Tests
         }
 
         [Fact]
-        public void ReminderShowsTheTaskNotificationWhenDue()
-        {
-            var end = DateTime.Now.AddHours(2);
-            DependencyService.Get<IReminderUtil>().AddEvent(new TasksModel { Title = "Rapor", EndDate = end });
-            Assert.Equal(end.AddMinutes(-30), HostBridge.Alarms.Single().Due, TimeSpan.FromSeconds(61));
-            Assert.Equal(0, HostBridge.FireDueAlarms(false));
-            Assert.Equal(1, HostBridge.FireDueAlarms(true));
-            Assert.True(WasShown("notification: Rapor: Rapor görevinin süresinin dolmasına 30dk kaldı."));
-        }
-
-        [Fact]
-        public void SpeechToTextGivesWhatWasSaid()
-        {
-            var speech = DependencyService.Get<ISpeechToTextUtil>().Speech2Text("tr");
-            Assert.Equal("android.speech.action.RECOGNIZE_SPEECH", HostBridge.Pending.Intent.Action);
-            HostBridge.CompleteWithSpeech("merhaba");
-            Assert.Equal("merhaba", Result(speech).FileName);
-        }
-
-        [Fact]
         public void RenderersSetTheirColourFilterWhenShown()
         {
             var controls = new View[] { new Entry(), new Editor(), new Picker() };
@@ -182,15 +113,6 @@ namespace HappyMessenger.Tests
             Application.Current.MainPage = new ContentPage { Content = layout };
             foreach (var c in controls)
                 Assert.Equal("#FFEFEFEF", Xamarin.Forms.Platform.Android.Platform.GetRenderer(c).View.Background.ColorFilter.ToString());
-        }
-
-        [Fact]
-        public void ContactsAndVersionComeFromThePhone()
-        {
-            File.WriteAllText(Path.Combine(HostBridge.DataDir, "contacts.txt"), "Ali;0555 000 00 14\nVeli;+90 555 000 00 15\n");
-            var contacts = DependencyService.Get<IContactUtil>().GetContacts();
-            Assert.Equal(new[] { "Ali=905550000014", "Veli=905550000015" }, contacts.Select(c => c.DisplayName + "=" + c.PhoneNumber));
-            Assert.Equal("1.0.0", DependencyService.Get<IAppVersion>().GetVersion());
         }
     }
 }

@@ -28,6 +28,13 @@ namespace HappyMessenger.Tests
             foreach (var p in t.P) Ui.Home(p, 0);
         }
 
+        // The groups whose member Veli is in Ali's own database.
+        System.Collections.Generic.List<string> VelisGroups()
+        {
+            using (var db = Ui.Sqlite(_ali))
+                return db.Query<GroupMembersModel>("SELECT * FROM GroupMembers WHERE PhoneNumber = ?", _t.N[1]).Select(m => m.GroupID.ToString()).OrderBy(g => g).ToList();
+        }
+
         string Conversation(int phone, string gid, string text) =>
             Ui.Db(_s, _t.N[phone] + "/Messages/" + gid + "/Conversions", x => x != null && x.ToString().Contains(text))?.ToString() ?? "";
 
@@ -114,6 +121,7 @@ namespace HappyMessenger.Tests
         [Fact]
         public void OwnerRemovesAndAddsMembersOthersCannot()
         {
+            CreateGroup("Sınıf");
             var gid = CreateGroup("Okul");
             Open(_ceyda, "Okul");
             Assert.Contains("| Ali |", Ui.Until(_ceyda, "| Veli |"));
@@ -127,8 +135,10 @@ namespace HappyMessenger.Tests
             Open(_ali, "Okul");
             Assert.Contains("Grup yöneticisini gruptan çıkartamazsınız!", _ali.Do("item ContactsListView " + Ui.Row(_ali, "| Ali |")));
             _ali.Do("answer Tamam");
+            var others = VelisGroups().Where(g => g != gid).ToList();
             _ali.Do("item ContactsListView " + Ui.Row(_ali, "| Veli |"));
             Ui.Until(_ali, "| Veli |", false);
+            Assert.Equal(others, VelisGroups());
             Assert.Contains("Okul grubundan çıkarıldınız!", Conversation(1, gid, "grubundan çıkarıldınız"));
             Assert.Null(_s.Get(_t.N[1] + "/Groups/" + gid));
             Assert.Null(_s.Get("Groups/" + gid + "/GroupMembers/" + _t.N[1]));
@@ -155,11 +165,13 @@ namespace HappyMessenger.Tests
             var gid = CreateGroup("Tatil");
             Open(_ceyda, "Tatil");
             Assert.Contains("Gruptan çıkmak istediğinizden emin misiniz?", _ceyda.Do("item ContactsListView " + Ui.Row(_ceyda, "| Ceyda |")));
+            Assert.DoesNotContain("alert:", _ceyda.Do("answer Hayır"));
+            _ceyda.Do("item ContactsListView " + Ui.Row(_ceyda, "| Ceyda |"));
             _ceyda.Do("answer Evet");
             Assert.Contains("Ceyda gruptan ayrıldı", Conversation(0, gid, "gruptan ayrıldı"));
             Assert.Contains("Ceyda gruptan ayrıldı", Conversation(1, gid, "gruptan ayrıldı"));
             Assert.Null(_s.Get("Groups/" + gid + "/GroupMembers/" + _t.N[2]));
-            Assert.Contains(_s.Pushes(_t.N[0]), x => ((string)x["data"]["RawMessage"]).EndsWith("Ceyda gruptan ayrıldı"));
+            Assert.Contains(_s.Pushes(_t.N[0]), x => (string)x["data"]["GroupName"] == "Tatil" && ((string)x["data"]["RawMessage"]).EndsWith("Ceyda gruptan ayrıldı"));
 
             Open(_ali, "Tatil");
             Assert.Contains("Grup silinecek devam edilsin mi?", _ali.Do("tap removeGroupBtn"));

@@ -1,13 +1,17 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using SkiaSharp;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -94,6 +98,7 @@ namespace HappyMessenger.Tests
         readonly BlockingLines _lines = new BlockingLines();
         public readonly string DataDir = Path.Combine(Path.GetTempPath(), "hm-phone-" + Guid.NewGuid().ToString("N"));
         public string Screen { get; private set; }
+        public string Log => _lines.All;
 
         // contacts: the phone's address book, one "Name;Phone" a line.
         public Phone(ServerStandIn server, string contacts = null, string platform = null)
@@ -152,6 +157,7 @@ namespace HappyMessenger.Tests
             readonly System.Collections.Concurrent.BlockingCollection<string> _queue = new System.Collections.Concurrent.BlockingCollection<string>();
             readonly StringBuilder _all = new StringBuilder();
             public void Add(string line) => _queue.Add(line);
+            public string All => _all.ToString();
 
             public string ReadScreen()
             {
@@ -164,6 +170,80 @@ namespace HappyMessenger.Tests
                 }
                 throw new TimeoutException("the device printed no screen:\n" + _all);
             }
+        }
+    }
+
+    static class Ui
+    {
+        // Signed-in phones, each with the others in its address book and its contacts synced.
+        public static Phone[] Phones(ServerStandIn server, string[] names, string[] numbers, string[] platforms = null)
+        {
+            var phones = new Phone[names.Length];
+            Parallel.For(0, names.Length, i =>
+            {
+                phones[i] = server.Phone(string.Join("\n", names.Select((n, j) => n + ";" + numbers[j]).Where((l, j) => j != i)), platforms?[i]);
+                phones[i].SignIn(numbers[i], names[i]);
+                phones[i].Do("tab 1");
+                phones[i].Do("tap refresh");
+                Until(phones[i], names.Length == 1 ? "KİŞİLER" : "| " + names[i == 0 ? 1 : 0] + " |");
+            });
+            return phones;
+        }
+
+        public static string Until(Phone p, string text, bool present = true)
+        {
+            for (int i = 0; i < 60 && p.Screen.Contains(text) != present; i++) p.Do("wait 200");
+            Assert.True(p.Screen.Contains(text) == present, (present ? "missing " : "still there ") + text + "\n" + p.Screen);
+            return p.Screen;
+        }
+
+        // Back to MainView on the given tab (open alerts answered with their first button).
+        public static void Home(Phone p, int tab)
+        {
+            Match m;
+            for (int i = 0; i < 5 && (m = Regex.Match(p.Screen, @"^alert: .*?\[([^\]]+)\]", RegexOptions.Multiline)).Success; i++) p.Do("answer " + m.Groups[1].Value);
+            for (int i = 0; i < 8 && p.Screen.Contains("back stack:"); i++) p.Do("back");
+            p.Do("tab " + tab);
+        }
+
+        // Index of the list row that shows this text.
+        public static int Row(Phone p, string text)
+        {
+            var m = Regex.Match(Until(p, text), @"^\s+\[(\d+)\] .*" + Regex.Escape(text), RegexOptions.Multiline);
+            Assert.True(m.Success, text + "\n" + p.Screen);
+            return int.Parse(m.Groups[1].Value);
+        }
+
+        // The app's own database on that phone.
+        public static SQLite.SQLiteConnection Sqlite(Phone p) =>
+            new SQLite.SQLiteConnection(Directory.GetFiles(p.DataDir, "HappyMessenger.db3", SearchOption.AllDirectories).Single());
+
+        // A picture file in the phone's folder, for `file PATH`.
+        public static string Photo(Phone p)
+        {
+            var path = Path.Combine(p.DataDir, "photo.jpg");
+            using (var bitmap = new SKBitmap(300, 200))
+            {
+                bitmap.Erase(SKColors.Orange);
+                File.WriteAllBytes(path, SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 80).ToArray());
+            }
+            return path;
+        }
+
+        // Taps the push whose text it shows, once it has arrived.
+        public static string TapPush(Phone p, string text)
+        {
+            Match m = null;
+            for (int i = 0; i < 50 && !(m = Regex.Match(p.Log, @"log: push (\d+): .*" + Regex.Escape(text))).Success; i++) p.Do("wait 200");
+            Assert.True(m.Success, "no push " + text + "\n" + p.Screen);
+            return p.Do("push " + m.Groups[1].Value);
+        }
+
+        public static JToken Db(ServerStandIn s, string path, Func<JToken, bool> ready)
+        {
+            var token = s.Get(path);
+            for (int i = 0; i < 50 && !ready(token); i++) { Thread.Sleep(200); token = s.Get(path); }
+            return token;
         }
     }
 }

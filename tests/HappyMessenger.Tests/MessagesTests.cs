@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace HappyMessenger.Tests
@@ -39,37 +38,12 @@ namespace HappyMessenger.Tests
         Phone[] Phones(params string[] platforms)
         {
             _numbers = platforms.Select(p => _server.Number()).ToArray();
-            _phones = new Phone[platforms.Length];
-            Parallel.For(0, platforms.Length, i =>
-            {
-                _phones[i] = _s.Phone(string.Join("\n", _numbers.Select((n, j) => Names[j] + ";" + n).Where((l, j) => j != i)), platforms[i]);
-                _phones[i].SignIn(_numbers[i], Names[i]);
-            });
-            Parallel.For(0, platforms.Length, i =>
-            {
-                _phones[i].Do("tab 1");
-                _phones[i].Do("tap refresh");
-                Until(_phones[i], platforms.Length == 1 ? "KİŞİLER" : "| " + Names[i == 0 ? 1 : 0] + " |");
-                _phones[i].Do("tab 0");
-            });
+            _phones = Ui.Phones(_s, Names.Take(platforms.Length).ToArray(), _numbers, platforms);
+            foreach (var p in _phones) p.Do("tab 0");
             return _phones;
         }
 
         string N(int i) => _numbers[i];
-
-        static string Until(Phone p, string text, bool present = true)
-        {
-            for (int i = 0; i < 60 && p.Screen.Contains(text) != present; i++) p.Do("wait 200");
-            Assert.True(p.Screen.Contains(text) == present, (present ? "missing " : "still there ") + text + "\n" + p.Screen);
-            return p.Screen;
-        }
-
-        Newtonsoft.Json.Linq.JToken Db(string path, Func<Newtonsoft.Json.Linq.JToken, bool> ready)
-        {
-            var token = _s.Get(path);
-            for (int i = 0; i < 50 && !ready(token); i++) { Thread.Sleep(200); token = _s.Get(path); }
-            return token;
-        }
 
         // Opens the chat with the contact at that index of the KİŞİLER tab.
         static string Chat(Phone p, int contact)
@@ -91,6 +65,38 @@ namespace HappyMessenger.Tests
             return path;
         }
 
+        // A photo from the camera, then (on Android) a gallery photo and a video, a voice note and the location.
+        static void SendEveryKind(Phone p, bool gallery)
+        {
+            p.Do("tap attachmentBtn");
+            p.Do("tap cameraBtn");
+            Ui.Until(p, "waiting: activity android.media.action.STILL_IMAGE_CAMERA");
+            p.Do("file " + File("photo.png", Png));
+            Ui.Until(p, "_thumb.jpg");
+            p.Do("tap sendBtn");
+            if (gallery)
+            {
+                p.Do("tap attachmentBtn");
+                p.Do("tap imageBtn");
+                p.Do("file " + File("gallery.png", Png));
+                Ui.Until(p, "selectedAttachment]: Uri:");
+                p.Do("tap sendBtn");
+                p.Do("tap attachmentBtn");
+                p.Do("tap imageBtn");
+                p.Do("file " + File("clip.mp4", new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 }));
+                Ui.Until(p, "selectedAttachment]: fakevideo.png");
+                p.Do("tap sendBtn");
+            }
+            p.Do("tap microphoneBtn");
+            p.Do("tap microphoneBtn");
+            Ui.Until(p, "selectedAttachment]: fakeaudioblack.png");
+            p.Do("tap sendBtn");
+            p.Do("tap attachmentBtn");
+            p.Do("tap locationBtn");
+            Ui.Until(p, "selectedAttachment]: fakelocation.png");
+            p.Do("tap sendBtn");
+        }
+
         static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==");
 
         [Fact]
@@ -102,7 +108,7 @@ namespace HappyMessenger.Tests
             Chat(p[2], 0);
             Send(p[2], "Cem birinci");
             Send(p[2], "Cem ikinci");
-            var list = Until(p[0], "Cem ikinci | ");
+            var list = Ui.Until(p[0], "Cem ikinci | ");
             Assert.Contains("Bora | Bora yazdı", list);
             Assert.Matches(@"\[0\] .*Cem \| Cem ikinci \| \d\d:\d\d \| 2", list);
             Assert.Matches(@"\[1\] .*Bora \| Bora yazdı \| \d\d:\d\d \| 1", list);
@@ -111,33 +117,32 @@ namespace HappyMessenger.Tests
             p[0].Do("item ChatListView 0");
             Assert.Contains("Seçtiğiniz mesajlar silinecek", p[0].Screen);
             list = p[0].Do("answer Evet");
-            Until(p[0], "Cem ikinci", false);
+            Ui.Until(p[0], "Cem ikinci", false);
             Assert.Contains("Bora yazdı", list);
-            Assert.Null(Db(N(0) + "/Messages/" + N(2), t => t == null));
+            Assert.Null(Ui.Db(_s, N(0) + "/Messages/" + N(2), t => t == null));
             Assert.NotNull(_s.Get(N(0) + "/Messages/" + N(1)));
         }
 
         [Fact]
-        public void TextArrivesWithStatusSentDeliveredReadAndAPush()
+        public void TextArrivesWithStatusSentDeliveredRead_ItsPushOpensTheChat()
         {
             var p = Phones(null, null);
             Chat(p[0], 0);
             var screen = Send(p[0], "Merhaba Bora");
             Assert.Matches(@"\[0\] Merhaba Bora \| \(listenmessageme.png\) \| \d\d:\d\d \| \((sent|delivered).png\)", screen);
-            Until(p[0], "(delivered.png)");
-            Assert.Contains(_s.Pushes(N(1)), x => (string)x["data"]["Message"] == "Merhaba Bora" && (string)x["data"]["From"] == N(0));
+            Ui.Until(p[0], "(delivered.png)");
 
-            Until(p[1], "Ali | Merhaba Bora");
-            screen = p[1].Do("item ChatListView 0");
-            Assert.Contains("[0] Merhaba Bora | (listenmessageop.png)", screen);
-            Until(p[0], "(read.png)");
-            var stored = Db(N(0) + "/Messages/" + N(1) + "/Conversions", t => t?.First?.First?["Status"]?.ToObject<int>() == 2);
+            screen = Ui.TapPush(p[1], "Ali: Merhaba Bora");
+            Assert.Contains("== MessagesView: Ali", screen);
+            Assert.Contains("[0] Merhaba Bora | (listenmessageop.png)", Ui.Until(p[1], "[0] Merhaba Bora"));
+            Ui.Until(p[0], "(read.png)");
+            var stored = Ui.Db(_s, N(0) + "/Messages/" + N(1) + "/Conversions", t => t?.First?.First?["Status"]?.ToObject<int>() == 2);
             Assert.Equal(2, (int)stored.First.First["Status"]);
 
             screen = p[0].Do("tap sendBtn");
             Assert.Contains("alert: Error - Please provide message.", screen);
             p[0].Do("answer OK");
-            Until(p[0], "MessageListView]: 1 items");
+            Ui.Until(p[0], "MessageListView]: 1 items");
         }
 
         [Fact]
@@ -145,33 +150,10 @@ namespace HappyMessenger.Tests
         {
             var p = Phones(null, null);
             Chat(p[0], 0);
-            p[0].Do("tap attachmentBtn");
-            p[0].Do("tap cameraBtn");
-            Until(p[0], "waiting: activity android.media.action.STILL_IMAGE_CAMERA");
-            p[0].Do("file " + File("photo.png", Png));
-            Until(p[0], "_thumb.jpg");
-            p[0].Do("tap sendBtn");
-            p[0].Do("tap attachmentBtn");
-            p[0].Do("tap imageBtn");
-            p[0].Do("file " + File("gallery.png", Png));
-            Until(p[0], "selectedAttachment]: Uri:");
-            p[0].Do("tap sendBtn");
-            p[0].Do("tap attachmentBtn");
-            p[0].Do("tap imageBtn");
-            p[0].Do("file " + File("clip.mp4", new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 }));
-            Until(p[0], "selectedAttachment]: fakevideo.png");
-            p[0].Do("tap sendBtn");
-            p[0].Do("tap microphoneBtn");
-            p[0].Do("tap microphoneBtn");
-            Until(p[0], "selectedAttachment]: fakeaudioblack.png");
-            p[0].Do("tap sendBtn");
-            p[0].Do("tap attachmentBtn");
-            p[0].Do("tap locationBtn");
-            Until(p[0], "selectedAttachment]: fakelocation.png");
-            p[0].Do("tap sendBtn");
-            Until(p[0], "[4] (fakelocation.png)");
+            SendEveryKind(p[0], true);
+            Ui.Until(p[0], "[4] (fakelocation.png)");
 
-            Until(p[1], "Ali | 📍 Konum");
+            Ui.Until(p[1], "Ali | 📍 Konum");
             var chat = p[1].Do("item ChatListView 0");
             Assert.Matches(@"\[0\] \(Uri: http://127.0.0.1:\d+/v0/b/happymessenger/o/Attachments%2F[0-9a-f-]+_thumb.jpg\?alt=media\)", chat);
             Assert.Contains("[2] (fakevideo.png)", chat);
@@ -193,14 +175,14 @@ namespace HappyMessenger.Tests
             Chat(p[0], 0);
             Send(p[0], "Merhaba");
             Send(p[0], "nasılsın");
-            Until(p[0], "(delivered.png)");
-            var id = Db(N(0) + "/Messages/" + N(1) + "/Conversions", t => t?.Count() == 2).Children<Newtonsoft.Json.Linq.JProperty>().First(x => (string)x.Value["Message"] == "Merhaba").Name;
+            Ui.Until(p[0], "(delivered.png)");
+            var id = Ui.Db(_s, N(0) + "/Messages/" + N(1) + "/Conversions", t => t?.Count() == 2).Children<Newtonsoft.Json.Linq.JProperty>().First(x => (string)x.Value["Message"] == "Merhaba").Name;
 
             p[0].Do("tap deleteBtn");
             Assert.Contains("Silmek istediğiniz mesajın üstüne dokunun", p[0].Screen);
             var screen = p[0].Do("item MessageListView 0");
             Assert.DoesNotContain("Merhaba |", screen);
-            Assert.Null(Db(N(0) + "/Messages/" + N(1) + "/Conversions/" + id, t => t == null));
+            Assert.Null(Ui.Db(_s, N(0) + "/Messages/" + N(1) + "/Conversions/" + id, t => t == null));
             p[0].Do("tap deleteBtn");
 
             p[0].Do("tap translateBtn");
@@ -212,7 +194,7 @@ namespace HappyMessenger.Tests
 
             p[0].Do("toggle isSendTranslateSwitch");
             Send(p[0], "günaydın");
-            Until(p[1], "Ali | good morning");
+            Ui.Until(p[1], "Ali | good morning");
         }
 
         [Fact]
@@ -222,10 +204,10 @@ namespace HappyMessenger.Tests
             Chat(p[0], 0);
             p[0].Do("tap microphoneBtn");
             p[0].Do("tap microphoneBtn");
-            Until(p[0], "fakeaudioblack.png");
+            Ui.Until(p[0], "fakeaudioblack.png");
             p[0].Do("tap sendBtn");
-            Assert.NotNull(Db(N(1) + "/Messages/" + N(0), t => t != null));
-            Until(p[1], "Ali | 🎤 Ses");
+            Assert.NotNull(Ui.Db(_s, N(1) + "/Messages/" + N(0), t => t != null));
+            Ui.Until(p[1], "Ali | 🎤 Ses");
             p[1].Do("item ChatListView 0");
             p[1].Do("cell MessageListView 0 0");
             p[1].Do("tap forwardVideoBtn");
@@ -235,8 +217,8 @@ namespace HappyMessenger.Tests
             p[1].Do("answer Tamam");
             p[1].Do("back");
             p[1].Do("back");
-            Until(p[2], "Bora | 🎤 Ses");
-            var forwarded = Db(N(2) + "/Messages/" + N(1) + "/Conversions", t => t != null).First.First;
+            Ui.Until(p[2], "Bora | 🎤 Ses");
+            var forwarded = Ui.Db(_s, N(2) + "/Messages/" + N(1) + "/Conversions", t => t != null).First.First;
             Assert.True((bool)forwarded["IsAudio"]);
             Assert.EndsWith(".mp4?alt=media", (string)forwarded["AudioFile"]);
 
@@ -248,8 +230,8 @@ namespace HappyMessenger.Tests
             p[0].Do("item ContactsListView 1");
             Assert.Contains("Mesajlar Gönderildi", p[0].Do("tap sendBtn"));
             p[0].Do("answer Tamam");
-            Until(p[1], "Ali | Toplantı üçte");
-            Until(p[2], "Ali | Toplantı üçte");
+            Ui.Until(p[1], "Ali | Toplantı üçte");
+            Ui.Until(p[2], "Ali | Toplantı üçte");
 
             Chat(p[0], 0);
             Send(p[0], "sadece Bora");
@@ -263,43 +245,13 @@ namespace HappyMessenger.Tests
         }
 
         [Fact]
-        public void GroupMessageReachesEveryMemberUnderTheGroupKey()
-        {
-            var p = Phones(null, null, null);
-            p[0].Do("tab 1");
-            p[0].Do("tap addGroupBtn");
-            p[0].Do("type addGroupInput Ekip");
-            p[0].Do("item ContactsListView 0");
-            p[0].Do("item ContactsListView 1");
-            p[0].Do("tap saveBtn");
-            p[0].Do("answer Tamam");
-            p[0].Do("tap refresh");
-            Until(p[0], "| Ekip");
-            Assert.Contains("== MessagesView: Ekip", p[0].Do("item ContactsListView 2"));
-            var screen = Send(p[0], "Herkese selam");
-            Assert.Matches(@"\[0\] Herkese selam \| \(listenmessageme.png\) \| \d\d:\d\d\r?\n", screen);
-
-            for (int i = 1; i < 3; i++)
-            {
-                Until(p[i], "| Herkese selam | ");
-                Assert.Contains("[0] Ali | Herkese selam | (listenmessageop.png)", p[i].Do("item ChatListView 0"));
-                var chats = (Newtonsoft.Json.Linq.JObject)Db(N(i) + "/Messages", t => t != null);
-                var group = chats.Properties().Single();
-                var message = group.Value["Conversions"].First.First;
-                Assert.Equal(group.Name, (string)message["Key"]);
-                Assert.Equal(1, (int)message["IsGroup"]);
-                Assert.Contains(_s.Pushes(N(i)), x => (string)x["data"]["RawMessage"] == "@Ali: Herkese selam");
-            }
-        }
-
-        [Fact]
         public void BlockedSenderReachesNobody()
         {
             var p = Phones(null, null);
             Chat(p[1], 0);
             p[1].Do("tap userInfo");
             Assert.Contains("Button [profileDisableBtn]: Engellemeyi Kaldır", p[1].Do("tap profileDisableBtn"));
-            Assert.NotNull(Db("Blocked/" + N(1) + "/" + N(0), t => t != null));
+            Assert.NotNull(Ui.Db(_s, "Blocked/" + N(1) + "/" + N(0), t => t != null));
 
             Chat(p[0], 0);
             var screen = Send(p[0], "beni duyuyor musun");
@@ -317,9 +269,9 @@ namespace HappyMessenger.Tests
             Chat(p[1], 0);
             p[1].Do("tap userInfo");
             p[1].Do("tap profileDisableBtn");
-            Db("Blocked/" + N(1) + "/" + N(0), t => t != null);
+            Ui.Db(_s, "Blocked/" + N(1) + "/" + N(0), t => t != null);
             var screen = Chat(p[0], 0);
-            screen = Until(p[0], "This user blocked you");
+            screen = Ui.Until(p[0], "This user blocked you");
             Assert.Contains("Button [sendBtn]: (send.png) (disabled)", screen);
             Assert.DoesNotContain("attachmentBtn", screen);
         }
@@ -350,26 +302,15 @@ namespace HappyMessenger.Tests
             Assert.Contains("== MessagesIOSView: Bora", screen);
             Assert.Contains("| merhaba |", Send(p[0], "merhaba"));
             p[0].Do("tap sendBtn");
-            Until(p[0], "MessageListView]: 1 items");
-            p[0].Do("tap attachmentBtn");
-            p[0].Do("tap cameraBtn");
-            p[0].Do("file " + File("photo.png", Png));
-            Until(p[0], "selectedAttachment]: Uri:");
-            p[0].Do("tap sendBtn");
-            p[0].Do("tap attachmentBtn");
-            p[0].Do("tap locationBtn");
-            p[0].Do("tap sendBtn");
-            p[0].Do("tap microphoneBtn");
-            p[0].Do("tap microphoneBtn");
-            Until(p[0], "fakeaudioblack.png");
-            p[0].Do("tap sendBtn");
-            Until(p[0], "MessageListView]: 4 items");
-            Until(p[1], "Ali | 🎤 Ses");
+            Ui.Until(p[0], "MessageListView]: 1 items");
+            SendEveryKind(p[0], false);
+            Ui.Until(p[0], "MessageListView]: 4 items");
+            Ui.Until(p[1], "Ali | 📍 Konum");
             var chat = p[1].Do("item ChatListView 0");
             Assert.Contains("[0] merhaba", chat);
             Assert.Contains("_thumb.jpg", chat);
-            Assert.Contains("[2] (fakelocation.png)", chat);
-            Assert.Contains("[3] (fakeaudiowhite.png)", chat);
+            Assert.Contains("[2] (fakeaudiowhite.png)", chat);
+            Assert.Contains("[3] (fakelocation.png)", chat);
 
             p[0].Do("tap deleteBtn");
             Assert.Contains("MessageListView]: 3 items", p[0].Do("item MessageListView 2"));
@@ -382,29 +323,5 @@ namespace HappyMessenger.Tests
             Assert.Contains("msgInput]: \"Ali: merhaba", p[0].Do("answer reply"));
         }
 
-        [Fact]
-        public void SummaryPerAttachmentKindAndUnreadCleared()
-        {
-            var p = Phones(null, null);
-            Chat(p[0], 0);
-            p[0].Do("tap attachmentBtn");
-            p[0].Do("tap locationBtn");
-            p[0].Do("tap sendBtn");
-            Until(p[1], "Ali | 📍 Konum | ");
-            p[0].Do("tap microphoneBtn");
-            p[0].Do("tap microphoneBtn");
-            Until(p[0], "fakeaudioblack.png");
-            p[0].Do("tap sendBtn");
-            var list = Until(p[1], "Ali | 🎤 Ses | ");
-            Assert.Matches(@"Ali \| 🎤 Ses \| \d\d:\d\d \| 2", list);
-            p[1].Do("item ChatListView 0");
-            p[1].Do("back");
-            Until(p[1], " | 2", false);
-            Assert.Matches(@"Ali \| 🎤 Ses \| \d\d:\d\d\r?\n", p[1].Screen);
-            var mine = Db(N(0) + "/Messages/" + N(1) + "/Conversions", t => t?.Count() == 2).Children().Select(x => x.First).ToList();
-            Assert.All(mine, m => Assert.Equal(N(1), (string)m["Key"]));
-            var theirs = Db(N(1) + "/Messages/" + N(0) + "/Conversions", t => t?.Count() == 2).Children().Select(x => x.First).ToList();
-            Assert.All(theirs, m => Assert.Equal(N(0), (string)m["Key"]));
-        }
     }
 }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using HappyMessenger.Views;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -17,18 +16,9 @@ namespace HappyMessenger.Tests
 
         public TasksFixture()
         {
-            A = Server.Phone("Bora;05552222222\nCem;05553333333");
-            B = Server.Phone("Ali;05551111111");
-            C = Server.Phone("Ali;05551111111");
-            A.SignIn("05551111111", "Ali");
-            B.SignIn("05552222222", "Bora");
-            C.SignIn("05553333333", "Cem");
-            foreach (var phone in new[] { A, B, C })
-            {
-                phone.Do("tab 1");
-                phone.Do("tap refresh");
-                phone.Do("tab 2");
-            }
+            var phones = Ui.Phones(Server, new[] { "Ali", "Bora", "Cem" }, new[] { "05551111111", "05552222222", "05553333333" });
+            (A, B, C) = (phones[0], phones[1], phones[2]);
+            foreach (var phone in phones) phone.Do("tab 2");
         }
 
         public void Dispose()
@@ -45,27 +35,16 @@ namespace HappyMessenger.Tests
 
         public TasksTests(TasksFixture fixture) { f = fixture; }
 
-        // Back to the Tasks tab of MainView.
-        static string Home(Phone p)
-        {
-            for (int i = 0; i < 5 && p.Screen.Contains("alert:"); i++) p.Do(p.Screen.Contains("[Hayır]") ? "answer Hayır" : "answer Tamam");
-            while (p.Screen.Contains("back stack:")) p.Do("back");
-            return p.Do("tab 2");
-        }
-
         static string WaitFor(Phone p, Func<string, bool> ok, string command = "wait 200")
         {
             for (int i = 0; i < 40 && !ok(p.Screen); i++) p.Do(command);
             return p.Screen;
         }
 
-        static int Row(string screen, string text) =>
-            int.Parse(Regex.Match(screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text)).Groups[1].Value);
-
         // A adds a task given to the contact at `assigned` (0 = A itself, 1 = Bora, 2 = Cem).
         string Add(string title, string start = "2030-01-01", string end = "2031-05-02", int assigned = 1)
         {
-            Home(f.A);
+            Ui.Home(f.A, 2);
             f.A.Do("tap add");
             f.A.Do("type taskTitle " + title);
             f.A.Do("date startDate " + start);
@@ -82,12 +61,12 @@ namespace HappyMessenger.Tests
         // Opens the task from the phone's Tasks tab once it is listed there.
         static string Open(Phone p, string title)
         {
-            var list = WaitFor(p, s => s.Contains(title), "tab 2");
-            return p.Do("item TasksListView " + Row(list, title));
+            WaitFor(p, s => s.Contains(title), "tab 2");
+            return p.Do("item TasksListView " + Ui.Row(p, title));
         }
 
         [Fact]
-        public void AddTask_IsStoredPushedRemindedAndListedOnBothPhones()
+        public void AddTask_IsStoredPushedAndListedOnBothPhones()
         {
             var list = Add("Rapor hazırla");
             Assert.Contains("Rapor hazırla | Başlangıç: 01.01.2030", list);
@@ -95,24 +74,33 @@ namespace HappyMessenger.Tests
             Assert.Equal(Bora, (string)f.Server.Get("Tasks/" + id)["Assigned"]);
             Assert.Equal("Rapor hazırla", (string)f.Server.Get(Bora + "/Tasks/" + id)["Title"]);
             Assert.Contains(f.Server.Pushes(Bora), p => (string)p["data"]["RawMessage"] == "Ali sizi Rapor hazırla görevine görevli olarak atadı");
-            Assert.Contains("Rapor hazırla görevinin süresinin dolmasına 30dk kaldı.", f.A.Do("alarm"));
             Assert.Contains("Rapor hazırla", WaitFor(f.B, s => s.Contains("Rapor hazırla"), "tab 2"));
+        }
+
+        [Fact]
+        public void Reminders_EachTaskKeepsItsOwn()
+        {
+            Add("Birinci hatırlatma");
+            Add("İkinci hatırlatma");
+            var due = f.A.Do("alarm");
+            Assert.Contains("notification: Birinci hatırlatma: Birinci hatırlatma görevinin süresinin dolmasına 30dk kaldı.", due);
+            Assert.Contains("notification: İkinci hatırlatma: İkinci hatırlatma görevinin süresinin dolmasına 30dk kaldı.", due);
         }
 
         [Fact]
         public void AddTask_WithoutTitleOrAssignee_IsRefused()
         {
-            Home(f.A);
+            Ui.Home(f.A, 2);
             f.A.Do("tap add");
             f.A.Do("type description Açıklama");
             f.A.Do("pick AssignedTo 1");
             Assert.Contains("Formda hatalar var!", f.A.Do("tap saveBtn"));
-            Home(f.A);
+            Ui.Home(f.A, 2);
             f.A.Do("tap add");
             f.A.Do("type taskTitle Görevsiz");
             f.A.Do("type description Açıklama");
             Assert.Contains("Formda hatalar var!", f.A.Do("tap saveBtn"));
-            Home(f.A);
+            Ui.Home(f.A, 2);
             Assert.DoesNotContain("Görevsiz", f.Server.Get("Tasks")?.ToString() ?? "");
         }
 
@@ -130,7 +118,7 @@ namespace HappyMessenger.Tests
             Assert.Contains("Bora (" + Bora + ") | " + Bora, followers);
             Assert.Contains("ListView [AttachmentsListView]: 0 items", f.B.Do("tab 2"));
             Assert.Contains("ListView [CommentsListView]: 0 items", f.B.Do("tab 3"));
-            Home(f.B);
+            Ui.Home(f.B, 2);
         }
 
         [Fact]
@@ -142,12 +130,12 @@ namespace HappyMessenger.Tests
             Assert.Contains("Label [remainig]: Tamamlandı", f.B.Do("tap completeTaskBtn"));
             Assert.True((bool)f.Server.Get("Tasks/" + id)["IsCompleted"]);
             Assert.Contains(f.Server.Pushes(Ali), p => (string)p["data"]["RawMessage"] == "Bora Tamamlanacak görevinin durumunu değiştirdi.");
-            Home(f.B);
+            Ui.Home(f.B, 2);
             Open(f.A, "Tamamlanacak");
             Assert.Contains("Label [remainig]: Tamamlandı", WaitFor(f.A, s => s.Contains("[remainig]: Tamamlandı")));
             Assert.Contains("Label [remainig]: Başlangıç: 01.01.2030", f.A.Do("tap completeTaskBtn"));
             Assert.False((bool)f.Server.Get("Tasks/" + id)["IsCompleted"]);
-            Home(f.A);
+            Ui.Home(f.A, 2);
         }
 
         [Fact]
@@ -163,8 +151,8 @@ namespace HappyMessenger.Tests
             Assert.Equal(Cem, (string)f.Server.Get("Tasks/" + id)["Assigned"]);
             Assert.Contains(f.Server.Pushes(Cem), p => (string)p["data"]["RawMessage"] == "Ali sizi Devredilecek görevine görevli olarak atadı");
             Assert.Contains("Label [assigned]: Cem", Open(f.C, "Devredilecek"));
-            Home(f.C);
-            Home(f.A);
+            Ui.Home(f.C, 2);
+            Ui.Home(f.A, 2);
         }
 
         [Fact]
@@ -187,7 +175,7 @@ namespace HappyMessenger.Tests
             Assert.DoesNotContain("Cem | ", WaitFor(f.A, s => !s.Contains("Cem | ")));
             Assert.Null(f.Server.Get(Cem + "/Tasks/" + id));
             Assert.DoesNotContain("Takipli", WaitFor(f.C, s => !s.Contains("Takipli")));
-            Home(f.A);
+            Ui.Home(f.A, 2);
         }
 
         [Fact]
@@ -211,14 +199,14 @@ namespace HappyMessenger.Tests
             Assert.Contains("Attachments%2F" + file + "_thumb.jpg?alt=media", list);
             Assert.Contains("Attachments%2F" + file + ".jpg?alt=media", f.A.Do("item AttachmentsListView 0"));
             Assert.True((await f.Server.Http.GetAsync(f.Server.Url + "v0/b/happymessenger/o/Attachments%2F" + file + ".jpg?alt=media")).IsSuccessStatusCode);
-            Home(f.A);
+            Ui.Home(f.A, 2);
             Open(f.B, "Ekli");
             Assert.Contains(file + "_thumb.jpg", f.B.Do("tab 2"));
-            Home(f.B);
+            Ui.Home(f.B, 2);
         }
 
         [Fact]
-        public void Comment_IsAddedAndSeenOnTheOtherPhone()
+        public void Comment_IsAdded_ItsPushOpensTheCommentsTab()
         {
             Add("Yorumlu");
             Open(f.A, "Yorumlu");
@@ -228,11 +216,12 @@ namespace HappyMessenger.Tests
             Assert.Contains("Yorumunuz başarıyla eklendi", f.A.Do("tap saveCommentBtn"));
             Assert.Contains("Ali (" + Ali + ") | İlk yorum", f.A.Do("answer Tamam"));
             Assert.Equal("İlk yorum", (string)f.Server.Get("Tasks/" + Id("Yorumlu"))["Comments"][0]["Comment"]);
-            Assert.Contains(f.Server.Pushes(Bora), p => (string)p["data"]["RawMessage"] == "Ali Yorumlu görevine yorum yaptı.");
-            Home(f.A);
-            Open(f.B, "Yorumlu");
-            Assert.Contains("Ali | İlk yorum", f.B.Do("tab 3"));
-            Home(f.B);
+            Ui.Home(f.A, 2);
+            var screen = Ui.TapPush(f.B, "Ali Yorumlu görevine yorum yaptı.");
+            Assert.Contains("== TaskDetailView: Yorumlu", screen);
+            Assert.Contains("[3] Yorumlar*", screen);
+            Assert.Contains("Ali | İlk yorum", Ui.Until(f.B, "Ali | İlk yorum"));
+            Ui.Home(f.B, 2);
         }
 
         [Fact]
@@ -242,7 +231,7 @@ namespace HappyMessenger.Tests
             var id = Id("Silinecek");
             Open(f.B, "Silinecek");
             Assert.Contains("Bu görevi silmek için yetkiniz yok!", f.B.Do("tap deleteTaskBtn"));
-            Home(f.B);
+            Ui.Home(f.B, 2);
             Open(f.A, "Silinecek");
             Assert.Contains("Görev silinecek devam edilsin mi?", f.A.Do("tap deleteTaskBtn"));
             Assert.Contains("Görev başarıyla silindi!", f.A.Do("answer Evet"));
@@ -260,13 +249,13 @@ namespace HappyMessenger.Tests
             Assert.Matches(@"2030-03-02: [^;]*Takvimli", calendar);
             var day = f.A.Do("date calendar 2030-03-02");
             Assert.Contains("[0] Görev Ekle", day);
-            Assert.Contains("== TaskDetailView: Takvimli", f.A.Do("item AppointmentsListView " + Row(day, "Takvimli")));
+            Assert.Contains("== TaskDetailView: Takvimli", f.A.Do("item AppointmentsListView " + Ui.Row(f.A, "Takvimli")));
             f.A.Do("back");
             f.A.Do("date calendar 2030-03-20");
             var add = f.A.Do("item AppointmentsListView 0");
             Assert.Contains("== AddTaskView", add);
             Assert.Contains("DatePicker [startDate]: 2030-03-20", add);
-            Home(f.A);
+            Ui.Home(f.A, 2);
         }
 
         [Fact]
@@ -275,21 +264,8 @@ namespace HappyMessenger.Tests
             Assert.Contains("Geçmiş | Süresi doldu: 02.01.2020", Add("Geçmiş", "2020-01-01", "2020-01-02"));
             Open(f.A, "Geçmiş");
             f.A.Do("tap completeTaskBtn");
-            Home(f.A);
+            Ui.Home(f.A, 2);
             Assert.Contains("Geçmiş | Tamamlandı", WaitFor(f.A, s => s.Contains("Geçmiş | Tamamlandı")));
-        }
-
-        [Fact]
-        public async Task Detail_OpensTheTabNamedByTheNotification_AndWithoutACaller()
-        {
-            Android.Runtime.HostBridge.DataDir = Directory.CreateTempSubdirectory().FullName;
-            Assert.NotNull(typeof(HappyMessenger.Droid.MainActivity).Assembly);
-            TaskDetailView._taskID = Guid.NewGuid();
-            foreach (var (tab, title) in new[] { ("addcomment", "Yorumlar"), ("addattachment", "Ekler"), ("changeassigned", "Görev") })
-            {
-                TaskDetailView._tab = tab;
-                Assert.Equal(title, await Task.Run(() => new TaskDetailView(null).CurrentPage.Title));
-            }
         }
     }
 }

@@ -6,7 +6,9 @@ using Android.Content;
 using Android.OS;
 using Android.Speech;
 using Firebase;
+using HappyMessenger.Views;
 using HappyMessengerLibrary.Base;
+using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Models;
 using Xamarin.Forms.Platform.Android;
 
@@ -23,6 +25,15 @@ namespace HappyMessenger.Droid
             base.OnCreate(bundle);
             FirebaseApp.InitializeApp(this, new FirebaseOptions.Builder().SetApplicationId("happymessenger").SetDatabaseUrl(Constants.DATABASEURL).Build());
             Xamarin.Forms.Forms.Init(this, bundle);
+            if (Intent.GetStringExtra("IsGroup") != null)
+            {
+                ChatsView._isGroup = int.Parse(Intent.GetStringExtra("IsGroup"));
+                ChatsView._from = Intent.GetStringExtra("From");
+                ChatsView._groupID = System.Guid.TryParse(Intent.GetStringExtra("GroupID"), out var id) ? id : System.Guid.Empty;
+                ChatsView._tab = Intent.GetStringExtra("Tab");
+                if (Intent.GetStringExtra("MessageModel") != null)
+                    new MessagesController().saveJSONMessage(Intent.GetStringExtra("MessageModel"));
+            }
             LoadApplication(new App());
         }
 

@@ -24,6 +24,8 @@ namespace Android.App
     {
         public Activity() { Application.Context = this; }
 
+        public Intent Intent { get; set; }
+
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
 

@@ -51,6 +51,7 @@ namespace Android.Content
         public Intent PutExtra(string name, Java.Lang.Object value) { _extras[name] = value; return this; }
         public Intent PutStringArrayListExtra(string name, IList<string> value) { _extras[name] = value; return this; }
         public string GetStringExtra(string name) => GetExtra(name) as string;
+        public int GetIntExtra(string name, int defaultValue) => GetExtra(name) is int value ? value : defaultValue;
         public IList<string> GetStringArrayListExtra(string name) => GetExtra(name) as IList<string>;
         internal object GetExtra(string name) => _extras.TryGetValue(name, out var v) ? v : null;
 

@@ -2,7 +2,9 @@
 // (storage: the URL given to GetReferenceFromUrl; topic subscriptions: the iid routes beside the database URL of the FirebaseOptions).
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
+using System.Text.Json.Nodes;
 using Android.Content;
 using Android.Runtime;
 
@@ -70,7 +72,37 @@ namespace Firebase.Messaging
             var url = new Uri(new Uri(FirebaseApp.Instance.Options.DatabaseUrl),
                 "../iid/v1/" + Iid.FirebaseInstanceId.Instance.Token + "/rel/topics/" + Uri.EscapeDataString(topic));
             FirebaseApp.Http.Send(new HttpRequestMessage(method, url)).EnsureSuccessStatusCode();
+            if (method == HttpMethod.Post) Receive(new Uri(new Uri(FirebaseApp.Instance.Options.DatabaseUrl), "../fcm/device/" + Iid.FirebaseInstanceId.Instance.Token));
             return new Done();
+        }
+
+        static readonly HttpClient Stream = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+        static bool _receiving;
+
+        // The phone's push service: takes the pushes sent to the topics its token follows and shows each in the tray.
+        static void Receive(Uri url)
+        {
+            if (_receiving) return;
+            _receiving = true;
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                while (true)
+                {
+                    try
+                    {
+                        using var reader = new StreamReader(await Stream.GetStreamAsync(url));
+                        string line;
+                        while ((line = await reader.ReadLineAsync()) != null)
+                        {
+                            var push = JsonNode.Parse(line);
+                            HostBridge.Notify((string)push["notification"]?["title"], (string)push["notification"]?["body"],
+                                push["data"].AsObject().Where(d => d.Value != null).ToDictionary(d => d.Key, d => d.Value.ToString()));
+                        }
+                    }
+                    catch { }
+                    await System.Threading.Tasks.Task.Delay(1000);
+                }
+            });
         }
 
         class Done : Android.Gms.Tasks.Task { public Done() : base(System.Threading.Tasks.Task.FromResult<Java.Lang.Object>(null)) { } }

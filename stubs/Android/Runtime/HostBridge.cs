@@ -19,8 +19,36 @@ namespace Android.Runtime
             set { _dataDir = Path.GetFullPath(value); }
         }
 
-        // Starts an activity as Android does: creates it (the caller) and runs its OnCreate.
-        public static Activity Launch(Activity activity) { activity.PerformCreate(null); return activity; }
+        static Type _launcher;
+
+        // Starts an activity as Android does: creates it (the caller), hands it its intent and runs its OnCreate.
+        public static Activity Launch(Activity activity, Intent intent = null)
+        {
+            _launcher ??= activity.GetType();
+            activity.Intent = intent ?? new Intent(activity, activity.GetType());
+            activity.PerformCreate(null);
+            return activity;
+        }
+
+        // Pushes shown in the tray; `push N` taps push N: the launcher activity starts again with its data as extras.
+        public static readonly List<Dictionary<string, string>> Pushes = new List<Dictionary<string, string>>();
+
+        internal static void Notify(string title, string body, Dictionary<string, string> data)
+        {
+            int n;
+            lock (Pushes) { Pushes.Add(data); n = Pushes.Count; }
+            Show($"push {n}: {title}: {body}");
+        }
+
+        public static bool TapPush(int n)
+        {
+            Dictionary<string, string> data;
+            lock (Pushes) { if (n < 1 || n > Pushes.Count) return false; data = Pushes[n - 1]; }
+            var intent = new Intent(Application.Context, _launcher);
+            foreach (var extra in data) intent.PutExtra(extra.Key, extra.Value);
+            Launch((Activity)Activator.CreateInstance(_launcher), intent);
+            return true;
+        }
 
         // Toasts, notifications, media played: what the phone shows or says.
         public static event Action<string> Shown;

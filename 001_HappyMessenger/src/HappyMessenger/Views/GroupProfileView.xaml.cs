@@ -138,8 +138,8 @@ namespace HappyMessenger.Views
                 {
                     new GroupController().RemoveMeFromGroup(_groupID);
                     Navigation.RemovePage(this);
-                    return;
                 }
+                return;
             }
 
             if (owner != Constants.USERPHONENUMBER)

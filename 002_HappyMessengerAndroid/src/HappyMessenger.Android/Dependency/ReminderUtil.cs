@@ -18,7 +18,8 @@ namespace HappyMessenger.Droid.Dependency
             Intent intent = new Intent(Forms.Context, typeof(AlarmReceiver));
             intent.PutExtra("message", task.Title + " görevinin süresinin dolmasına 30dk kaldı.");
             intent.PutExtra("title", task.Title);
-            PendingIntent pendingIntent = PendingIntent.GetBroadcast(Forms.Context, 0, intent, PendingIntentFlags.UpdateCurrent);
+            intent.PutExtra("id", task.ID.GetHashCode());
+            PendingIntent pendingIntent = PendingIntent.GetBroadcast(Forms.Context, task.ID.GetHashCode(), intent, PendingIntentFlags.UpdateCurrent);
 
             AlarmManager alarmManager = (AlarmManager)Forms.Context.GetSystemService(Context.AlarmService);
             alarmManager.Set(AlarmType.RtcWakeup, GetDateTimeMS(task.EndDate.AddMinutes(-30)), pendingIntent);

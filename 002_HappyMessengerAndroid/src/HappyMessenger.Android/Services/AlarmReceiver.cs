@@ -13,7 +13,7 @@ namespace HappyMessenger.Droid.Services
                 .SetContentText(intent.GetStringExtra("message"))
                 .Build();
             var manager = (NotificationManager)context.GetSystemService(Context.NotificationService);
-            manager.Notify(0, notification);
+            manager.Notify(intent.GetIntExtra("id", 0), notification);
         }
     }
 }

@@ -165,7 +165,7 @@ namespace HappyMessengerLibrary.Controllers
                 GroupsModel group = GetGroup(groupID);
                 if (group.Owner == _userPhoneNumber)
                 {
-                    var member = _sqlite.GetQueriedItems<GroupMembersModel>("SELECT * FROM GroupMembers WHERE PhoneNumber = ?", phoneNumber);
+                    var member = _sqlite.GetQueriedItems<GroupMembersModel>("SELECT * FROM GroupMembers WHERE GroupID = ? AND PhoneNumber = ?", groupID, phoneNumber);
                     if (member.Count > 0)
                         _sqlite.DeleteItem(member.FirstOrDefault<GroupMembersModel>());
 
@@ -378,7 +378,7 @@ namespace HappyMessengerLibrary.Controllers
                                 From = _userPhoneNumber,
                                 FromName = _userName,
                                 GroupID = messageData.GroupID.ToString(),
-                                GroupName = new ContactsController().getDisplayName(messageData.GroupID.ToString(), 1, "Grup"),
+                                GroupName = group.GroupName,
                                 ImageFile = messageData.ImageFile,
                                 IsAudio = messageData.IsAudio.ToString(),
                                 IsGroup = messageData.IsGroup.ToString(),
