@@ -35,9 +35,10 @@ namespace HappyMessenger.Tests
 
         public TasksTests(TasksFixture fixture) { f = fixture; }
 
-        static string WaitFor(Phone p, Func<string, bool> ok, string command = "wait 200")
+        // Opens the Tasks tab again until the task is listed there.
+        static string Listed(Phone p, string title)
         {
-            for (int i = 0; i < 40 && !ok(p.Screen); i++) p.Do(command);
+            for (int i = 0; i < 40 && !p.Screen.Contains(title); i++) p.Do("tab 2");
             return p.Screen;
         }
 
@@ -61,7 +62,7 @@ namespace HappyMessenger.Tests
         // Opens the task from the phone's Tasks tab once it is listed there.
         static string Open(Phone p, string title)
         {
-            WaitFor(p, s => s.Contains(title), "tab 2");
+            Listed(p, title);
             return p.Do("item TasksListView " + Ui.Row(p, title));
         }
 
@@ -74,7 +75,7 @@ namespace HappyMessenger.Tests
             Assert.Equal(Bora, (string)f.Server.Get("Tasks/" + id)["Assigned"]);
             Assert.Equal("Rapor hazırla", (string)f.Server.Get(Bora + "/Tasks/" + id)["Title"]);
             Assert.Contains(f.Server.Pushes(Bora), p => (string)p["data"]["RawMessage"] == "Ali sizi Rapor hazırla görevine görevli olarak atadı");
-            Assert.Contains("Rapor hazırla", WaitFor(f.B, s => s.Contains("Rapor hazırla"), "tab 2"));
+            Assert.Contains("Rapor hazırla", Listed(f.B, "Rapor hazırla"));
         }
 
         [Fact]
@@ -132,7 +133,7 @@ namespace HappyMessenger.Tests
             Assert.Contains(f.Server.Pushes(Ali), p => (string)p["data"]["RawMessage"] == "Bora Tamamlanacak görevinin durumunu değiştirdi.");
             Ui.Home(f.B, 2);
             Open(f.A, "Tamamlanacak");
-            Assert.Contains("Label [remainig]: Tamamlandı", WaitFor(f.A, s => s.Contains("[remainig]: Tamamlandı")));
+            Ui.Until(f.A, "Label [remainig]: Tamamlandı");
             Assert.Contains("Label [remainig]: Başlangıç: 01.01.2030", f.A.Do("tap completeTaskBtn"));
             Assert.False((bool)f.Server.Get("Tasks/" + id)["IsCompleted"]);
             Ui.Home(f.A, 2);
@@ -166,15 +167,15 @@ namespace HappyMessenger.Tests
             f.A.Do("pick Followers 2");
             Assert.Contains("Cem | " + Cem, f.A.Do("tap saveFollowers"));
             Assert.NotNull(f.Server.Get(Cem + "/Tasks/" + id));
-            WaitFor(f.C, s => s.Contains("Takipli"), "tab 2");
+            Listed(f.C, "Takipli");
             Assert.Contains("Görevlendiren kullanıcıyı takipten çıkaramazsınız!", f.A.Do("item FollowersListView 0"));
             f.A.Do("answer Tamam");
             Assert.Contains("Görevli kullanıcıyı takipten çıkartamazsınız!", f.A.Do("item FollowersListView 1"));
             f.A.Do("answer Tamam");
             f.A.Do("item FollowersListView 2");
-            Assert.DoesNotContain("Cem | ", WaitFor(f.A, s => !s.Contains("Cem | ")));
+            Ui.Until(f.A, "Cem | ", false);
             Assert.Null(f.Server.Get(Cem + "/Tasks/" + id));
-            Assert.DoesNotContain("Takipli", WaitFor(f.C, s => !s.Contains("Takipli")));
+            Ui.Until(f.C, "Takipli", false);
             Ui.Home(f.A, 2);
         }
 
@@ -194,7 +195,7 @@ namespace HappyMessenger.Tests
             f.A.Do("tap addAttachment");
             Assert.Contains("Seçtiğiniz dosya yüklenecek devam edilsin mi?", f.A.Do("file " + photo));
             f.A.Do("answer Evet");
-            var list = WaitFor(f.A, s => s.Contains("_thumb.jpg"));
+            var list = Ui.Until(f.A, "_thumb.jpg");
             var file = (string)f.Server.Get("Tasks/" + Id("Ekli"))["Attachments"][0]["FileName"];
             Assert.Contains("Attachments%2F" + file + "_thumb.jpg?alt=media", list);
             Assert.Contains("Attachments%2F" + file + ".jpg?alt=media", f.A.Do("item AttachmentsListView 0"));
@@ -220,7 +221,7 @@ namespace HappyMessenger.Tests
             var screen = Ui.TapPush(f.B, "Ali Yorumlu görevine yorum yaptı.");
             Assert.Contains("== TaskDetailView: Yorumlu", screen);
             Assert.Contains("[3] Yorumlar*", screen);
-            Assert.Contains("Ali | İlk yorum", Ui.Until(f.B, "Ali | İlk yorum"));
+            Ui.Until(f.B, "Ali | İlk yorum");
             Ui.Home(f.B, 2);
         }
 
@@ -238,7 +239,7 @@ namespace HappyMessenger.Tests
             Assert.DoesNotContain("Silinecek", f.A.Do("answer Tamam"));
             Assert.Null(f.Server.Get("Tasks/" + id));
             Assert.Null(f.Server.Get(Bora + "/Tasks/" + id));
-            Assert.DoesNotContain("Silinecek", WaitFor(f.B, s => !s.Contains("Silinecek")));
+            Ui.Until(f.B, "Silinecek", false);
         }
 
         [Fact]
@@ -265,7 +266,7 @@ namespace HappyMessenger.Tests
             Open(f.A, "Geçmiş");
             f.A.Do("tap completeTaskBtn");
             Ui.Home(f.A, 2);
-            Assert.Contains("Geçmiş | Tamamlandı", WaitFor(f.A, s => s.Contains("Geçmiş | Tamamlandı")));
+            Ui.Until(f.A, "Geçmiş | Tamamlandı");
         }
     }
 }
