@@ -15,15 +15,15 @@ namespace FFImageLoading.Forms
 
 namespace FFImageLoading.Cache
 {
-    public enum CacheType { Memory, Disk, All }
+    public enum CacheType { }
 }
 
 namespace FFImageLoading.Work
 {
-    public enum LoadingResult { MemoryCache, DiskCache, Internet }
+    public enum LoadingResult { }
 }
 
 namespace FFImageLoading.Helpers
 {
-    public interface IMiniLogger { void Debug(string message); }
+    public interface IMiniLogger { }
 }

@@ -66,15 +66,13 @@ namespace Firebase.Xamarin.Database.Query
                     while ((line = await reader.ReadLineAsync(ct)) != null)
                     {
                         if (line.StartsWith("event:")) evt = line.Substring(6).Trim();
-                        else if (line.StartsWith("data:") && (evt == "put" || evt == "patch"))
+                        else if (line.StartsWith("data:") && evt == "put")
                         {
                             var msg = JObject.Parse(line.Substring(5));
                             var segs = msg.Value<string>("path").Split('/', StringSplitOptions.RemoveEmptyEntries);
                             var data = msg["data"];
-                            var changes = evt == "patch" ? ((JObject)data).Properties().Select(p => (segs.Append(p.Name).ToArray(), p.Value)).ToList()
-                                : new List<(string[], JToken)> { (segs, data) };
                             var old = (JObject)cache.DeepClone();
-                            foreach (var (path, value) in changes) cache = Set(cache, path, 0, value) as JObject ?? new JObject();
+                            cache = Set(cache, segs, 0, data) as JObject ?? new JObject();
                             var keys = segs.Length > 0 ? new[] { segs[0] } : old.Properties().Select(p => p.Name).Union(cache.Properties().Select(p => p.Name));
                             foreach (var key in keys.ToList())
                             {

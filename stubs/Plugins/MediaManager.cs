@@ -98,11 +98,11 @@ namespace Plugin.MediaManager.Abstractions
 
 namespace Plugin.MediaManager.Abstractions.Enums
 {
-    public enum MediaFileType { Audio, Video }
+    public enum MediaFileType { Video }
 
     public enum MediaPlayerStatus { Stopped, Paused, Playing }
 
-    public enum VideoAspectMode { None, AspectFit, AspectFill }
+    public enum VideoAspectMode { None, AspectFill }
 }
 
 namespace Plugin.MediaManager.Abstractions.EventArguments

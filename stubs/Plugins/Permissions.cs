@@ -22,7 +22,7 @@ namespace Plugin.Permissions.Abstractions
 {
     public enum Permission { Location }
 
-    public enum PermissionStatus { Denied, Granted }
+    public enum PermissionStatus { Granted }
 
     public interface IPermissions
     {

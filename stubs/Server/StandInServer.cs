@@ -26,13 +26,6 @@ namespace HappyMessenger.Server
 {
     public static class StandInServer
     {
-        public static WebApplication Start(string url)
-        {
-            var app = Create(new[] { "--urls", url });
-            app.StartAsync().GetAwaiter().GetResult();
-            return app;
-        }
-
         public static WebApplication Create(string[] args)
         {
             var builder = WebApplication.CreateBuilder(args);
@@ -40,9 +33,8 @@ namespace HappyMessenger.Server
             builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
             builder.Services.ConfigureHttpJsonOptions(o => { o.SerializerOptions.PropertyNamingPolicy = null; o.SerializerOptions.Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping; });
             var app = builder.Build();
-            string dataFile = builder.Configuration["data"];
             var gate = new object();
-            JsonNode root = dataFile != null && File.Exists(dataFile) ? JsonNode.Parse(File.ReadAllText(dataFile)) : null;
+            JsonNode root = null;
             var listeners = new List<(string[] Path, Channel<string> Channel)>();
             var files = new Dictionary<string, (byte[] Data, string Type, string Token)>();
             var pushes = new Dictionary<string, JsonArray>();
@@ -77,15 +69,13 @@ namespace HappyMessenger.Server
                     else if (path.Take(at.Length).SequenceEqual(at))
                         channel.Writer.TryWrite($"event: put\ndata: {{\"path\":\"/\",\"data\":{Json(At(path))}}}\n\n");
                 }
-                if (dataFile != null) File.WriteAllText(dataFile, Json(root));
             }
             IResult Write(string[] segs, string evt, JsonNode value)
             {
                 var text = Json(value);
                 lock (gate)
                 {
-                    if (evt == "patch") foreach (var p in value.AsObject().ToList()) root = Set(root, segs.Append(p.Key).ToArray(), 0, p.Value?.DeepClone());
-                    else root = Set(root, segs, 0, value);
+                    root = Set(root, segs, 0, value);
                     Changed(segs, evt, text);
                 }
                 return Results.Content(text, "application/json");
@@ -123,14 +113,7 @@ namespace HappyMessenger.Server
                 return Results.Empty;
             });
             app.MapPut("/db/{**path}", async (HttpRequest r, string path) => Write(Segments(path), "put", await Body(r)));
-            app.MapPatch("/db/{**path}", async (HttpRequest r, string path) => Write(Segments(path), "patch", await Body(r)));
             app.MapDelete("/db/{**path}", (string path) => Write(Segments(path), "put", null));
-            app.MapPost("/db/{**path}", async (HttpRequest r, string path) =>
-            {
-                var key = "-" + DateTime.UtcNow.Ticks.ToString("x") + Interlocked.Increment(ref pushCount).ToString("x4");
-                Write(Segments(path).Append(key).ToArray(), "put", await Body(r));
-                return Results.Json(new { name = key });
-            });
 
             // Storage
             object Metadata(string name, string bucket) => new { name, bucket, contentType = files[name].Type, size = files[name].Data.Length.ToString(), downloadTokens = files[name].Token };
@@ -192,7 +175,6 @@ namespace HappyMessenger.Server
                 lock (gate) right = codes.TryGetValue(Field(body, "PhoneNumber"), out var code) && code == Field(body, "Code");
                 return Results.Json(new { ReturnCode = right ? 0 : 1, DisplayMessage = right ? "" : "Doğrulama kodu hatalı." });
             });
-            app.MapGet("/sms/last/{phone}", (string phone) => { lock (gate) return codes.TryGetValue(phone, out var code) ? Results.Text(code) : Results.NotFound(); });
 
             // The app's web API
             app.MapPost("/FindPerson/FindPersonAll", async (HttpRequest r) =>

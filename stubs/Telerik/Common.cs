@@ -1,17 +1,15 @@
-// Stand-in for Telerik UI for Xamarin's Telerik.XamarinForms.Common: the old/new value pair of a changed value.
+// Stand-in for Telerik UI for Xamarin's Telerik.XamarinForms.Common: the new value of a changed value.
 using System;
 
 namespace Telerik.XamarinForms.Common
 {
     public class ValueChangedEventArgs<T> : EventArgs
     {
-        public ValueChangedEventArgs(T previousValue, T newValue)
+        public ValueChangedEventArgs(T newValue)
         {
-            PreviousValue = previousValue;
             NewValue = newValue;
         }
 
-        public T PreviousValue { get; }
         public T NewValue { get; }
     }
 }

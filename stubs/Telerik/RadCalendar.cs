@@ -28,7 +28,7 @@ namespace Telerik.XamarinForms.Input
                 var old = selectedDate;
                 selectedDate = value;
                 if (old != value)
-                    SelectionChanged?.Invoke(this, new ValueChangedEventArgs<object>(old, value));
+                    SelectionChanged?.Invoke(this, new ValueChangedEventArgs<object>(value));
             }
         }
 

@@ -58,15 +58,13 @@ namespace Xamarin.Forms.Platform.Android
 
     public interface IVisualElementRenderer
     {
-        VisualElement Element { get; }
         global::Android.Views.View View { get; }
         void SetElement(VisualElement element);
     }
 
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement) { OldElement = oldElement; NewElement = newElement; }
-        public TElement OldElement { get; }
+        public ElementChangedEventArgs(TElement newElement) { NewElement = newElement; }
         public TElement NewElement { get; }
     }
 
@@ -75,14 +73,12 @@ namespace Xamarin.Forms.Platform.Android
         public Context Context { get; } = Forms.Context;
         public TView Element { get; private set; }
         public TNativeView Control { get; private set; }
-        VisualElement IVisualElementRenderer.Element => Element;
         global::Android.Views.View IVisualElementRenderer.View => Control;
 
         public void SetElement(VisualElement element)
         {
-            var old = Element;
             Element = (TView)element;
-            OnElementChanged(new ElementChangedEventArgs<TView>(old, Element));
+            OnElementChanged(new ElementChangedEventArgs<TView>(Element));
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e)

@@ -26,7 +26,6 @@ namespace Xamarin.Forms
 
         public string PropertyName { get; }
         public Type ReturnType { get; }
-        public Type DeclaringType { get; }
         public object DefaultValue { get; }
         public BindingMode DefaultBindingMode { get; }
         internal ValidateValueDelegate Validate;
@@ -34,9 +33,9 @@ namespace Xamarin.Forms
         internal BindingPropertyChangingDelegate Changing;
         internal CoerceValueDelegate Coerce;
 
-        BindableProperty(string name, Type type, Type owner, object def, BindingMode mode)
+        BindableProperty(string name, Type type, object def, BindingMode mode)
         {
-            PropertyName = name; ReturnType = type; DeclaringType = owner;
+            PropertyName = name; ReturnType = type;
             DefaultValue = def ?? (type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null);
             DefaultBindingMode = mode == BindingMode.Default ? BindingMode.OneWay : mode;
         }
@@ -45,7 +44,7 @@ namespace Xamarin.Forms
             BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
             BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
             CoerceValueDelegate coerceValue = null)
-            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode)
+            => new BindableProperty(propertyName, returnType, defaultValue, defaultBindingMode)
             { Validate = validateValue, Changed = propertyChanged, Changing = propertyChanging, Coerce = coerceValue };
 
         public static BindableProperty CreateAttached(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
@@ -353,7 +352,6 @@ namespace Xamarin.Forms
     {
         public DataTemplate() { }
         public DataTemplate(Func<object> loadTemplate) { LoadTemplate = loadTemplate; }
-        public DataTemplate(Type type) { LoadTemplate = () => Activator.CreateInstance(type); }
         internal Func<object> LoadTemplate { get; set; }
         Func<object> IDataTemplate.LoadTemplate { get => LoadTemplate; set => LoadTemplate = value; }
         public object CreateContent() => LoadTemplate?.Invoke();
@@ -372,8 +370,7 @@ namespace Xamarin.Forms
 
     public sealed class Style
     {
-        public Style(Type targetType) { TargetType = targetType; }
-        public Type TargetType { get; }
+        public Style(Type targetType) { }
     }
 
     public abstract class TypeConverter

@@ -51,7 +51,7 @@ namespace Xamarin.Forms
 
         public bool Focus()
         {
-            if (!focused) { focused = true; Focused?.Invoke(this, new FocusEventArgs(this, true)); }
+            if (!focused) { focused = true; Focused?.Invoke(this, new FocusEventArgs()); }
             return true;
         }
 
@@ -106,7 +106,6 @@ namespace Xamarin.Forms
     public interface IGridList<T> : IList<T> where T : View
     {
         void Add(View view, int left, int top);
-        void Add(View view, int left, int right, int top, int bottom);
     }
 
     public sealed class RowDefinitionCollection : ObservableCollection<RowDefinition> { }
@@ -131,10 +130,6 @@ namespace Xamarin.Forms
         public static readonly BP RowSpanProperty = BP.CreateAttached("RowSpan", typeof(int), typeof(Grid), 1);
         public static readonly BP ColumnSpanProperty = BP.CreateAttached("ColumnSpan", typeof(int), typeof(Grid), 1);
 
-        public static int GetRow(BindableObject b) => (int)b.GetValue(RowProperty);
-        public static int GetColumn(BindableObject b) => (int)b.GetValue(ColumnProperty);
-        public static int GetRowSpan(BindableObject b) => (int)b.GetValue(RowSpanProperty);
-        public static int GetColumnSpan(BindableObject b) => (int)b.GetValue(ColumnSpanProperty);
         public static void SetRow(BindableObject b, int value) => b.SetValue(RowProperty, value);
         public static void SetColumn(BindableObject b, int value) => b.SetValue(ColumnProperty, value);
         public static void SetRowSpan(BindableObject b, int value) => b.SetValue(RowSpanProperty, value);
@@ -186,7 +181,6 @@ namespace Xamarin.Forms
 
     public class BoxView : View
     {
-        public Color Color { get; set; } = Color.Default;
     }
 
     [ContentProperty("Text")]
@@ -227,7 +221,6 @@ namespace Xamarin.Forms
         public double BorderWidth { get; set; } = -1;
         public double FontSize { get; set; } = Device.GetNamedSize(NamedSize.Default, typeof(Button));
         public string FontFamily { get; set; }
-        public FontAttributes FontAttributes { get; set; }
 
         public event EventHandler Clicked;
 
@@ -241,17 +234,14 @@ namespace Xamarin.Forms
 
     public class Entry : InputView
     {
-        public static readonly BP TextProperty = BP.Of<Entry>("Text", typeof(string), null, BindingMode.TwoWay,
-            (e, o, n) => e.TextChanged?.Invoke(e, new TextChangedEventArgs((string)o, (string)n)));
+        public static readonly BP TextProperty = BP.Of<Entry>("Text", typeof(string), null, BindingMode.TwoWay);
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public string Placeholder { get; set; }
         public Color PlaceholderColor { get; set; } = Color.Default;
         public Color TextColor { get; set; } = Color.Default;
         public double FontSize { get; set; } = Device.GetNamedSize(NamedSize.Default, typeof(Entry));
         public string FontFamily { get; set; }
-        public FontAttributes FontAttributes { get; set; }
         public TextAlignment HorizontalTextAlignment { get; set; }
-        public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler Completed;
         internal void SendCompleted() => Completed?.Invoke(this, EventArgs.Empty);
     }
@@ -259,42 +249,35 @@ namespace Xamarin.Forms
     public class Editor : InputView
     {
         public static readonly BP TextProperty = BP.Of<Editor>("Text", typeof(string), null, BindingMode.TwoWay,
-            (e, o, n) => e.TextChanged?.Invoke(e, new TextChangedEventArgs((string)o, (string)n)));
+            (e, o, n) => e.TextChanged?.Invoke(e, new TextChangedEventArgs()));
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get; set; } = Color.Default;
         public double FontSize { get; set; } = Device.GetNamedSize(NamedSize.Default, typeof(Editor));
         public string FontFamily { get; set; }
-        public FontAttributes FontAttributes { get; set; }
         public event EventHandler<TextChangedEventArgs> TextChanged;
-        public event EventHandler Completed;
-        internal void SendCompleted() => Completed?.Invoke(this, EventArgs.Empty);
     }
 
     public class SearchBar : View
     {
-        public static readonly BP TextProperty = BP.Of<SearchBar>("Text", typeof(string), null, BindingMode.TwoWay,
-            (e, o, n) => e.TextChanged?.Invoke(e, new TextChangedEventArgs((string)o, (string)n)));
+        public static readonly BP TextProperty = BP.Of<SearchBar>("Text", typeof(string), null, BindingMode.TwoWay);
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public string Placeholder { get; set; }
         public Color TextColor { get; set; } = Color.Default;
         public double FontSize { get; set; } = Device.GetNamedSize(NamedSize.Default, typeof(SearchBar));
         public string FontFamily { get; set; }
-        public event EventHandler<TextChangedEventArgs> TextChanged;
     }
 
     public class Switch : View
     {
-        public static readonly BP IsToggledProperty = BP.Of<Switch>("IsToggled", typeof(bool), false, BindingMode.TwoWay,
-            (s, o, n) => s.Toggled?.Invoke(s, new ToggledEventArgs((bool)n)));
+        public static readonly BP IsToggledProperty = BP.Of<Switch>("IsToggled", typeof(bool), false, BindingMode.TwoWay);
         public bool IsToggled { get => (bool)GetValue(IsToggledProperty); set => SetValue(IsToggledProperty, value); }
-        public event EventHandler<ToggledEventArgs> Toggled;
     }
 
     public class Slider : View
     {
         public static readonly BP ValueProperty = BindableProperty.Create("Value", typeof(double), typeof(Slider), 0.0, BindingMode.TwoWay,
             coerceValue: (b, v) => Math.Min(((Slider)b).Maximum, Math.Max(((Slider)b).Minimum, (double)v)),
-            propertyChanged: (b, o, n) => ((Slider)b).ValueChanged?.Invoke(b, new ValueChangedEventArgs((double)o, (double)n)));
+            propertyChanged: (b, o, n) => ((Slider)b).ValueChanged?.Invoke(b, new ValueChangedEventArgs((double)n)));
         public double Value { get => (double)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
         public double Minimum { get; set; }
         public double Maximum { get; set; } = 1;
@@ -316,7 +299,6 @@ namespace Xamarin.Forms
                 var p = (Picker)b;
                 int i = (int)n;
                 p.SelectedItem = p.At(i);
-                p.SelectedIndexChanged?.Invoke(p, EventArgs.Empty);
             });
         public static readonly BP SelectedItemProperty = BP.Of<Picker>("SelectedItem", typeof(object), null, BindingMode.TwoWay,
             (p, o, n) => p.SelectedIndex = p.ItemsSource != null ? p.ItemsSource.IndexOf(n) : p.Items.IndexOf(n as string));
@@ -328,7 +310,6 @@ namespace Xamarin.Forms
         public BindingBase ItemDisplayBinding { get; set; }
         public string Title { get; set; }
         public Color TextColor { get; set; } = Color.Default;
-        public event EventHandler SelectedIndexChanged;
 
         int Count => ItemsSource?.Count ?? Items.Count;
         object At(int i) => i < 0 ? null : ItemsSource != null ? ItemsSource[i] : Items[i];
@@ -437,7 +418,7 @@ namespace Xamarin.Forms
         {
             var item = Items[index];
             SelectedItem = item;
-            ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item));
+            ItemTapped?.Invoke(this, new ItemTappedEventArgs(item));
         }
     }
 
@@ -489,7 +470,6 @@ namespace Xamarin.Forms
 
     public class PinchGestureUpdatedEventArgs : EventArgs
     {
-        public PinchGestureUpdatedEventArgs(GestureStatus status, double scale, Point origin) { Status = status; Scale = scale; ScaleOrigin = origin; }
         public GestureStatus Status { get; }
         public double Scale { get; }
         public Point ScaleOrigin { get; }
@@ -497,44 +477,28 @@ namespace Xamarin.Forms
 
     public class PanUpdatedEventArgs : EventArgs
     {
-        public PanUpdatedEventArgs(GestureStatus type, int gestureId, double totalx, double totaly) { StatusType = type; GestureId = gestureId; TotalX = totalx; TotalY = totaly; }
         public GestureStatus StatusType { get; }
-        public int GestureId { get; }
         public double TotalX { get; }
         public double TotalY { get; }
     }
 
     public class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(string oldTextValue, string newTextValue) { OldTextValue = oldTextValue; NewTextValue = newTextValue; }
-        public string OldTextValue { get; }
-        public string NewTextValue { get; }
-    }
-
-    public class ToggledEventArgs : EventArgs
-    {
-        public ToggledEventArgs(bool value) { Value = value; }
-        public bool Value { get; }
     }
 
     public class ValueChangedEventArgs : EventArgs
     {
-        public ValueChangedEventArgs(double oldValue, double newValue) { OldValue = oldValue; NewValue = newValue; }
-        public double OldValue { get; }
+        public ValueChangedEventArgs(double newValue) { NewValue = newValue; }
         public double NewValue { get; }
     }
 
     public class FocusEventArgs : EventArgs
     {
-        public FocusEventArgs(VisualElement visualElement, bool isFocused) { VisualElement = visualElement; IsFocused = isFocused; }
-        public VisualElement VisualElement { get; }
-        public bool IsFocused { get; }
     }
 
     public class ItemTappedEventArgs : EventArgs
     {
-        public ItemTappedEventArgs(object group, object item) { Group = group; Item = item; }
-        public object Group { get; }
+        public ItemTappedEventArgs(object item) { Item = item; }
         public object Item { get; }
     }
 

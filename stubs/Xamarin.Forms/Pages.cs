@@ -47,8 +47,6 @@ namespace Xamarin.Forms
 
         public Page() { ToolbarItems = new ElementCollection<ToolbarItem>(this); }
 
-        public event EventHandler Appearing;
-        public event EventHandler Disappearing;
         protected virtual void OnAppearing() { }
         protected virtual void OnDisappearing() { }
         protected virtual bool OnBackButtonPressed() => false;
@@ -70,7 +68,6 @@ namespace Xamarin.Forms
             appeared = true;
             UiHost.Show(this);
             OnAppearing();
-            Appearing?.Invoke(this, EventArgs.Empty);
             ShownChild?.SendAppearing();
         }
 
@@ -80,7 +77,6 @@ namespace Xamarin.Forms
             appeared = false;
             ShownChild?.SendDisappearing();
             OnDisappearing();
-            Disappearing?.Invoke(this, EventArgs.Empty);
         }
 
         public Task DisplayAlert(string title, string message, string cancel)
@@ -127,12 +123,10 @@ namespace Xamarin.Forms
                 current?.SendDisappearing();
                 current = value;
                 OnPropertyChanged();
-                OnCurrentPageChanged();
                 if (HasAppeared) value?.SendAppearing();
             }
         }
 
-        protected virtual void OnCurrentPageChanged() { }
         internal override Page ShownChild => current;
         internal override IEnumerable<Element> LogicalChildren => children;
 
@@ -152,7 +146,6 @@ namespace Xamarin.Forms
 
         internal readonly List<Page> Stack = new List<Page>();
 
-        public NavigationPage() { }
         public NavigationPage(Page root) { Stack.Add(root); root.Parent = this; }
 
         public Page CurrentPage => Stack.LastOrDefault();
@@ -196,7 +189,6 @@ namespace Xamarin.Forms
     public interface INavigation
     {
         Task PushAsync(Page page);
-        Task<Page> PopAsync();
         void RemovePage(Page page);
     }
 
@@ -214,7 +206,6 @@ namespace Xamarin.Forms
         }
 
         public Task PushAsync(Page page) => Nav().Push(page);
-        public Task<Page> PopAsync() => Nav().Pop();
         public void RemovePage(Page page) => Nav().Remove(page);
     }
 

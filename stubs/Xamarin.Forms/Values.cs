@@ -7,7 +7,6 @@ namespace Xamarin.Forms
 {
     public readonly record struct Color(double R, double G, double B, double A)
     {
-        public Color(double r, double g, double b) : this(r, g, b, 1) { }
         public bool IsDefault => A < 0;
 
         public static readonly Color Default = new Color(-1, -1, -1, -1);
@@ -18,7 +17,6 @@ namespace Xamarin.Forms
         public static readonly Color Green = FromRgb(0, 128, 0);
 
         public static Color FromRgb(int r, int g, int b) => FromRgba(r, g, b, 255);
-        public static Color FromRgb(double r, double g, double b) => new Color(r, g, b, 1);
         public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
 
         public static Color FromHex(string hex)
@@ -53,7 +51,6 @@ namespace Xamarin.Forms
     {
         public Thickness(double uniformSize) : this(uniformSize, uniformSize, uniformSize, uniformSize) { }
         public Thickness(double horizontalSize, double verticalSize) : this(horizontalSize, verticalSize, horizontalSize, verticalSize) { }
-        public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
     }
 
     public enum LayoutAlignment { Start, Center, End, Fill }
@@ -77,10 +74,6 @@ namespace Xamarin.Forms
         public GridLength(double value) : this(value, GridUnitType.Absolute) { }
         public static readonly GridLength Auto = new GridLength(1, GridUnitType.Auto);
         public static readonly GridLength Star = new GridLength(1, GridUnitType.Star);
-        public bool IsAuto => GridUnitType == GridUnitType.Auto;
-        public bool IsStar => GridUnitType == GridUnitType.Star;
-        public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
-        public static implicit operator GridLength(double absoluteValue) => new GridLength(absoluteValue);
     }
 
     public readonly record struct Point(double X, double Y);
@@ -88,28 +81,25 @@ namespace Xamarin.Forms
 
     public struct SizeRequest
     {
-        public SizeRequest(Size request, Size minimum) { Request = request; Minimum = minimum; }
+        public SizeRequest(Size request, Size minimum) { }
         public SizeRequest(Size request) : this(request, request) { }
-        public Size Request { get; set; }
-        public Size Minimum { get; set; }
     }
 
-    [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
+    [Flags] public enum FontAttributes { None = 0, Bold = 1 }
     public enum NamedSize { Default, Micro, Small, Medium, Large }
-    public enum TextAlignment { Start, Center, End }
+    public enum TextAlignment { Start, Center }
     public enum StackOrientation { Vertical, Horizontal }
-    public enum ScrollOrientation { Vertical, Horizontal, Both }
+    public enum ScrollOrientation { Vertical }
     public enum Aspect { AspectFit, AspectFill, Fill }
     public enum ListViewCachingStrategy { RetainElement = 0, RecycleElement = 1, RecycleElementAndDataTemplate = 3 }
     public enum SeparatorVisibility { Default, None }
-    public enum ScrollToPosition { MakeVisible, Start, Center, End }
-    public enum ToolbarItemOrder { Default, Primary, Secondary }
-    public enum GestureStatus { Started, Running, Completed, Canceled }
+    public enum ScrollToPosition { MakeVisible, End }
+    public enum ToolbarItemOrder { Default, Primary }
+    public enum GestureStatus { Started, Running, Completed }
 
     public readonly record struct Font(string FontFamily, double FontSize, FontAttributes FontAttributes)
     {
         public static Font Default => default;
-        public static Font SystemFontOfSize(double size, FontAttributes attributes = FontAttributes.None) => new Font(null, size, attributes);
         public static Font SystemFontOfSize(NamedSize size, FontAttributes attributes = FontAttributes.None)
             => new Font(null, Device.GetNamedSize(size, typeof(Label)), attributes);
         public static Font OfSize(string name, double size) => new Font(name, size, FontAttributes.None);
@@ -130,12 +120,9 @@ namespace Xamarin.Forms
 
     public sealed class Easing
     {
-        readonly Func<double, double> f;
-        public Easing(Func<double, double> easingFunc) { f = easingFunc; }
-        public double Ease(double v) => f(v);
-        public static readonly Easing Linear = new Easing(x => x);
-        public static readonly Easing CubicInOut = new Easing(x => x < 0.5 ? 4 * x * x * x : 1 - Math.Pow(-2 * x + 2, 3) / 2);
-        public static readonly Easing SpringOut = new Easing(x => (x - 1) * (x - 1) * ((1.7 + 1) * (x - 1) + 1.7) + 1);
+        public static readonly Easing Linear = new Easing();
+        public static readonly Easing CubicInOut = new Easing();
+        public static readonly Easing SpringOut = new Easing();
     }
 
     public abstract class ImageSource
@@ -151,7 +138,6 @@ namespace Xamarin.Forms
         public string File { get; set; }
         public override string ToString() => "File: " + File;
         public static implicit operator FileImageSource(string file) => file == null ? null : new FileImageSource { File = file };
-        public static implicit operator string(FileImageSource file) => file?.File;
     }
 
     public sealed class UriImageSource : ImageSource

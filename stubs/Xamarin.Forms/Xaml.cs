@@ -12,13 +12,12 @@ using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Xaml
 {
-    [Flags] public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
+    [Flags] public enum XamlCompilationOptions { Compile = 2 }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, Inherited = false, AllowMultiple = true)]
     public sealed class XamlCompilationAttribute : Attribute
     {
-        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) { XamlCompilationOptions = xamlCompilationOptions; }
-        public XamlCompilationOptions XamlCompilationOptions { get; set; }
+        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) { }
     }
 
     public interface IMarkupExtension
@@ -33,18 +32,14 @@ namespace Xamarin.Forms.Xaml
 
     public interface IProvideValueTarget
     {
-        object TargetObject { get; }
-        object TargetProperty { get; }
     }
 
     public interface IXamlTypeResolver
     {
-        Type Resolve(string qualifiedTypeName, IServiceProvider serviceProvider = null);
     }
 
     public interface IXmlLineInfoProvider
     {
-        IXmlLineInfo XmlLineInfo { get; }
     }
 
     public class XmlLineInfo : IXmlLineInfo
@@ -59,13 +54,8 @@ namespace Xamarin.Forms.Xaml
     public sealed class BindingExtension : IMarkupExtension<BindingBase>
     {
         public string Path { get; set; } = ".";
-        public BindingMode Mode { get; set; }
-        public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
-        public string StringFormat { get; set; }
-        public object Source { get; set; }
         BindingBase IMarkupExtension<BindingBase>.ProvideValue(IServiceProvider serviceProvider)
-            => new Binding(Path, Mode, Converter, ConverterParameter, StringFormat, Source);
+            => new Binding(Path);
         object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ((IMarkupExtension<BindingBase>)this).ProvideValue(serviceProvider);
     }
 
@@ -419,15 +409,11 @@ namespace Xamarin.Forms.Xaml.Internals
 
     public class SimpleValueTargetProvider : IProvideValueTarget
     {
-        readonly object[] objectAndParents;
-        public SimpleValueTargetProvider(object[] objectAndParents, object targetProperty) { this.objectAndParents = objectAndParents; TargetProperty = targetProperty; }
-        public object TargetObject => objectAndParents[0];
-        public object TargetProperty { get; }
+        public SimpleValueTargetProvider(object[] objectAndParents, object targetProperty) { }
     }
 
     public interface INameScopeProvider
     {
-        INameScope NameScope { get; }
     }
 
     public class NameScopeProvider : INameScopeProvider
@@ -446,21 +432,11 @@ namespace Xamarin.Forms.Xaml.Internals
 
     public class XamlTypeResolver : IXamlTypeResolver
     {
-        readonly IXmlNamespaceResolver resolver;
-        readonly Assembly assembly;
-        public XamlTypeResolver(IXmlNamespaceResolver namespaceResolver, Assembly currentAssembly) { resolver = namespaceResolver; assembly = currentAssembly; }
-
-        public Type Resolve(string qualifiedTypeName, IServiceProvider serviceProvider = null)
-        {
-            int c = qualifiedTypeName.IndexOf(':');
-            var ns = resolver.LookupNamespace(c < 0 ? "" : qualifiedTypeName.Substring(0, c));
-            return XamlReader.FindType(ns, qualifiedTypeName.Substring(c + 1), assembly);
-        }
+        public XamlTypeResolver(IXmlNamespaceResolver namespaceResolver, Assembly currentAssembly) { }
     }
 
     public class XmlLineInfoProvider : IXmlLineInfoProvider
     {
-        public XmlLineInfoProvider(IXmlLineInfo xmlLineInfo) { XmlLineInfo = xmlLineInfo; }
-        public IXmlLineInfo XmlLineInfo { get; }
+        public XmlLineInfoProvider(IXmlLineInfo xmlLineInfo) { }
     }
 }

@@ -17,11 +17,6 @@ namespace Android.Content
 
         public Res.AssetManager Assets { get; } = new Res.AssetManager();
 
-        public Java.IO.File FilesDir
-        {
-            get { var d = Path.Combine(HostBridge.DataDir, "files"); Directory.CreateDirectory(d); return new Java.IO.File(d); }
-        }
-
         public Java.Lang.Object GetSystemService(string name) =>
             name == AlarmService ? new Android.App.AlarmManager() : name == NotificationService ? new Android.App.NotificationManager() : null;
 

@@ -62,8 +62,8 @@ namespace Android.Content
         // The MIME type the media store keeps for a file, known here by its extension.
         public string GetType(Android.Net.Uri uri) => Path.GetExtension(uri.Path).ToLowerInvariant() switch
         {
-            ".jpg" or ".jpeg" => "image/jpeg", ".png" => "image/png", ".gif" => "image/gif", ".webp" => "image/webp", ".bmp" => "image/bmp",
-            ".mp4" or ".m4v" => "video/mp4", ".3gp" => "video/3gpp", ".mov" => "video/quicktime", ".webm" => "video/webm", ".mkv" => "video/x-matroska",
+            ".jpg" => "image/jpeg",
+            ".mp4" => "video/mp4",
             _ => null
         };
 
@@ -82,7 +82,7 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum PackageInfoFlags { Activities = 1 }
+    public enum PackageInfoFlags { }
 
     public class PackageInfo : Java.Lang.Object
     {

@@ -10,13 +10,12 @@ namespace Firebase
 {
     public class FirebaseOptions : Java.Lang.Object
     {
-        public string ApplicationId { get; private set; }
         public string DatabaseUrl { get; private set; }
 
         public class Builder
         {
             readonly FirebaseOptions _o = new FirebaseOptions();
-            public Builder SetApplicationId(string id) { _o.ApplicationId = id; return this; }
+            public Builder SetApplicationId(string id) { return this; }
             public Builder SetDatabaseUrl(string url) { _o.DatabaseUrl = url; return this; }
             public FirebaseOptions Build() => _o;
         }
@@ -105,7 +104,7 @@ namespace Firebase.Storage
         {
             var res = await FirebaseApp.Http.PostAsync(_objects + "?name=" + Uri.EscapeDataString(_path), new ByteArrayContent(bytes));
             res.EnsureSuccessStatusCode();
-            return new UploadTask.TaskSnapshot { Metadata = await res.Content.ReadAsStringAsync() };
+            return new UploadTask.TaskSnapshot();
         }));
 
         public override string ToString() => _objects + "/" + Uri.EscapeDataString(_path);
@@ -117,7 +116,6 @@ namespace Firebase.Storage
 
         public class TaskSnapshot : Java.Lang.Object
         {
-            public string Metadata { get; internal set; }
         }
     }
 }

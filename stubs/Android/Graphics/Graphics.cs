@@ -68,8 +68,7 @@ namespace Android.Graphics.Drawables
     public class Drawable : Java.Lang.Object
     {
         public Color? ColorFilter { get; private set; }
-        public PorterDuff.Mode? ColorFilterMode { get; private set; }
 
-        public void SetColorFilter(Color color, PorterDuff.Mode mode) { ColorFilter = color; ColorFilterMode = mode; }
+        public void SetColorFilter(Color color, PorterDuff.Mode mode) { ColorFilter = color; }
     }
 }

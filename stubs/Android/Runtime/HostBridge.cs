@@ -42,13 +42,11 @@ namespace Android.Runtime
         }
 
         public static PendingActivity Pending;
-        public static event Action<PendingActivity> ActivityStarted;
 
         internal static void Start(Activity activity, Intent intent, int requestCode)
         {
             Pending = new PendingActivity { Activity = activity, Intent = intent, RequestCode = requestCode };
             Show("waiting for " + Pending);
-            ActivityStarted?.Invoke(Pending);
         }
 
         // `file PATH`: the photographed or picked file. A camera intent gets the file written where its "output" extra says.

@@ -14,15 +14,13 @@ namespace Android.Views
 
 namespace Android.Widget
 {
-    public enum ToastLength { Short = 0, Long = 1 }
+    public enum ToastLength { Long = 1 }
 
     public class EditText : Android.Views.View
     {
         public EditText(Context context) { }
-        public Typeface Typeface { get; private set; }
-        public TypefaceStyle TypefaceStyle { get; private set; }
 
-        public void SetTypeface(Typeface tf, TypefaceStyle style) { Typeface = tf; TypefaceStyle = style; }
+        public void SetTypeface(Typeface tf, TypefaceStyle style) { }
     }
 
     public class Toast : Java.Lang.Object

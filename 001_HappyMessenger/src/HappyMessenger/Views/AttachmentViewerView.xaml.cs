@@ -1,4 +1,3 @@
-using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -14,20 +13,6 @@ namespace HappyMessenger.Views
         {
             InitializeComponent();
             image.Source = _imageFile.Trim();
-            if (isProfile)
-            {
-                ToolbarItems.Remove(forwardImageBtn);
-            }
-            forwardImageBtn.Clicked += ForwardImageBtn_Clicked;
-        }
-
-        private void ForwardImageBtn_Clicked(object sender, EventArgs e)
-        {
-            ForwardView.isImage = true;
-            ForwardView.isVideo = false;
-            ForwardView.isAudio = false;
-            ForwardView.attachmentFile = _imageFile.Trim();
-            Navigation.PushAsync(new ForwardView());
         }
     }
 }

@@ -71,8 +71,6 @@ namespace HappyMessengerLibrary.Controllers
         {
             try
             {
-                if (string.IsNullOrEmpty(model.DisplayName))
-                    return false;
                 await _client.Child("Profile\\" + model.PhoneNumber).PutAsync(model);
                 if (model.PhoneNumber == _userPhoneNumber)
                 {
