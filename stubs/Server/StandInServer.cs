@@ -1,5 +1,5 @@
 // Stand-in for the outside servers the app talks to: Firebase realtime database (JSON tree over REST + SSE streaming),
-// Firebase Storage, FCM push (recorded by topic, plus topic subscriptions), SMS sign-in, and the app's web API
+// Firebase Storage, FCM push (recorded by topic and delivered to the phones that follow it, plus topic subscriptions), SMS sign-in, and the app's web API
 // (FindPerson over stored profiles, feedback, barcode, and a plain stand-in translation: a tiny phrase table
 // between tr/en/de, anything else comes back as "[from->to] text"; text to speech answers "LANG: text" as the audio bytes).
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Firebase.Common/.Storage/.Messaging/.Iid: the app's Firebase client, talking to the server whose addresses the app passes in
-// (storage: the URL given to GetReferenceFromUrl; topic subscriptions: the iid routes beside the database URL of the FirebaseOptions).
+// (storage: the URL given to GetReferenceFromUrl; topic subscriptions and the pushes they bring: the iid and fcm routes beside the database URL of the FirebaseOptions).
 using System;
 using System.IO;
 using System.Linq;

@@ -52,11 +52,9 @@ namespace Android.Runtime
 
         // Toasts, notifications, media played: what the phone shows or says.
         public static event Action<string> Shown;
-        public static readonly List<string> ShownLines = new List<string>();
 
         public static void Show(string line)
         {
-            lock (ShownLines) ShownLines.Add(line);
             Shown?.Invoke(line);
         }
 
