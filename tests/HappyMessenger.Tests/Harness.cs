@@ -175,7 +175,7 @@ namespace HappyMessenger.Tests
 
     static class Ui
     {
-        // Signed-in phones, each with the others in its address book and its contacts synced.
+        // Signed-in phones, each with the others in its address book and its contacts synced once all are signed in.
         public static Phone[] Phones(ServerStandIn server, string[] names, string[] numbers, string[] platforms = null)
         {
             var phones = new Phone[names.Length];
@@ -183,6 +183,9 @@ namespace HappyMessenger.Tests
             {
                 phones[i] = server.Phone(string.Join("\n", names.Select((n, j) => n + ";" + numbers[j]).Where((l, j) => j != i)), platforms?[i]);
                 phones[i].SignIn(numbers[i], names[i]);
+            });
+            Parallel.For(0, names.Length, i =>
+            {
                 phones[i].Do("tab 1");
                 phones[i].Do("tap refresh");
                 Until(phones[i], names.Length == 1 ? "KİŞİLER" : "| " + names[i == 0 ? 1 : 0] + " |");
