@@ -175,15 +175,14 @@ namespace HappyMessenger.Tests
 
     static class Ui
     {
-        // Signed-in phones, each with the others in its address book and its contacts synced once all are signed in.
+        // Phones signed in one after the other (the contacts list them in that order), each with the others in its address book
+        // and its contacts synced.
         public static Phone[] Phones(ServerStandIn server, string[] names, string[] numbers, string[] platforms = null)
         {
             var phones = new Phone[names.Length];
             Parallel.For(0, names.Length, i =>
-            {
-                phones[i] = server.Phone(string.Join("\n", names.Select((n, j) => n + ";" + numbers[j]).Where((l, j) => j != i)), platforms?[i]);
-                phones[i].SignIn(numbers[i], names[i]);
-            });
+                phones[i] = server.Phone(string.Join("\n", names.Select((n, j) => n + ";" + numbers[j]).Where((l, j) => j != i)), platforms?[i]));
+            for (int i = 0; i < names.Length; i++) phones[i].SignIn(numbers[i], names[i]);
             Parallel.For(0, names.Length, i =>
             {
                 phones[i].Do("tab 1");
