@@ -106,6 +106,11 @@ namespace HappyMessenger.Tests
             Ui.Home(_ceyda, 1);
             _ceyda.Do("tap refresh");
             _ceyda.Do("wait 500");
+            _ceyda.Do("item ContactsListView " + Ui.Row(_ceyda, "| Veli |"));
+            _ceyda.Do("type msgInput Sadece sana");
+            _ceyda.Do("tap sendBtn");
+            Ui.Until(_ceyda, "Sadece sana");
+            Ui.Home(_ceyda, 1);
             Assert.Contains("== MessagesView: Futbol", _ceyda.Do("item ContactsListView " + Ui.Row(_ceyda, "| Futbol")));
             _ceyda.Do("type msgInput Maç saat sekizde");
             _ceyda.Do("tap sendBtn");
@@ -114,8 +119,8 @@ namespace HappyMessenger.Tests
             Ui.Home(_veli, 1);
             _veli.Do("tap refresh");
             _veli.Do("wait 500");
-            _veli.Do("item ContactsListView " + Ui.Row(_veli, "| Futbol"));
-            Ui.Until(_veli, "Ceyda | Maç saat sekizde");
+            Assert.Contains("== MessagesView: Futbol", Ui.TapPush(_veli, "Maç saat sekizde"));
+            Assert.DoesNotContain("Sadece sana", Ui.Until(_veli, "Ceyda | Maç saat sekizde"));
         }
 
         [Fact]

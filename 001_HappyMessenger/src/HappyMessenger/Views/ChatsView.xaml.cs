@@ -191,7 +191,7 @@ namespace HappyMessenger.Views
                 {
                     HappyMessengerLibrary.Models.ListModel data = new HappyMessengerLibrary.Models.ListModel();
                     data.IsGroup = 1;
-                    data.PhoneNumber = _from;
+                    data.PhoneNumber = null;
                     data.Title = new ContactsController().getDisplayName(_groupID.ToString(), 1, "Grup");
                     data.ID = _groupID;
 
