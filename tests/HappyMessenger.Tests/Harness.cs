@@ -26,19 +26,26 @@ namespace HappyMessenger.Tests
         public readonly string Url;
         public readonly HttpClient Http = new HttpClient();
 
-        public ServerStandIn()
+        // port 0: a free one.
+        public ServerStandIn(int port = 0)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Url = $"http://127.0.0.1:{port}/";
+            Url = $"http://127.0.0.1:{(port == 0 ? FreePort() : port)}/";
             _process = Start("HappyMessenger.Server.dll", "--urls " + Url.TrimEnd('/'), null, line => { lock (_output) _output.AppendLine(line); });
             for (int i = 0; ; i++)
             {
                 try { Http.GetStringAsync(Url + "db/.json").Wait(); break; }
                 catch when (i < 150) { Thread.Sleep(100); }
             }
+        }
+
+        // A loopback port that nothing listens on: a phone pointed there is offline.
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         internal static Process Start(string dll, string args, string server, Action<string> onLine)
@@ -111,16 +118,18 @@ namespace HappyMessenger.Tests
         }
 
         readonly string _platform;
+        string _serverUrl;
 
         void Launch()
         {
-            _process = ServerStandIn.Start("AndroidHost.dll", $"--data \"{DataDir}\"" + (_platform == null ? "" : " --platform " + _platform), _server.Url, _lines.Add);
+            _process = ServerStandIn.Start("AndroidHost.dll", $"--data \"{DataDir}\"" + (_platform == null ? "" : " --platform " + _platform), _serverUrl ?? _server.Url, _lines.Add);
             Screen = _lines.ReadScreen();
         }
 
-        // Closes the app and starts it again on the same phone (the same data folder).
-        public string Restart()
+        // Closes the app and starts it again on the same phone (the same data folder), talking to `server` (null: its own).
+        public string Restart(string server = null)
         {
+            _serverUrl = server;
             _process.Kill(true);
             _process.WaitForExit();
             Launch();

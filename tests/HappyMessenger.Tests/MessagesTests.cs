@@ -143,6 +143,12 @@ namespace HappyMessenger.Tests
             Assert.Contains("alert: Error - Please provide message.", screen);
             p[0].Do("answer OK");
             Ui.Until(p[0], "MessageListView]: 1 items");
+
+            // Offline, a message that could not be sent is not shown as delivered.
+            p[0].Restart($"http://127.0.0.1:{ServerStandIn.FreePort()}/");
+            Chat(p[0], 0);
+            Send(p[0], "Gitmeyen mesaj");
+            Assert.Matches(@"\[1\] Gitmeyen mesaj \| .*\(sent.png\)", p[0].Do("wait 1000"));
         }
 
         [Fact]
@@ -300,6 +306,7 @@ namespace HappyMessenger.Tests
             var p = Phones("iOS", null);
             var screen = Chat(p[0], 0);
             Assert.Contains("== MessagesIOSView: Bora", screen);
+            Send(p[0], "sen salak mısın");
             Assert.Contains("| merhaba |", Send(p[0], "merhaba"));
             p[0].Do("tap sendBtn");
             Ui.Until(p[0], "MessageListView]: 1 items");

@@ -42,8 +42,8 @@ namespace HappyMessenger.Tests
             return p.Screen;
         }
 
-        // A adds a task given to the contact at `assigned` (0 = A itself, 1 = Bora, 2 = Cem).
-        string Add(string title, string start = "2030-01-01", string end = "2031-05-02", int assigned = 1)
+        // A adds a task given to the contact at `assigned` (0 = A itself, 1 = Bora, 2 = Cem), and the app answers with `alert`.
+        string Add(string title, string start = "2030-01-01", string end = "2031-05-02", int assigned = 1, string alert = "Görev başarıyla oluşturuldu.")
         {
             Ui.Home(f.A, 2);
             f.A.Do("tap add");
@@ -52,7 +52,7 @@ namespace HappyMessenger.Tests
             f.A.Do("date endDate " + end);
             f.A.Do("pick AssignedTo " + assigned);
             f.A.Do("type description " + title + " açıklaması");
-            Assert.Contains("Görev başarıyla oluşturuldu.", f.A.Do("tap saveBtn"));
+            Assert.Contains(alert, f.A.Do("tap saveBtn"));
             return f.A.Do("answer Tamam");
         }
 
@@ -240,6 +240,43 @@ namespace HappyMessenger.Tests
             Assert.Null(f.Server.Get("Tasks/" + id));
             Assert.Null(f.Server.Get(Bora + "/Tasks/" + id));
             Ui.Until(f.B, "Silinecek", false);
+        }
+
+        [Fact]
+        public void Offline_SavesEndInAnError_AndARetriedCommentIsSentOnce()
+        {
+            Add("Çevrimdışı");
+            var id = Id("Çevrimdışı");
+            var port = ServerStandIn.FreePort();
+            f.A.Restart($"http://127.0.0.1:{port}/");
+            try
+            {
+                Add("Gönderilemeyen", alert: "Görev oluşturulurken bir hata oluştu!");
+                Ui.Home(f.A, 2);
+                Assert.DoesNotContain("Gönderilemeyen", f.A.Screen);
+
+                Open(f.A, "Çevrimdışı");
+                f.A.Do("tap assignTaskBtn");
+                f.A.Do("pick Assigned 2");
+                Assert.Contains("Beklenmeyen bir hata oluştu!", f.A.Do("tap saveAssigned"));
+                f.A.Do("answer Tamam");
+                f.A.Do("back");
+                f.A.Do("tab 3");
+                f.A.Do("tap addComment");
+                f.A.Do("type Comment Tekrar denenen yorum");
+                Assert.Contains("Beklenmeyen bir hata oluştu!", f.A.Do("tap saveCommentBtn"));
+                f.A.Do("answer Tamam");
+                using (var online = new ServerStandIn(port))
+                {
+                    Assert.Contains("Yorumunuz başarıyla eklendi", f.A.Do("tap saveCommentBtn"));
+                    Assert.Single((JArray)online.Get("Tasks/" + id)["Comments"]);
+                }
+            }
+            finally
+            {
+                f.A.Restart();
+                Ui.Home(f.A, 2);
+            }
         }
 
         [Fact]

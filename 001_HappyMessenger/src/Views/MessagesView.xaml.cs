@@ -594,7 +594,17 @@ namespace HappyMessenger.Views
             var locator = CrossGeolocator.Current;
             locator.DesiredAccuracy = 50;
 
-            var position = await locator.GetPositionAsync(null);
+            Position position;
+            try
+            {
+                position = await locator.GetPositionAsync(null);
+            }
+            catch
+            {
+                await DisplayAlert("Hata", "Konum bilginiz alınamadı lütfen daha sonra tekrar deneyin.", "Tamam");
+                locationCompleted = true;
+                return null;
+            }
 
 
             if (position == null)

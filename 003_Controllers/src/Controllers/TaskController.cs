@@ -19,15 +19,6 @@ namespace HappyMessengerLibrary.Controllers
     {
       try
       {
-        _sqlite.SaveItem(new TaskDBModel()
-        {
-          ID = model.ID,
-          JSON = JsonConvert.SerializeObject(model)
-        }, true);
-
-        var reminderService = DependencyService.Get<IReminderUtil>();
-        reminderService.AddEvent(model);
-
         await _client.Child("Tasks\\" + model.ID.ToString()).PutAsync(model).ContinueWith((t) =>
         { 
           foreach (TaskFollowersModel follower in model.Followers)
@@ -42,7 +33,7 @@ namespace HappyMessengerLibrary.Controllers
               IsCompleted = model.IsCompleted,
               StartDate = model.StartDate,
               Title = model.Title
-            });
+            }).Wait();
 
             if(follower.PhoneNumber != _userPhoneNumber)
             {
@@ -81,7 +72,16 @@ namespace HappyMessengerLibrary.Controllers
               });
             }
           }
-        });
+        }, TaskContinuationOptions.OnlyOnRanToCompletion);
+
+        _sqlite.SaveItem(new TaskDBModel()
+        {
+          ID = model.ID,
+          JSON = JsonConvert.SerializeObject(model)
+        }, true);
+
+        var reminderService = DependencyService.Get<IReminderUtil>();
+        reminderService.AddEvent(model);
 
         return true;
       }
@@ -105,7 +105,7 @@ namespace HappyMessengerLibrary.Controllers
 
           if(refreshable != null)
             Device.BeginInvokeOnMainThread(() => refreshable.refresh());
-        });
+        }, TaskContinuationOptions.OnlyOnRanToCompletion);
 
         return true;
       }

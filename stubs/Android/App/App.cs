@@ -62,14 +62,24 @@ namespace Android.App
         public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => HostBridge.SetAlarm(triggerAtMillis, operation);
     }
 
+    public enum NotificationImportance { Default = 3 }
+
+    public class NotificationChannel : Java.Lang.Object
+    {
+        public readonly string Id;
+        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; }
+    }
+
     public class Notification : Java.Lang.Object
     {
-        public string Title, Text;
+        public string Title, Text, ChannelId;
+        public int SmallIcon;
 
         public class Builder
         {
             readonly Notification _n = new Notification();
-            public Builder(Context context) { }
+            public Builder(Context context, string channelId) { _n.ChannelId = channelId; }
+            public Builder SetSmallIcon(int icon) { _n.SmallIcon = icon; return this; }
             public Builder SetContentTitle(string title) { _n.Title = title; return this; }
             public Builder SetContentText(string text) { _n.Text = text; return this; }
             public Notification Build() => _n;
@@ -78,6 +88,28 @@ namespace Android.App
 
     public class NotificationManager : Java.Lang.Object
     {
-        public void Notify(int id, Notification notification) => HostBridge.Show("notification: " + notification.Title + ": " + notification.Text);
+        static readonly System.Collections.Generic.HashSet<string> channels = new System.Collections.Generic.HashSet<string>();
+
+        public void CreateNotificationChannel(NotificationChannel channel) { lock (channels) channels.Add(channel.Id); }
+
+        // Like a current Android: a notification needs a small icon, and one posted to a channel the app never created is not shown.
+        public void Notify(int id, Notification notification)
+        {
+            if (notification.SmallIcon == 0) throw new ArgumentException("Invalid notification (no valid small icon)");
+            lock (channels) if (notification.ChannelId == null || !channels.Contains(notification.ChannelId)) return;
+            HostBridge.Show("notification: " + notification.Title + ": " + notification.Text);
+        }
+    }
+}
+
+namespace Android
+{
+    // The platform's own resources (android.R).
+    public partial class Resource
+    {
+        public static class Drawable
+        {
+            public const int IcLockIdleAlarm = 17301550;
+        }
     }
 }

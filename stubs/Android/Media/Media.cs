@@ -33,6 +33,8 @@ namespace Android.Media
             w.Write(new byte[samples * 2]);
             HostBridge.Show("recorded " + _file);
         }
+
+        public void Release() { }
     }
 
     public class MediaPlayer : Java.Lang.Object

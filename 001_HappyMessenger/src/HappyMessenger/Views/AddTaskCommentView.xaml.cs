@@ -47,7 +47,8 @@ namespace HappyMessenger.Views
                     if (AddTaskCommentView._taskReference.Comments == null)
                         AddTaskCommentView._taskReference.Comments = new List<TaskCommentsModel>();
 
-                    AddTaskCommentView._taskReference.Comments.Add(new TaskCommentsModel() { AddedBy = Constants.USERPHONENUMBER, AddedDate = DateTime.Now,Comment = this.Comment.Text});
+                    var comment = new TaskCommentsModel() { AddedBy = Constants.USERPHONENUMBER, AddedDate = DateTime.Now,Comment = this.Comment.Text};
+                    AddTaskCommentView._taskReference.Comments.Add(comment);
 
                     var resultForAddingComment = await new TaskController().AddTask(AddTaskCommentView._taskReference, "addcomment");
 
@@ -62,6 +63,7 @@ namespace HappyMessenger.Views
                     }
                     else
                     {
+                        AddTaskCommentView._taskReference.Comments.Remove(comment);
                         isSaving = false;
                         loadingCompleted = true;
                         loadingPanel.IsVisible = false;

@@ -36,15 +36,15 @@ namespace HappyMessenger.Views
         private void bindEvents()
         {
             forwardVideoBtn.Clicked += ForwardVideoBtn_Clicked;
-            CrossMediaManager.Current.PlayingChanged += Current_PlayingChanged;
             playOrPause.Clicked += PlayOrPause_Clicked;
 
-            CrossMediaManager.Current.MediaFinished += Current_MediaFinished;
-            CrossMediaManager.Current.VideoPlayer.MediaFinished += VideoPlayer_MediaFinished;
             slider.ValueChanged += Slider_ValueChanged;
         }
         protected override void OnAppearing()
         {
+            CrossMediaManager.Current.PlayingChanged += Current_PlayingChanged;
+            CrossMediaManager.Current.MediaFinished += Current_MediaFinished;
+            CrossMediaManager.Current.VideoPlayer.MediaFinished += VideoPlayer_MediaFinished;
             video.Source = file;
             PlaybackController.Play();
             base.OnAppearing();
@@ -55,6 +55,9 @@ namespace HappyMessenger.Views
         {
             video.Source = null;
             PlaybackController.Stop();
+            CrossMediaManager.Current.PlayingChanged -= Current_PlayingChanged;
+            CrossMediaManager.Current.MediaFinished -= Current_MediaFinished;
+            CrossMediaManager.Current.VideoPlayer.MediaFinished -= VideoPlayer_MediaFinished;
             base.OnDisappearing();
         }
 

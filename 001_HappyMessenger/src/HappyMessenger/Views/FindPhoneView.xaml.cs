@@ -41,19 +41,27 @@ namespace HappyMessenger.Views
             {
                 animate();
 
-                FindPersonController fpc = new FindPersonController();
-                CommonViewModel cvm = new CommonViewModel();
-
-                var list = fpc.FindPerson(Util.GetCorrectPhoneFormat(this.searchPhoneInput.Text)).EliminatePhoneNumbers().Take(1);
-
-                synced = true;
-
-                cvm.List = new ObservableCollection<ListModel>(list.Select(x => new ListModel { Image = x.Image, PhoneNumber = x.PhoneNumber, Title = x.DisplayName, Summary = x.PhoneNumber }));
-
-                Device.BeginInvokeOnMainThread(() =>
+                try
                 {
-                    BindingContext = cvm;
-                });
+                    FindPersonController fpc = new FindPersonController();
+                    CommonViewModel cvm = new CommonViewModel();
+
+                    var list = fpc.FindPerson(Util.GetCorrectPhoneFormat(this.searchPhoneInput.Text)).EliminatePhoneNumbers().Take(1);
+
+                    synced = true;
+
+                    cvm.List = new ObservableCollection<ListModel>(list.Select(x => new ListModel { Image = x.Image, PhoneNumber = x.PhoneNumber, Title = x.DisplayName, Summary = x.PhoneNumber }));
+
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        BindingContext = cvm;
+                    });
+                }
+                catch
+                {
+                    synced = true;
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Hata", "Sunucuya bağlanılamadı.", "Tamam"));
+                }
             });
         }
 

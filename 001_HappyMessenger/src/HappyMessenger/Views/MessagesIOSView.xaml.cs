@@ -447,6 +447,10 @@ namespace HappyMessenger.Views
                 sendTap(sendBtn, EventArgs.Empty);
                 reset();
             }
+            else
+            {
+                sendBtn.IsEnabled = true;
+            }
         }
 
         public void ImageUploadedRefresh()
@@ -561,7 +565,16 @@ namespace HappyMessenger.Views
             {
                 var locator = CrossGeolocator.Current;
                 locator.DesiredAccuracy = 50;
-                position = await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
+                try
+                {
+                    position = await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
+                }
+                catch
+                {
+                    await DisplayAlert("Hata", "Konum bilginiz alınamadı lütfen daha sonra tekrar deneyin.", "Tamam");
+                    locationCompleted = true;
+                    return null;
+                }
             }
             return position;
         }

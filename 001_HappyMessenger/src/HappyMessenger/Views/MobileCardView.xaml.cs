@@ -20,13 +20,19 @@ namespace HappyMessenger.Views
         {
             Task.Run(() =>
             {
-                CommonController commonController = new CommonController();
-                var barcode = commonController.GetBarcode();
-                var memoryStream = new System.IO.MemoryStream(barcode);
-                Device.BeginInvokeOnMainThread(() =>
+                try
                 {
-                    barcodeImage.Source = ImageSource.FromStream(() => memoryStream);
-                });
+                    CommonController commonController = new CommonController();
+                    var barcode = commonController.GetBarcode();
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        barcodeImage.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(barcode));
+                    });
+                }
+                catch
+                {
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Hata", "Sunucuya bağlanılamadı.", "Tamam"));
+                }
             });
         }
     }

@@ -35,6 +35,7 @@ namespace HappyMessenger.Droid.Dependency
         public void uploadAudio(string fileName, IImageRefreshor refreshor)
         {
             _recorder.Stop();
+            _recorder.Release();
             var fileBytes = File.ReadAllBytes(new Java.IO.File(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryMusic), fileName).AbsolutePath);
             Upload(fileBytes, fileName, false, refreshor);
         }
@@ -128,6 +129,8 @@ namespace HappyMessenger.Droid.Dependency
                 {
                     bitmap = BitmapFactory.DecodeByteArray(loadImageTask.Result, 0, loadImageTask.Result.Length);
                 }
+                if (bitmap == null)
+                    return;
 
                 var root = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDcim).AbsolutePath + "/HappyMessenger/";
                 var localPath = System.IO.Path.Combine(root, imageName);
@@ -137,7 +140,7 @@ namespace HappyMessenger.Droid.Dependency
                     Directory.CreateDirectory(root);
                 }
                 var stream = new FileStream(localPath, FileMode.Create);
-                bitmap.Compress(Bitmap.CompressFormat.Png, 100, stream);
+                bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
                 stream.Close();
 
                 stream.Dispose();
@@ -171,9 +174,11 @@ namespace HappyMessenger.Droid.Dependency
                 {
                     Directory.CreateDirectory(root);
                 }
-                var stream = new FileStream(localPath, FileMode.Create);
-                var fileContent = httpData.Result.Content.ReadAsByteArrayAsync().Result;
-                stream.Write(fileContent, 0, fileContent.Length);
+                using (var stream = new FileStream(localPath, FileMode.Create))
+                {
+                    var fileContent = httpData.Result.Content.ReadAsByteArrayAsync().Result;
+                    stream.Write(fileContent, 0, fileContent.Length);
+                }
 
                 if (taskCompleted != null)
                     taskCompleted.ImageUploadedRefresh();
@@ -255,6 +260,8 @@ namespace HappyMessenger.Droid.Dependency
                 resizedBitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, s);
                 imageByte = ((MemoryStream)s).ToArray();
 
+                originalImage.Dispose();
+                resizedBitmap.Dispose();
                 s.Dispose();
                 s.Close();
 
@@ -287,7 +294,6 @@ namespace HappyMessenger.Droid.Dependency
                     {
                         Directory.CreateDirectory(root);
                     }
-                    var stream = new FileStream(localPath, FileMode.Create);
                     Bitmap bitmap = null;
                     var loadImageTask = httpData.Result.Content.ReadAsByteArrayAsync();
                     if (loadImageTask != null && (loadImageTask.Result != null && loadImageTask.Result.Length > 0))
@@ -296,6 +302,7 @@ namespace HappyMessenger.Droid.Dependency
                     }
                     if (bitmap == null)
                         return;
+                    var stream = new FileStream(localPath, FileMode.Create);
                     bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
                     stream.Close();
 

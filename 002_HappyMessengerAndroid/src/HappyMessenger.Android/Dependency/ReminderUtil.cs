@@ -15,6 +15,9 @@ namespace HappyMessenger.Droid.Dependency
     {
         public void AddEvent(TasksModel task)
         {
+            if (task.EndDate.AddMinutes(-30) <= DateTime.Now)
+                return;
+
             Intent intent = new Intent(Forms.Context, typeof(AlarmReceiver));
             intent.PutExtra("message", task.Title + " görevinin süresinin dolmasına 30dk kaldı.");
             intent.PutExtra("title", task.Title);

@@ -8,11 +8,13 @@ namespace HappyMessenger.Droid.Services
     {
         public override void OnReceive(Context context, Intent intent)
         {
-            var notification = new Notification.Builder(context)
+            var manager = (NotificationManager)context.GetSystemService(Context.NotificationService);
+            manager.CreateNotificationChannel(new NotificationChannel("reminders", "Hatırlatmalar", NotificationImportance.Default));
+            var notification = new Notification.Builder(context, "reminders")
+                .SetSmallIcon(Android.Resource.Drawable.IcLockIdleAlarm)
                 .SetContentTitle(intent.GetStringExtra("title"))
                 .SetContentText(intent.GetStringExtra("message"))
                 .Build();
-            var manager = (NotificationManager)context.GetSystemService(Context.NotificationService);
             manager.Notify(intent.GetIntExtra("id", 0), notification);
         }
     }

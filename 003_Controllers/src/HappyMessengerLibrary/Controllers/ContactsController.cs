@@ -51,10 +51,13 @@ namespace HappyMessengerLibrary.Controllers
                         {
                             item.Object.DisplayName = phoneContacts.Where(x => x.PhoneNumber == item.Key).FirstOrDefault().DisplayName;
                             _sqlite.SaveItem(item.Object);
-                            if (observableReference.Where(x => x.PhoneNumber == item.Key).Count() == 0)
+                            Device.BeginInvokeOnMainThread(() =>
                             {
-                                observableReference.Add(new ListModel { Title = phoneContacts.Where(x => x.PhoneNumber == item.Key).FirstOrDefault().DisplayName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(item.Object.PhoneNumber), IsGroup = 0, PhoneNumber = item.Object.PhoneNumber, Summary = item.Object.Status, Readed = true });
-                            }
+                                if (observableReference.Where(x => x.PhoneNumber == item.Key).Count() == 0)
+                                {
+                                    observableReference.Add(new ListModel { Title = phoneContacts.Where(x => x.PhoneNumber == item.Key).FirstOrDefault().DisplayName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(item.Object.PhoneNumber), IsGroup = 0, PhoneNumber = item.Object.PhoneNumber, Summary = item.Object.Status, Readed = true });
+                                }
+                            });
                             item.Object.DisplayName = phoneContacts.Where(x => x.PhoneNumber == item.Key).FirstOrDefault().DisplayName;
                             var contactSave = item.Object;
                             contactSave.DisplayName = phoneContacts.Where(x => x.PhoneNumber == item.Key).FirstOrDefault().DisplayName;
@@ -68,10 +71,13 @@ namespace HappyMessengerLibrary.Controllers
                         foreach (var group in ownedGroups)
                         {
                             _sqlite.SaveItem(group.Object);
-                            if (observableReference.Where(x => x.ID.ToString() == group.Key.ToString()).Count() == 0)
+                            Device.BeginInvokeOnMainThread(() =>
                             {
-                                observableReference.Add(new ListModel { Title = group.Object.GroupName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(group.Object.ID.ToString()), IsGroup = 1, PhoneNumber = null, ID = group.Object.ID, Summary = null, Readed = true });
-                            }
+                                if (observableReference.Where(x => x.ID.ToString() == group.Key.ToString()).Count() == 0)
+                                {
+                                    observableReference.Add(new ListModel { Title = group.Object.GroupName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(group.Object.ID.ToString()), IsGroup = 1, PhoneNumber = null, ID = group.Object.ID, Summary = null, Readed = true });
+                                }
+                            });
                             var members = (await _client.Child("Groups" + "\\" + group.Object.ID.ToString() + "\\" + "GroupMembers").OnceAsync<GroupMembersModel>()).ToList();
                             foreach (var member in members)
                             {
@@ -186,7 +192,14 @@ namespace HappyMessengerLibrary.Controllers
         }
         public async void EnableUser(string phoneNumber)
         {
-            await _client.Child("Blocked\\" + _userPhoneNumber + "\\" + phoneNumber).DeleteAsync();
+            try
+            {
+                await _client.Child("Blocked\\" + _userPhoneNumber + "\\" + phoneNumber).DeleteAsync();
+            }
+            catch
+            {
+
+            }
         }
 
         public async void downloadContactImage(string profileId)

@@ -63,7 +63,16 @@ namespace HappyMessengerLibrary.Controllers
                         }
                     }
                     catch
-                    { return false; }
+                    {
+                        _sqlite.DeleteItem(groupModel);
+                        foreach (GroupMembersModel member in groupMembers)
+                        {
+                            _sqlite.DeleteItem(member);
+                            try { await _client.Child(member.PhoneNumber + "\\Groups\\" + groupModel.ID).DeleteAsync(); } catch { }
+                        }
+                        try { await _client.Child("Groups\\" + groupModel.ID).DeleteAsync(); } catch { }
+                        return false;
+                    }
                 }
                 catch
                 {
@@ -165,12 +174,12 @@ namespace HappyMessengerLibrary.Controllers
                 GroupsModel group = GetGroup(groupID);
                 if (group.Owner == _userPhoneNumber)
                 {
+                    await _client.Child(phoneNumber + "\\Groups\\" + groupID.ToString()).DeleteAsync();
+                    await _client.Child("Groups\\" + groupID.ToString() + "\\GroupMembers\\" + phoneNumber).DeleteAsync();
+
                     var member = _sqlite.GetQueriedItems<GroupMembersModel>("SELECT * FROM GroupMembers WHERE GroupID = ? AND PhoneNumber = ?", groupID, phoneNumber);
                     if (member.Count > 0)
                         _sqlite.DeleteItem(member.FirstOrDefault<GroupMembersModel>());
-
-                    await _client.Child(phoneNumber + "\\Groups\\" + groupID.ToString()).DeleteAsync();
-                    await _client.Child("Groups\\" + groupID.ToString() + "\\GroupMembers\\" + phoneNumber).DeleteAsync();
 
                     MessagesModel data = new MessagesModel()
                     {
@@ -211,7 +220,6 @@ namespace HappyMessengerLibrary.Controllers
                 GroupsModel group = GetGroup(groupID);
                 if (group.Owner == _userPhoneNumber)
                 {
-                    _sqlite.DeleteItem(group);
                     var members = await _client
                     .Child("Groups\\" + groupID.ToString() + "\\GroupMembers")
                     .OnceAsync<GroupMembersModel>();
@@ -246,6 +254,7 @@ namespace HappyMessengerLibrary.Controllers
                     }
 
                     await _client.Child("Groups\\" + groupID.ToString()).DeleteAsync();
+                    _sqlite.DeleteItem(group);
 
                     if (_refreshable != null)
                         _refreshable.refresh();
@@ -317,10 +326,10 @@ namespace HappyMessengerLibrary.Controllers
                 if (members.Where(IsCurrentUser).Count() > 0)
                 {
                     GroupsModel group = GetGroup(groupID);
-                    _sqlite.DeleteItem(group);
 
                     await _client.Child(_userPhoneNumber + "\\Groups\\" + groupID.ToString()).DeleteAsync();
                     await _client.Child("Groups\\" + groupID.ToString() + "\\GroupMembers\\" + _userPhoneNumber).DeleteAsync();
+                    _sqlite.DeleteItem(group);
                     _sqlite.SaveItem(new MessagesModel()
                     {
                         AudioFile = null,

@@ -204,6 +204,8 @@ namespace HappyMessenger.Views
             }
             catch (Exception _ex)
             {
+                loadingCompleted = true;
+                loadingPanel.IsVisible = false;
                 await DisplayAlert("Hata", "Görev oluşturulken beklenmeyen bir hata oluştu! Lütfen daha sonra tekrar deneyin.", "Tamam");
 
                 isSaving = false;

@@ -63,6 +63,12 @@ namespace HappyMessenger.Views {
                         await DisplayAlert("", "Görevli başarıyla atandı!", "Tamam");
                         Navigation.RemovePage(this);
                     }
+                    else {
+                        loadingCompleted = true;
+                        loadingPanel.IsVisible = false;
+                        isSaving = false;
+                        await DisplayAlert("Hata", "Beklenmeyen bir hata oluştu! Lütfen daha sonra tekrar deneyin.", "Tamam");
+                    }
                 }
                 else {
                     isSaving = false;

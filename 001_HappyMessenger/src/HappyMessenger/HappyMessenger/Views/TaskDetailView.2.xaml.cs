@@ -24,6 +24,7 @@ namespace HappyMessenger.Views
         private object isRefreshingLock;
 
         private int currentTab;
+        private Action<AppTask> _currentTaskChanged;
         
         public TaskDetailView ()
         {
@@ -32,8 +33,8 @@ namespace HappyMessenger.Views
             isRefreshingLock = new object();
 	        InitializeComponent ();
             System.Threading.Tasks.Task.Run(() => RefreshTaskEmployee());
-            System.Threading.Tasks.Task.Run(() => SetAllAssignedContractors());
-            System.Threading.Tasks.Task.Run(() => _imageRefresh());
+            Device.BeginInvokeOnMainThread(() => SetAllAssignedContractors());
+            Device.BeginInvokeOnMainThread(() => _imageRefresh());
             System.Threading.Tasks.Task.Run(() => _dataRefresh());
 
             SetTabValues(TaskManager.CurrentTask);
@@ -50,13 +51,16 @@ namespace HappyMessenger.Views
 
         public async Task _dataRefresh()
         {
-            TaskManager.OnCurrentTaskChanged += value =>
+            TaskManager.OnCurrentTaskChanged += _currentTaskChanged = value =>
             {
                 if (TaskManager.CurrentTask == null) 
                     return;
 
-                SetTabValues(TaskManager.CurrentTask);
-                SetAllAssignedContractors();
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    SetTabValues(TaskManager.CurrentTask);
+                    SetAllAssignedContractors();
+                });
                 
             };
 
@@ -82,6 +86,19 @@ namespace HappyMessenger.Views
                 task = TaskManager.CurrentTask;
             
             UpdateCalendarStatusColor(task.StatusColor);
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            TaskManager.OnCurrentTaskChanged -= _currentTaskChanged;
+            TaskManager.OnCurrentTaskChanged += _currentTaskChanged;
+        }
+
+        protected override void OnDisappearing()
+        {
+            TaskManager.OnCurrentTaskChanged -= _currentTaskChanged;
+            base.OnDisappearing();
         }
 
         protected override void OnBindingContextChanged()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -21,6 +22,8 @@ namespace HappyMessengerLibrary.Controllers
     public class MessagesController : BaseController
     {
         public static string currentKey;
+        private static ConcurrentDictionary<string, IDisposable> conversionSubscriptions = new ConcurrentDictionary<string, IDisposable>();
+        private static IDisposable chatSubscription;
 
         public async void LoadMessages(ContentPage _pageReference, ListModel messageData, IRefreshable _refresableReference)
         {
@@ -49,13 +52,15 @@ namespace HappyMessengerLibrary.Controllers
             {
                 foreach (var m in await _client.Child(_userPhoneNumber + @"\Messages\" + (messageData.IsGroup == 0 ? messageData.PhoneNumber : messageData.ID.ToString()) + @"\Conversions").OnceAsync<MessagesModel>())
                 {
-                    if (_viewModelReference.List.Where(x => x.ID.ToString() == m.Key.ToString()).Count() == 0)
+                    bool isNew;
+                    lock (_viewModelReference.List) isNew = _viewModelReference.List.Where(x => x.ID.ToString() == m.Key.ToString()).Count() == 0;
+                    if (isNew)
                     {
                         m.Object.FromName = new ContactsController().getDisplayName(m.Object.From, 0, m.Object.FromName);
                         _sqlite.SaveItem(m.Object, true);
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                         {
-                            if (!_viewModelReference.List.Any(x => x.ID == m.Object.ID)) _viewModelReference.List.Add(m.Object);
+                            lock (_viewModelReference.List) if (!_viewModelReference.List.Any(x => x.ID == m.Object.ID)) _viewModelReference.List.Add(m.Object);
                             _refreshableReference.refresh();
                         });
                     }
@@ -70,7 +75,9 @@ namespace HappyMessengerLibrary.Controllers
                     }
                 }
 
-                _client.Child(_userPhoneNumber + @"\Messages\" + (messageData.IsGroup == 0 ? messageData.PhoneNumber : messageData.ID.ToString()) + @"\Conversions")
+                var key = messageData.IsGroup == 0 ? messageData.PhoneNumber : messageData.ID.ToString();
+                if (conversionSubscriptions.TryRemove(key, out var subscription)) subscription.Dispose();
+                conversionSubscriptions[key] = _client.Child(_userPhoneNumber + @"\Messages\" + key + @"\Conversions")
                .AsObservable<MessagesModel>()
                 .Subscribe(
                     onNext: v =>
@@ -78,7 +85,9 @@ namespace HappyMessengerLibrary.Controllers
                         if(v.EventType == FirebaseEventType.InsertOrUpdate)
                         {
                            
-                            if(_viewModelReference.List.Where(x => x.ID.ToString() == v.Key.ToString()).Count() == 0)
+                            bool isNew;
+                            lock (_viewModelReference.List) isNew = _viewModelReference.List.Where(x => x.ID.ToString() == v.Key.ToString()).Count() == 0;
+                            if(isNew)
                             {
                                 Task.Run(() => {
 
@@ -91,7 +100,7 @@ namespace HappyMessengerLibrary.Controllers
 
                                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                                     {
-                                        if (!_viewModelReference.List.Any(x => x.ID == v.Object.ID)) _viewModelReference.List.Add(v.Object);
+                                        lock (_viewModelReference.List) if (!_viewModelReference.List.Any(x => x.ID == v.Object.ID)) _viewModelReference.List.Add(v.Object);
                                     });
 
                                     if(Constants.CURRENTWINDOW == v.Object.Key)
@@ -143,7 +152,7 @@ namespace HappyMessengerLibrary.Controllers
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        _viewModelReference.List.Add(observableMessageData);
+                        lock (_viewModelReference.List) _viewModelReference.List.Add(observableMessageData);
                     });
                 }
 
@@ -272,7 +281,18 @@ namespace HappyMessengerLibrary.Controllers
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    var _observableMessageData = _viewModelReference?.List.Where(x => x.ID == messageData.ID).FirstOrDefault();
+
+                    if (_observableMessageData != null)
+                    {
+                        _observableMessageData.Status = 0;
+                    }
+                });
+            }
                
         }
 
@@ -361,7 +381,8 @@ namespace HappyMessengerLibrary.Controllers
         {
             Task.Run(() =>
             {
-                _client.Child(_userPhoneNumber + @"\Messages")
+                chatSubscription?.Dispose();
+                chatSubscription = _client.Child(_userPhoneNumber + @"\Messages")
                     .AsObservable<Dictionary<string, Dictionary<string, MessagesModel>>>()
                     .Subscribe(onNext: v =>
                     {
@@ -427,7 +448,7 @@ namespace HappyMessengerLibrary.Controllers
         {
             _sqlite.GetQueriedItems<MessagesModel>("DELETE FROM [Messages] WHERE ID = ?", new object[] { ID });
             _client.Child(_userPhoneNumber + @"\Messages\" + key + @"\Conversions\" + ID.ToString()).DeleteAsync();
-            _viewModelReference.List.Remove(_viewModelReference.List.Where(x => x.ID == ID).FirstOrDefault());
+            lock (_viewModelReference.List) _viewModelReference.List.Remove(_viewModelReference.List.Where(x => x.ID == ID).FirstOrDefault());
         }
 
         private int getUnreadedCount(string key)
