@@ -50,7 +50,8 @@ namespace HappyMessengerLibrary.Controllers
         {
             try
             {
-                foreach (var m in await _client.Child(_userPhoneNumber + @"\Messages\" + (messageData.IsGroup == 0 ? messageData.PhoneNumber : messageData.ID.ToString()) + @"\Conversions").OnceAsync<MessagesModel>())
+                var key = messageData.IsGroup == 0 ? messageData.PhoneNumber : messageData.ID.ToString();
+                foreach (var m in await _client.Child(_userPhoneNumber + @"\Messages\" + key + @"\Conversions").OnceAsync<MessagesModel>())
                 {
                     bool isNew;
                     lock (_viewModelReference.List) isNew = _viewModelReference.List.Where(x => x.ID.ToString() == m.Key.ToString()).Count() == 0;
@@ -75,7 +76,6 @@ namespace HappyMessengerLibrary.Controllers
                     }
                 }
 
-                var key = messageData.IsGroup == 0 ? messageData.PhoneNumber : messageData.ID.ToString();
                 if (conversionSubscriptions.TryRemove(key, out var subscription)) subscription.Dispose();
                 conversionSubscriptions[key] = _client.Child(_userPhoneNumber + @"\Messages\" + key + @"\Conversions")
                .AsObservable<MessagesModel>()
