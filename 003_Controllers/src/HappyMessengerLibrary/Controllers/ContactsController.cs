@@ -1,4 +1,3 @@
-using Firebase.Xamarin.Database;
 using Firebase.Xamarin.Database.Query;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;

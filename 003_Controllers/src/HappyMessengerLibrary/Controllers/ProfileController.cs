@@ -1,6 +1,4 @@
-using System;
 using System.Threading.Tasks;
-using Firebase.Xamarin.Database.Query;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;

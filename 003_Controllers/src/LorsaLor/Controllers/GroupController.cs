@@ -1,5 +1,4 @@
 using Firebase.Xamarin.Database;
-using Firebase.Xamarin.Database.Query;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.ViewModels;
