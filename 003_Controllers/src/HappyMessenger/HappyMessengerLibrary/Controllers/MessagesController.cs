@@ -19,10 +19,10 @@ namespace HappyMessengerLibrary.Controllers
     public class MessagesController : BaseController
     {
         public static string currentKey;
-        private static ConcurrentDictionary<string, IDisposable> conversionSubscriptions = new ConcurrentDictionary<string, IDisposable>();
+        private static ConcurrentDictionary<string, IDisposable> conversationSubscriptions = new ConcurrentDictionary<string, IDisposable>();
         private static IDisposable chatSubscription;
 
-        public async void LoadMessages(ContentPage _pageReference, ListModel messageData, IRefreshable _refresableReference)
+        public async void LoadMessages(ContentPage _pageReference, ListModel messageData, IRefreshable _refreshableReference)
         {
             await Task.Run(() =>
             {
@@ -36,10 +36,10 @@ namespace HappyMessengerLibrary.Controllers
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     _pageReference.BindingContext = viewModel;
-                    _refresableReference.refresh();
+                    _refreshableReference.refresh();
                 });
 
-                Task.Run(() => { syncMessages(viewModel, messageData, _refresableReference); });
+                Task.Run(() => { syncMessages(viewModel, messageData, _refreshableReference); });
             });
         }
 
@@ -73,8 +73,8 @@ namespace HappyMessengerLibrary.Controllers
                     }
                 }
 
-                if (conversionSubscriptions.TryRemove(key, out var subscription)) subscription.Dispose();
-                conversionSubscriptions[key] = _client.Child(_userPhoneNumber + @"\Messages\" + key + @"\Conversions")
+                if (conversationSubscriptions.TryRemove(key, out var subscription)) subscription.Dispose();
+                conversationSubscriptions[key] = _client.Child(_userPhoneNumber + @"\Messages\" + key + @"\Conversions")
                .AsObservable<MessagesModel>()
                 .Subscribe(
                     onNext: v =>
@@ -233,11 +233,11 @@ namespace HappyMessengerLibrary.Controllers
                 else
                 { 
 
-                    var groups = await _client.Child(@"Groups\" + messageData.GroupID + @"\GroupMembers").OnceAsync<GroupMembersModel>();
+                    var members = await _client.Child(@"Groups\" + messageData.GroupID + @"\GroupMembers").OnceAsync<GroupMembersModel>();
 
-                    if(groups.Where(x => x.Object.PhoneNumber == _userPhoneNumber).Count() > 0)
+                    if(members.Where(x => x.Object.PhoneNumber == _userPhoneNumber).Count() > 0)
                     {
-                        foreach (var m in groups)
+                        foreach (var m in members)
                         {
                             if (m.Object.PhoneNumber != _userPhoneNumber)
                             {
@@ -386,24 +386,24 @@ namespace HappyMessengerLibrary.Controllers
                         if (v.EventType == FirebaseEventType.InsertOrUpdate)
                         {
 
-                            int c = 0;
+                            int newCount = 0;
 
-                            foreach (var i in v.Object)
+                            foreach (var conversation in v.Object)
                             {
-                                foreach (var n in i.Value)
+                                foreach (var message in conversation.Value)
                                 {
-                                    if (_sqlite.GetQueriedItems<MessagesModel>("SELECT * FROM [Messages] WHERE ID = ?", new[] { n.Value.ID.ToString() }).Count == 0)
+                                    if (_sqlite.GetQueriedItems<MessagesModel>("SELECT * FROM [Messages] WHERE ID = ?", new[] { message.Value.ID.ToString() }).Count == 0)
                                     {
-                                        n.Value.FromName = new ContactsController().getDisplayName(n.Value.From, 0, n.Value.FromName);
+                                        message.Value.FromName = new ContactsController().getDisplayName(message.Value.From, 0, message.Value.FromName);
 
-                                        _sqlite.SaveItem(n.Value, true);
+                                        _sqlite.SaveItem(message.Value, true);
 
-                                        c++;
+                                        newCount++;
                                     }
                                 }
                             }
 
-                            if (c > 0)
+                            if (newCount > 0)
                             {
                                 Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                                 {
