@@ -1,4 +1,5 @@
 using Firebase.Xamarin.Database.Query;
+using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.ViewModels;
@@ -22,11 +23,11 @@ namespace HappyMessengerLibrary.Controllers
                 ContactsViewModel viewModel = new ContactsViewModel();
                 ObservableCollection<ListModel> list = new ObservableCollection<ListModel>();
                 List<ContactsModel> chats = _sqlite.GetItems<ContactsModel>();
-                list = new ObservableCollection<ListModel>(chats.Select(x => new ListModel { Title = x.DisplayName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.PhoneNumber), IsGroup = 0, PhoneNumber = x.PhoneNumber, Summary = x.Status, Readed = true }).ToList());
+                list = new ObservableCollection<ListModel>(chats.Select(x => new ListModel { Title = x.DisplayName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.PhoneNumber), IsGroup = Constants.ISNOTGROUP, PhoneNumber = x.PhoneNumber, Summary = x.Status, Readed = true }).ToList());
                 if (includeGroups)
                 {
                     List<GroupsModel> groups = _sqlite.GetItems<GroupsModel>();
-                    list = new ObservableCollection<ListModel>(list.Concat(new ObservableCollection<ListModel>(groups.Select(x => new ListModel { Title = x.GroupName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.ID.ToString()), IsGroup = 1, PhoneNumber = null, ID = x.ID, Summary = "", Readed = true }))).AsEnumerable());
+                    list = new ObservableCollection<ListModel>(list.Concat(new ObservableCollection<ListModel>(groups.Select(x => new ListModel { Title = x.GroupName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.ID.ToString()), IsGroup = Constants.ISGROUP, PhoneNumber = null, ID = x.ID, Summary = "", Readed = true }))).AsEnumerable());
                 }
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -54,7 +55,7 @@ namespace HappyMessengerLibrary.Controllers
                             {
                                 if (observableReference.Where(x => x.PhoneNumber == item.Key).Count() == 0)
                                 {
-                                    observableReference.Add(new ListModel { Title = phoneContacts.Where(x => x.PhoneNumber == item.Key).FirstOrDefault().DisplayName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(item.Object.PhoneNumber), IsGroup = 0, PhoneNumber = item.Object.PhoneNumber, Summary = item.Object.Status, Readed = true });
+                                    observableReference.Add(new ListModel { Title = phoneContacts.Where(x => x.PhoneNumber == item.Key).FirstOrDefault().DisplayName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(item.Object.PhoneNumber), IsGroup = Constants.ISNOTGROUP, PhoneNumber = item.Object.PhoneNumber, Summary = item.Object.Status, Readed = true });
                                 }
                             });
                             item.Object.DisplayName = phoneContacts.Where(x => x.PhoneNumber == item.Key).FirstOrDefault().DisplayName;
@@ -74,7 +75,7 @@ namespace HappyMessengerLibrary.Controllers
                             {
                                 if (observableReference.Where(x => x.ID.ToString() == group.Key.ToString()).Count() == 0)
                                 {
-                                    observableReference.Add(new ListModel { Title = group.Object.GroupName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(group.Object.ID.ToString()), IsGroup = 1, PhoneNumber = null, ID = group.Object.ID, Summary = null, Readed = true });
+                                    observableReference.Add(new ListModel { Title = group.Object.GroupName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(group.Object.ID.ToString()), IsGroup = Constants.ISGROUP, PhoneNumber = null, ID = group.Object.ID, Summary = null, Readed = true });
                                 }
                             });
                             var members = (await _client.Child("Groups" + "\\" + group.Object.ID.ToString() + "\\" + "GroupMembers").OnceAsync<GroupMembersModel>()).ToList();
@@ -98,7 +99,7 @@ namespace HappyMessengerLibrary.Controllers
             {
                 List<ContactsModel> sqlResult;
                 string displayName;
-                if (isGroup == 0)
+                if (isGroup == Constants.ISNOTGROUP)
                 {
                     sqlResult = _sqlite.GetQueriedItems<ContactsModel>("SELECT * FROM Contacts WHERE PhoneNumber = ?", key);
                     if (sqlResult.Count > 0)
@@ -126,7 +127,7 @@ namespace HappyMessengerLibrary.Controllers
             }
             catch
             {
-                return isGroup == 0 ? profileName : "Grup";
+                return isGroup == Constants.ISNOTGROUP ? profileName : "Grup";
             }
         }
         public List<ListModel> GetContactsExpectMe()

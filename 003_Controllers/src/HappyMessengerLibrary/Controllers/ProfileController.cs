@@ -61,7 +61,7 @@ namespace HappyMessengerLibrary.Controllers
 
             profile = profile ?? new ProfileModel { PhoneNumber = phoneNumber, DisplayName = isMe ? _userName : phoneNumber };
             if (!isMe)
-                profile.DisplayName = new ContactsController().getDisplayName(phoneNumber, 0, profile.DisplayName);
+                profile.DisplayName = new ContactsController().getDisplayName(phoneNumber, Constants.ISNOTGROUP, profile.DisplayName);
             return profile;
         }
 

@@ -1,4 +1,5 @@
 using Firebase.Xamarin.Database;
+using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.ViewModels;
@@ -107,7 +108,7 @@ namespace HappyMessengerLibrary.Controllers
                 {
                     members.Add(new ListModel()
                     {
-                        Title = new ContactsController().getDisplayName(x.Object.PhoneNumber, 0, x.Object.DisplayName),
+                        Title = new ContactsController().getDisplayName(x.Object.PhoneNumber, Constants.ISNOTGROUP, x.Object.DisplayName),
                         Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.Object.PhoneNumber),
                         Summary = x.Object.PhoneNumber,
                     });
@@ -190,7 +191,7 @@ namespace HappyMessengerLibrary.Controllers
                         ID = Guid.NewGuid(),
                         ImageFile = null,
                         IsAudio = false,
-                        IsGroup = 1,
+                        IsGroup = Constants.ISGROUP,
                         IsImage = false,
                         IsLocation = false,
                         IsMe = false,
@@ -236,7 +237,7 @@ namespace HappyMessengerLibrary.Controllers
                             ID = Guid.NewGuid(),
                             ImageFile = null,
                             IsAudio = false,
-                            IsGroup = 1,
+                            IsGroup = Constants.ISGROUP,
                             IsImage = false,
                             IsLocation = false,
                             IsMe = false,
@@ -282,7 +283,7 @@ namespace HappyMessengerLibrary.Controllers
                 {
                     Title = x.DisplayName,
                     Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.PhoneNumber),
-                    IsGroup = 0,
+                    IsGroup = Constants.ISNOTGROUP,
                     PhoneNumber = x.PhoneNumber,
                     Summary = x.Status,
                     Readed = true
@@ -339,7 +340,7 @@ namespace HappyMessengerLibrary.Controllers
                         ID = Guid.NewGuid(),
                         ImageFile = null,
                         IsAudio = false,
-                        IsGroup = 1,
+                        IsGroup = Constants.ISGROUP,
                         IsImage = false,
                         IsLocation = false,
                         IsMe = false,
@@ -368,7 +369,7 @@ namespace HappyMessengerLibrary.Controllers
                         messageData.ID = Guid.NewGuid();
                         messageData.ImageFile = null;
                         messageData.IsAudio = false;
-                        messageData.IsGroup = 1;
+                        messageData.IsGroup = Constants.ISGROUP;
                         messageData.IsImage = false;
                         messageData.IsLocation = false;
                         messageData.IsVideo = false;

@@ -47,14 +47,14 @@ namespace HappyMessengerLibrary.Controllers
         {
             try
             {
-                var key = messageData.IsGroup == 0 ? messageData.PhoneNumber : messageData.ID.ToString();
+                var key = messageData.IsGroup == Constants.ISNOTGROUP ? messageData.PhoneNumber : messageData.ID.ToString();
                 foreach (var m in await _client.Child(_userPhoneNumber + @"\Messages\" + key + @"\Conversions").OnceAsync<MessagesModel>())
                 {
                     bool isNew;
                     lock (_viewModelReference.List) isNew = _viewModelReference.List.Where(x => x.ID.ToString() == m.Key.ToString()).Count() == 0;
                     if (isNew)
                     {
-                        m.Object.FromName = new ContactsController().getDisplayName(m.Object.From, 0, m.Object.FromName);
+                        m.Object.FromName = new ContactsController().getDisplayName(m.Object.From, Constants.ISNOTGROUP, m.Object.FromName);
                         _sqlite.SaveItem(m.Object, true);
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                         {
@@ -93,7 +93,7 @@ namespace HappyMessengerLibrary.Controllers
                                         v.Object.Readed = true;
                                     }
 
-                                    v.Object.FromName =  new ContactsController().getDisplayName(v.Object.From, 0, v.Object.FromName);
+                                    v.Object.FromName =  new ContactsController().getDisplayName(v.Object.From, Constants.ISNOTGROUP, v.Object.FromName);
 
                                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                                     {
@@ -159,17 +159,17 @@ namespace HappyMessengerLibrary.Controllers
                 }
 
                 messageData.IsMe = true;
-                messageData.Key = messageData.IsGroup == 0 ? messageData.To : messageData.GroupID.ToString();
+                messageData.Key = messageData.IsGroup == Constants.ISNOTGROUP ? messageData.To : messageData.GroupID.ToString();
                 messageData.Status = 0;
 
                 _sqlite.SaveItem(messageData, true);
 
                 messageData.Status = 1;
 
-                await _client.Child(_userPhoneNumber + @"\Messages\" + (messageData.IsGroup == 0 ? messageData.To : messageData.GroupID.ToString()) + @"\Conversions\" + messageData.ID.ToString()).PutAsync(messageData);
+                await _client.Child(_userPhoneNumber + @"\Messages\" + (messageData.IsGroup == Constants.ISNOTGROUP ? messageData.To : messageData.GroupID.ToString()) + @"\Conversions\" + messageData.ID.ToString()).PutAsync(messageData);
 
                 messageData = JsonConvert.DeserializeObject<MessagesModel>(JsonConvert.SerializeObject(messageData));
-                if(messageData.IsGroup == 0)
+                if(messageData.IsGroup == Constants.ISNOTGROUP)
                 {
 
                     messageData.IsMe = false;
@@ -254,7 +254,7 @@ namespace HappyMessengerLibrary.Controllers
                                     From = _userPhoneNumber,
                                     FromName = _userName,
                                     GroupID = messageData.GroupID.ToString(),
-                                    GroupName = new ContactsController().getDisplayName(messageData.GroupID.ToString(), 1, "Grup"),
+                                    GroupName = new ContactsController().getDisplayName(messageData.GroupID.ToString(), Constants.ISGROUP, "Grup"),
                                     ImageFile = messageData.ImageFile,
                                     IsAudio = messageData.IsAudio.ToString(),
                                     IsGroup = messageData.IsGroup.ToString(),
@@ -328,7 +328,7 @@ namespace HappyMessengerLibrary.Controllers
                     Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.Key),
                     IsGroup = x.IsGroup,
                     OrderDate = x.Date,
-                    PhoneNumber = x.IsGroup == 0 ? x.Key : null,
+                    PhoneNumber = x.IsGroup == Constants.ISNOTGROUP ? x.Key : null,
                     Readed = getUnreadedCount(x.Key) > 0,
                     ReadedCount = getUnreadedCount(x.Key),
                     Selected = false,
@@ -394,7 +394,7 @@ namespace HappyMessengerLibrary.Controllers
                                 {
                                     if (_sqlite.GetQueriedItems<MessagesModel>("SELECT * FROM [Messages] WHERE ID = ?", new[] { message.Value.ID.ToString() }).Count == 0)
                                     {
-                                        message.Value.FromName = new ContactsController().getDisplayName(message.Value.From, 0, message.Value.FromName);
+                                        message.Value.FromName = new ContactsController().getDisplayName(message.Value.From, Constants.ISNOTGROUP, message.Value.FromName);
 
                                         _sqlite.SaveItem(message.Value, true);
 
@@ -425,12 +425,12 @@ namespace HappyMessengerLibrary.Controllers
                     Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.Key),
                     IsGroup = x.IsGroup,
                     OrderDate = x.Date,
-                    PhoneNumber = x.IsGroup == 0 ? x.Key : null,
+                    PhoneNumber = x.IsGroup == Constants.ISNOTGROUP ? x.Key : null,
                     Readed = false,
                     ReadedCount = 0,
                     Selected = false,
                     Summary = getSummary(x.IsImage, x.IsAudio, x.IsLocation, x.IsVideo, x.Message),
-                    Title = new ContactsController().getDisplayName(x.Key, x.IsGroup, x.IsGroup == 0 ? x.FromName : "Grup")
+                    Title = new ContactsController().getDisplayName(x.Key, x.IsGroup, x.IsGroup == Constants.ISNOTGROUP ? x.FromName : "Grup")
                 }));
         }
 
