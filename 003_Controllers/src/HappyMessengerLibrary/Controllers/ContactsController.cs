@@ -22,8 +22,8 @@ namespace HappyMessengerLibrary.Controllers
             {
                 ContactsViewModel viewModel = new ContactsViewModel();
                 ObservableCollection<ListModel> list = new ObservableCollection<ListModel>();
-                List<ContactsModel> chats = _sqlite.GetItems<ContactsModel>();
-                list = new ObservableCollection<ListModel>(chats.Select(x => new ListModel { Title = x.DisplayName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.PhoneNumber), IsGroup = Constants.ISNOTGROUP, PhoneNumber = x.PhoneNumber, Summary = x.Status, Readed = true }).ToList());
+                List<ContactsModel> contacts = _sqlite.GetItems<ContactsModel>();
+                list = new ObservableCollection<ListModel>(contacts.Select(x => new ListModel { Title = x.DisplayName, Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.PhoneNumber), IsGroup = Constants.ISNOTGROUP, PhoneNumber = x.PhoneNumber, Summary = x.Status, Readed = true }).ToList());
                 if (includeGroups)
                 {
                     List<GroupsModel> groups = _sqlite.GetItems<GroupsModel>();
@@ -113,10 +113,10 @@ namespace HappyMessengerLibrary.Controllers
                 }
                 else
                 {
-                    List<GroupsModel> sqlResult2 = _sqlite.GetQueriedItems<GroupsModel>("SELECT * FROM Groups WHERE ID = ?", Guid.Parse(key));
-                    if (sqlResult2.Count > 0)
+                    List<GroupsModel> groupResult = _sqlite.GetQueriedItems<GroupsModel>("SELECT * FROM Groups WHERE ID = ?", Guid.Parse(key));
+                    if (groupResult.Count > 0)
                     {
-                        displayName = sqlResult2[0].GroupName;
+                        displayName = groupResult[0].GroupName;
                     }
                     else
                     {
@@ -134,8 +134,8 @@ namespace HappyMessengerLibrary.Controllers
         {
             List<ListModel> result = new List<ListModel>();
             result.Add(new ListModel { PhoneNumber = _userPhoneNumber, Title = _userName });
-            List<ContactsModel> chats = _sqlite.GetItems<ContactsModel>();
-            result.AddRange(chats.Select(x => new ListModel { PhoneNumber = x.PhoneNumber, Title = x.DisplayName }));
+            List<ContactsModel> contacts = _sqlite.GetItems<ContactsModel>();
+            result.AddRange(contacts.Select(x => new ListModel { PhoneNumber = x.PhoneNumber, Title = x.DisplayName }));
             return result;
         }
         public async Task<bool> IsDisabled(string phoneNumber)
