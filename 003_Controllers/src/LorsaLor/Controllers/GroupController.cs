@@ -88,9 +88,9 @@ namespace HappyMessengerLibrary.Controllers
 
         public GroupsModel GetGroup(Guid groupID)
         {
-            List<GroupsModel> group = _sqlite.GetQueriedItems<GroupsModel>("SELECT * FROM [Groups] WHERE ID = ?", groupID);
-            if (group != null)
-                return group.FirstOrDefault<GroupsModel>();
+            List<GroupsModel> groups = _sqlite.GetQueriedItems<GroupsModel>("SELECT * FROM [Groups] WHERE ID = ?", groupID);
+            if (groups != null)
+                return groups.FirstOrDefault<GroupsModel>();
             return null;
         }
 
@@ -104,13 +104,13 @@ namespace HappyMessengerLibrary.Controllers
                 var allMembers = await _client
                     .Child("Groups\\" + groupID.ToString() + "\\GroupMembers")
                     .OnceAsync<GroupMembersModel>();
-                foreach (var x in allMembers)
+                foreach (var member in allMembers)
                 {
                     members.Add(new ListModel()
                     {
-                        Title = new ContactsController().getDisplayName(x.Object.PhoneNumber, Constants.ISNOTGROUP, x.Object.DisplayName),
-                        Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.Object.PhoneNumber),
-                        Summary = x.Object.PhoneNumber,
+                        Title = new ContactsController().getDisplayName(member.Object.PhoneNumber, Constants.ISNOTGROUP, member.Object.DisplayName),
+                        Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(member.Object.PhoneNumber),
+                        Summary = member.Object.PhoneNumber,
                     });
                 }
             }
@@ -177,9 +177,9 @@ namespace HappyMessengerLibrary.Controllers
                     await _client.Child(phoneNumber + "\\Groups\\" + groupID.ToString()).DeleteAsync();
                     await _client.Child("Groups\\" + groupID.ToString() + "\\GroupMembers\\" + phoneNumber).DeleteAsync();
 
-                    var member = _sqlite.GetQueriedItems<GroupMembersModel>("SELECT * FROM GroupMembers WHERE GroupID = ? AND PhoneNumber = ?", groupID, phoneNumber);
-                    if (member.Count > 0)
-                        _sqlite.DeleteItem(member.FirstOrDefault<GroupMembersModel>());
+                    var members = _sqlite.GetQueriedItems<GroupMembersModel>("SELECT * FROM GroupMembers WHERE GroupID = ? AND PhoneNumber = ?", groupID, phoneNumber);
+                    if (members.Count > 0)
+                        _sqlite.DeleteItem(members.FirstOrDefault<GroupMembersModel>());
 
                     MessagesModel data = new MessagesModel()
                     {
