@@ -138,7 +138,7 @@ namespace HappyMessengerLibrary.Controllers
     {
       try
       {
-        ObservableCollection<ListModel> l = new ObservableCollection<ListModel>();
+        ObservableCollection<ListModel> items = new ObservableCollection<ListModel>();
         CommonViewModel viewModel = new CommonViewModel();
         var list = await _getFromSQLite();
 
@@ -146,7 +146,7 @@ namespace HappyMessengerLibrary.Controllers
         {
           foreach (TasksModel model in list)
           {
-            l.Add(new ListModel()
+            items.Add(new ListModel()
             {
               ID = model.ID,
               Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(model.Assigner),
@@ -163,7 +163,7 @@ namespace HappyMessengerLibrary.Controllers
 
         Device.BeginInvokeOnMainThread(() =>
         {
-          viewModel.List = new ObservableCollection<ListModel>(l.OrderByDescending(x => x.OrderDate));
+          viewModel.List = new ObservableCollection<ListModel>(items.OrderByDescending(x => x.OrderDate));
           _pageReference.BindingContext = viewModel;
         });
 
@@ -338,7 +338,7 @@ namespace HappyMessengerLibrary.Controllers
     {
       try
       {
-        List<TasksModel> l = new List<TasksModel>();
+        List<TasksModel> tasks = new List<TasksModel>();
         var models = _sqlite.GetItems<TaskDBModel>();
 
         foreach (TaskDBModel model in models)
@@ -346,11 +346,11 @@ namespace HappyMessengerLibrary.Controllers
           if (model.JSON != null && model.JSON != "null")
           {
             var task = JsonConvert.DeserializeObject<TasksModel>(model.JSON);
-            l.Add(task);
+            tasks.Add(task);
           }
         }
 
-        return l;
+        return tasks;
       }
       catch
       {
