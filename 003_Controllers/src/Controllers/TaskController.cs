@@ -176,9 +176,9 @@ namespace HappyMessengerLibrary.Controllers
     {
       try
       {
-        var value = await _client.Child(_userPhoneNumber + "\\Tasks").OnceAsync<TaskInfoModel>();
+        var tasks = await _client.Child(_userPhoneNumber + "\\Tasks").OnceAsync<TaskInfoModel>();
 
-        foreach (var task in value)
+        foreach (var task in tasks)
         {
           var model = await _client.Child("Tasks\\" + task.Key).OnceSingleAsync<TasksModel>();
 
@@ -362,10 +362,10 @@ namespace HappyMessengerLibrary.Controllers
     {
       try
       {
-        var model = _sqlite.GetQueriedItems<TaskDBModel>("SELECT * FROM TaskDB WHERE ID = ?", ID);
+        var models = _sqlite.GetQueriedItems<TaskDBModel>("SELECT * FROM TaskDB WHERE ID = ?", ID);
 
-        if (model != null && model.FirstOrDefault() != null)
-          return JsonConvert.DeserializeObject<TasksModel>(model.FirstOrDefault().JSON);
+        if (models != null && models.FirstOrDefault() != null)
+          return JsonConvert.DeserializeObject<TasksModel>(models.FirstOrDefault().JSON);
         else
           return null;
       }
