@@ -1,5 +1,5 @@
 using Firebase.Xamarin.Database;
-using Firebase.Xamarin.Database.Query;
+using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.ViewModels;
@@ -88,9 +88,9 @@ namespace HappyMessengerLibrary.Controllers
 
         public GroupsModel GetGroup(Guid groupID)
         {
-            List<GroupsModel> group = _sqlite.GetQueriedItems<GroupsModel>("SELECT * FROM [Groups] WHERE ID = ?", groupID);
-            if (group != null)
-                return group.FirstOrDefault<GroupsModel>();
+            List<GroupsModel> groups = _sqlite.GetQueriedItems<GroupsModel>("SELECT * FROM [Groups] WHERE ID = ?", groupID);
+            if (groups != null)
+                return groups.FirstOrDefault<GroupsModel>();
             return null;
         }
 
@@ -104,13 +104,13 @@ namespace HappyMessengerLibrary.Controllers
                 var allMembers = await _client
                     .Child("Groups\\" + groupID.ToString() + "\\GroupMembers")
                     .OnceAsync<GroupMembersModel>();
-                foreach (var x in allMembers)
+                foreach (var member in allMembers)
                 {
                     members.Add(new ListModel()
                     {
-                        Title = new ContactsController().getDisplayName(x.Object.PhoneNumber, 0, x.Object.DisplayName),
-                        Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.Object.PhoneNumber),
-                        Summary = x.Object.PhoneNumber,
+                        Title = new ContactsController().getDisplayName(member.Object.PhoneNumber, Constants.ISNOTGROUP, member.Object.DisplayName),
+                        Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(member.Object.PhoneNumber),
+                        Summary = member.Object.PhoneNumber,
                     });
                 }
             }
@@ -177,9 +177,9 @@ namespace HappyMessengerLibrary.Controllers
                     await _client.Child(phoneNumber + "\\Groups\\" + groupID.ToString()).DeleteAsync();
                     await _client.Child("Groups\\" + groupID.ToString() + "\\GroupMembers\\" + phoneNumber).DeleteAsync();
 
-                    var member = _sqlite.GetQueriedItems<GroupMembersModel>("SELECT * FROM GroupMembers WHERE GroupID = ? AND PhoneNumber = ?", groupID, phoneNumber);
-                    if (member.Count > 0)
-                        _sqlite.DeleteItem(member.FirstOrDefault<GroupMembersModel>());
+                    var members = _sqlite.GetQueriedItems<GroupMembersModel>("SELECT * FROM GroupMembers WHERE GroupID = ? AND PhoneNumber = ?", groupID, phoneNumber);
+                    if (members.Count > 0)
+                        _sqlite.DeleteItem(members.FirstOrDefault<GroupMembersModel>());
 
                     MessagesModel data = new MessagesModel()
                     {
@@ -191,7 +191,7 @@ namespace HappyMessengerLibrary.Controllers
                         ID = Guid.NewGuid(),
                         ImageFile = null,
                         IsAudio = false,
-                        IsGroup = 1,
+                        IsGroup = Constants.ISGROUP,
                         IsImage = false,
                         IsLocation = false,
                         IsMe = false,
@@ -237,7 +237,7 @@ namespace HappyMessengerLibrary.Controllers
                             ID = Guid.NewGuid(),
                             ImageFile = null,
                             IsAudio = false,
-                            IsGroup = 1,
+                            IsGroup = Constants.ISGROUP,
                             IsImage = false,
                             IsLocation = false,
                             IsMe = false,
@@ -283,7 +283,7 @@ namespace HappyMessengerLibrary.Controllers
                 {
                     Title = x.DisplayName,
                     Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.PhoneNumber),
-                    IsGroup = 0,
+                    IsGroup = Constants.ISNOTGROUP,
                     PhoneNumber = x.PhoneNumber,
                     Summary = x.Status,
                     Readed = true
@@ -340,7 +340,7 @@ namespace HappyMessengerLibrary.Controllers
                         ID = Guid.NewGuid(),
                         ImageFile = null,
                         IsAudio = false,
-                        IsGroup = 1,
+                        IsGroup = Constants.ISGROUP,
                         IsImage = false,
                         IsLocation = false,
                         IsMe = false,
@@ -369,7 +369,7 @@ namespace HappyMessengerLibrary.Controllers
                         messageData.ID = Guid.NewGuid();
                         messageData.ImageFile = null;
                         messageData.IsAudio = false;
-                        messageData.IsGroup = 1;
+                        messageData.IsGroup = Constants.ISGROUP;
                         messageData.IsImage = false;
                         messageData.IsLocation = false;
                         messageData.IsVideo = false;

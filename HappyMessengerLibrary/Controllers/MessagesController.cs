@@ -3,10 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
-using Firebase.Xamarin.Database;
 using Firebase.Xamarin.Database.Query;
 using Firebase.Xamarin.Database.Streaming;
 using HappyMessengerLibrary.Base;
@@ -22,10 +19,10 @@ namespace HappyMessengerLibrary.Controllers
     public class MessagesController : BaseController
     {
         public static string currentKey;
-        private static ConcurrentDictionary<string, IDisposable> conversionSubscriptions = new ConcurrentDictionary<string, IDisposable>();
+        private static ConcurrentDictionary<string, IDisposable> conversationSubscriptions = new ConcurrentDictionary<string, IDisposable>();
         private static IDisposable chatSubscription;
 
-        public async void LoadMessages(ContentPage _pageReference, ListModel messageData, IRefreshable _refresableReference)
+        public async void LoadMessages(ContentPage _pageReference, ListModel messageData, IRefreshable _refreshableReference)
         {
             await Task.Run(() =>
             {
@@ -39,10 +36,10 @@ namespace HappyMessengerLibrary.Controllers
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     _pageReference.BindingContext = viewModel;
-                    _refresableReference.refresh();
+                    _refreshableReference.refresh();
                 });
 
-                Task.Run(() => { syncMessages(viewModel, messageData, _refresableReference); });
+                Task.Run(() => { syncMessages(viewModel, messageData, _refreshableReference); });
             });
         }
 
@@ -50,14 +47,14 @@ namespace HappyMessengerLibrary.Controllers
         {
             try
             {
-                var key = messageData.IsGroup == 0 ? messageData.PhoneNumber : messageData.ID.ToString();
+                var key = messageData.IsGroup == Constants.ISNOTGROUP ? messageData.PhoneNumber : messageData.ID.ToString();
                 foreach (var m in await _client.Child(_userPhoneNumber + @"\Messages\" + key + @"\Conversions").OnceAsync<MessagesModel>())
                 {
                     bool isNew;
                     lock (_viewModelReference.List) isNew = _viewModelReference.List.Where(x => x.ID.ToString() == m.Key.ToString()).Count() == 0;
                     if (isNew)
                     {
-                        m.Object.FromName = new ContactsController().getDisplayName(m.Object.From, 0, m.Object.FromName);
+                        m.Object.FromName = new ContactsController().getDisplayName(m.Object.From, Constants.ISNOTGROUP, m.Object.FromName);
                         _sqlite.SaveItem(m.Object, true);
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                         {
@@ -76,8 +73,8 @@ namespace HappyMessengerLibrary.Controllers
                     }
                 }
 
-                if (conversionSubscriptions.TryRemove(key, out var subscription)) subscription.Dispose();
-                conversionSubscriptions[key] = _client.Child(_userPhoneNumber + @"\Messages\" + key + @"\Conversions")
+                if (conversationSubscriptions.TryRemove(key, out var subscription)) subscription.Dispose();
+                conversationSubscriptions[key] = _client.Child(_userPhoneNumber + @"\Messages\" + key + @"\Conversions")
                .AsObservable<MessagesModel>()
                 .Subscribe(
                     onNext: v =>
@@ -96,7 +93,7 @@ namespace HappyMessengerLibrary.Controllers
                                         v.Object.Readed = true;
                                     }
 
-                                    v.Object.FromName =  new ContactsController().getDisplayName(v.Object.From, 0, v.Object.FromName);
+                                    v.Object.FromName =  new ContactsController().getDisplayName(v.Object.From, Constants.ISNOTGROUP, v.Object.FromName);
 
                                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                                     {
@@ -162,17 +159,17 @@ namespace HappyMessengerLibrary.Controllers
                 }
 
                 messageData.IsMe = true;
-                messageData.Key = messageData.IsGroup == 0 ? messageData.To : messageData.GroupID.ToString();
+                messageData.Key = messageData.IsGroup == Constants.ISNOTGROUP ? messageData.To : messageData.GroupID.ToString();
                 messageData.Status = 0;
 
                 _sqlite.SaveItem(messageData, true);
 
                 messageData.Status = 1;
 
-                await _client.Child(_userPhoneNumber + @"\Messages\" + (messageData.IsGroup == 0 ? messageData.To : messageData.GroupID.ToString()) + @"\Conversions\" + messageData.ID.ToString()).PutAsync(messageData);
+                await _client.Child(_userPhoneNumber + @"\Messages\" + (messageData.IsGroup == Constants.ISNOTGROUP ? messageData.To : messageData.GroupID.ToString()) + @"\Conversions\" + messageData.ID.ToString()).PutAsync(messageData);
 
                 messageData = JsonConvert.DeserializeObject<MessagesModel>(JsonConvert.SerializeObject(messageData));
-                if(messageData.IsGroup == 0)
+                if(messageData.IsGroup == Constants.ISNOTGROUP)
                 {
 
                     messageData.IsMe = false;
@@ -236,11 +233,11 @@ namespace HappyMessengerLibrary.Controllers
                 else
                 { 
 
-                    var groups = await _client.Child(@"Groups\" + messageData.GroupID + @"\GroupMembers").OnceAsync<GroupMembersModel>();
+                    var members = await _client.Child(@"Groups\" + messageData.GroupID + @"\GroupMembers").OnceAsync<GroupMembersModel>();
 
-                    if(groups.Where(x => x.Object.PhoneNumber == _userPhoneNumber).Count() > 0)
+                    if(members.Where(x => x.Object.PhoneNumber == _userPhoneNumber).Count() > 0)
                     {
-                        foreach (var m in groups)
+                        foreach (var m in members)
                         {
                             if (m.Object.PhoneNumber != _userPhoneNumber)
                             {
@@ -257,7 +254,7 @@ namespace HappyMessengerLibrary.Controllers
                                     From = _userPhoneNumber,
                                     FromName = _userName,
                                     GroupID = messageData.GroupID.ToString(),
-                                    GroupName = new ContactsController().getDisplayName(messageData.GroupID.ToString(), 1, "Grup"),
+                                    GroupName = new ContactsController().getDisplayName(messageData.GroupID.ToString(), Constants.ISGROUP, "Grup"),
                                     ImageFile = messageData.ImageFile,
                                     IsAudio = messageData.IsAudio.ToString(),
                                     IsGroup = messageData.IsGroup.ToString(),
@@ -331,7 +328,7 @@ namespace HappyMessengerLibrary.Controllers
                     Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.Key),
                     IsGroup = x.IsGroup,
                     OrderDate = x.Date,
-                    PhoneNumber = x.IsGroup == 0 ? x.Key : null,
+                    PhoneNumber = x.IsGroup == Constants.ISNOTGROUP ? x.Key : null,
                     Readed = getUnreadedCount(x.Key) > 0,
                     ReadedCount = getUnreadedCount(x.Key),
                     Selected = false,
@@ -389,24 +386,24 @@ namespace HappyMessengerLibrary.Controllers
                         if (v.EventType == FirebaseEventType.InsertOrUpdate)
                         {
 
-                            int c = 0;
+                            int newCount = 0;
 
-                            foreach (var i in v.Object)
+                            foreach (var conversation in v.Object)
                             {
-                                foreach (var n in i.Value)
+                                foreach (var message in conversation.Value)
                                 {
-                                    if (_sqlite.GetQueriedItems<MessagesModel>("SELECT * FROM [Messages] WHERE ID = ?", new[] { n.Value.ID.ToString() }).Count == 0)
+                                    if (_sqlite.GetQueriedItems<MessagesModel>("SELECT * FROM [Messages] WHERE ID = ?", new[] { message.Value.ID.ToString() }).Count == 0)
                                     {
-                                        n.Value.FromName = new ContactsController().getDisplayName(n.Value.From, 0, n.Value.FromName);
+                                        message.Value.FromName = new ContactsController().getDisplayName(message.Value.From, Constants.ISNOTGROUP, message.Value.FromName);
 
-                                        _sqlite.SaveItem(n.Value, true);
+                                        _sqlite.SaveItem(message.Value, true);
 
-                                        c++;
+                                        newCount++;
                                     }
                                 }
                             }
 
-                            if (c > 0)
+                            if (newCount > 0)
                             {
                                 Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                                 {
@@ -428,12 +425,12 @@ namespace HappyMessengerLibrary.Controllers
                     Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.Key),
                     IsGroup = x.IsGroup,
                     OrderDate = x.Date,
-                    PhoneNumber = x.IsGroup == 0 ? x.Key : null,
+                    PhoneNumber = x.IsGroup == Constants.ISNOTGROUP ? x.Key : null,
                     Readed = false,
                     ReadedCount = 0,
                     Selected = false,
                     Summary = getSummary(x.IsImage, x.IsAudio, x.IsLocation, x.IsVideo, x.Message),
-                    Title = new ContactsController().getDisplayName(x.Key, x.IsGroup, x.IsGroup == 0 ? x.FromName : "Grup")
+                    Title = new ContactsController().getDisplayName(x.Key, x.IsGroup, x.IsGroup == Constants.ISNOTGROUP ? x.FromName : "Grup")
                 }));
         }
 

@@ -1,6 +1,4 @@
-using System;
 using System.Threading.Tasks;
-using Firebase.Xamarin.Database.Query;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
@@ -63,7 +61,7 @@ namespace HappyMessengerLibrary.Controllers
 
             profile = profile ?? new ProfileModel { PhoneNumber = phoneNumber, DisplayName = isMe ? _userName : phoneNumber };
             if (!isMe)
-                profile.DisplayName = new ContactsController().getDisplayName(phoneNumber, 0, profile.DisplayName);
+                profile.DisplayName = new ContactsController().getDisplayName(phoneNumber, Constants.ISNOTGROUP, profile.DisplayName);
             return profile;
         }
 

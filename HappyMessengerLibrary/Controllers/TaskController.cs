@@ -138,7 +138,7 @@ namespace HappyMessengerLibrary.Controllers
     {
       try
       {
-        ObservableCollection<ListModel> l = new ObservableCollection<ListModel>();
+        ObservableCollection<ListModel> items = new ObservableCollection<ListModel>();
         CommonViewModel viewModel = new CommonViewModel();
         var list = await _getFromSQLite();
 
@@ -146,7 +146,7 @@ namespace HappyMessengerLibrary.Controllers
         {
           foreach (TasksModel model in list)
           {
-            l.Add(new ListModel()
+            items.Add(new ListModel()
             {
               ID = model.ID,
               Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(model.Assigner),
@@ -163,7 +163,7 @@ namespace HappyMessengerLibrary.Controllers
 
         Device.BeginInvokeOnMainThread(() =>
         {
-          viewModel.List = new ObservableCollection<ListModel>(l.OrderByDescending(x => x.OrderDate));
+          viewModel.List = new ObservableCollection<ListModel>(items.OrderByDescending(x => x.OrderDate));
           _pageReference.BindingContext = viewModel;
         });
 
@@ -176,9 +176,9 @@ namespace HappyMessengerLibrary.Controllers
     {
       try
       {
-        var value = await _client.Child(_userPhoneNumber + "\\Tasks").OnceAsync<TaskInfoModel>();
+        var tasks = await _client.Child(_userPhoneNumber + "\\Tasks").OnceAsync<TaskInfoModel>();
 
-        foreach (var task in value)
+        foreach (var task in tasks)
         {
           var model = await _client.Child("Tasks\\" + task.Key).OnceSingleAsync<TasksModel>();
 
@@ -338,7 +338,7 @@ namespace HappyMessengerLibrary.Controllers
     {
       try
       {
-        List<TasksModel> l = new List<TasksModel>();
+        List<TasksModel> tasks = new List<TasksModel>();
         var models = _sqlite.GetItems<TaskDBModel>();
 
         foreach (TaskDBModel model in models)
@@ -346,11 +346,11 @@ namespace HappyMessengerLibrary.Controllers
           if (model.JSON != null && model.JSON != "null")
           {
             var task = JsonConvert.DeserializeObject<TasksModel>(model.JSON);
-            l.Add(task);
+            tasks.Add(task);
           }
         }
 
-        return l;
+        return tasks;
       }
       catch
       {
@@ -362,10 +362,10 @@ namespace HappyMessengerLibrary.Controllers
     {
       try
       {
-        var model = _sqlite.GetQueriedItems<TaskDBModel>("SELECT * FROM TaskDB WHERE ID = ?", ID);
+        var models = _sqlite.GetQueriedItems<TaskDBModel>("SELECT * FROM TaskDB WHERE ID = ?", ID);
 
-        if (model != null && model.FirstOrDefault() != null)
-          return JsonConvert.DeserializeObject<TasksModel>(model.FirstOrDefault().JSON);
+        if (models != null && models.FirstOrDefault() != null)
+          return JsonConvert.DeserializeObject<TasksModel>(models.FirstOrDefault().JSON);
         else
           return null;
       }
