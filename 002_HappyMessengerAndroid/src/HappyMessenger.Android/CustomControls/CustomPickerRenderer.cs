@@ -2,8 +2,6 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using HappyMessenger.Droid.CustomControls;
 using Android.Graphics;
-using Android.Widget;
-using Android.Content;
 
 [assembly: ExportRenderer(typeof(Picker), typeof(CustomPickerRenderer))]
 namespace HappyMessenger.Droid.CustomControls

@@ -5,21 +5,11 @@ using System.Threading.Tasks;
 using Android.Media;
 using Android.Content;
 using Xamarin.Forms;
-using HappyMessenger.Droid;
 using HappyMessenger.Droid.Dependency;
 using HappyMessengerLibrary.Interfaces;
-using Android.OS;
-using System.Linq;
-using Android.Net;
 using HappyMessengerLibrary.Models;
-using Android.Widget;
 using Android.Graphics;
 using Firebase.Storage;
-using Xamarin;
-using FFImageLoading;
-using System.Net.Http.Headers;
-using FFImageLoading.Helpers;
-using Xamarin.Forms.Platform.Android;
 
 [assembly: Dependency(typeof(MultimediaUtil))]
 namespace HappyMessenger.Droid.Dependency

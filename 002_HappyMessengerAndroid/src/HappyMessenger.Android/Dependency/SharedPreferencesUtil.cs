@@ -1,10 +1,8 @@
-using System.Text;
 using Android.Content;
 using HappyMessenger.Droid.Dependency;
 using HappyMessengerLibrary.Interfaces;
 using Xamarin.Forms;
 using Android.App;
-using HappyMessenger.Droid;
 using HappyMessengerLibrary.Models;
 
 [assembly: Dependency(typeof(SharedPreferencesUtil))]
