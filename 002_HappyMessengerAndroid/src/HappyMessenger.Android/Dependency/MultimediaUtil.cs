@@ -222,7 +222,7 @@ namespace HappyMessenger.Droid.Dependency
                     if (width > maxSize)
                     {
                         finalWidth = maxSize;
-                        finalHeight = (double)(maxSize * height) / width;
+                        finalHeight = maxSize * height / width;
                     }
                     else
                     {
@@ -235,7 +235,7 @@ namespace HappyMessenger.Droid.Dependency
                     if (height > maxSize)
                     {
                         finalHeight = maxSize;
-                        finalWidth = (double)(maxSize * width) / height;
+                        finalWidth = maxSize * width / height;
                     }
                     else
                     {
