@@ -11,8 +11,7 @@ namespace HappyMessenger.Droid.Dependency
         public string GetSqliteFile(string dbName)
         {
             var dbPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            var path = Path.Combine(dbPath, dbName);
-            return path;
+            return Path.Combine(dbPath, dbName);
         }
     }
 }
