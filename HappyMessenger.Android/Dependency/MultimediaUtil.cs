@@ -5,21 +5,11 @@ using System.Threading.Tasks;
 using Android.Media;
 using Android.Content;
 using Xamarin.Forms;
-using HappyMessenger.Droid;
 using HappyMessenger.Droid.Dependency;
 using HappyMessengerLibrary.Interfaces;
-using Android.OS;
-using System.Linq;
-using Android.Net;
 using HappyMessengerLibrary.Models;
-using Android.Widget;
 using Android.Graphics;
 using Firebase.Storage;
-using Xamarin;
-using FFImageLoading;
-using System.Net.Http.Headers;
-using FFImageLoading.Helpers;
-using Xamarin.Forms.Platform.Android;
 
 [assembly: Dependency(typeof(MultimediaUtil))]
 namespace HappyMessenger.Droid.Dependency
@@ -232,7 +222,7 @@ namespace HappyMessenger.Droid.Dependency
                     if (width > maxSize)
                     {
                         finalWidth = maxSize;
-                        finalHeight = (double)(maxSize * height) / width;
+                        finalHeight = maxSize * height / width;
                     }
                     else
                     {
@@ -245,7 +235,7 @@ namespace HappyMessenger.Droid.Dependency
                     if (height > maxSize)
                     {
                         finalHeight = maxSize;
-                        finalWidth = (double)(maxSize * width) / height;
+                        finalWidth = maxSize * width / height;
                     }
                     else
                     {
