@@ -6,7 +6,7 @@ namespace HappyMessenger.Views
 	public partial class TaskDetailView
 	{
 		// Followers row: photo, name, phone number.
-		private sealed class dv
+		private sealed class FollowerRowBuilder
 		{
 			internal object[] parentValues;
 			internal TaskDetailView root;
@@ -18,7 +18,7 @@ namespace HappyMessenger.Views
 		}
 
 		// Attachments row: thumbnail, who added it, file name.
-		private sealed class dw
+		private sealed class AttachmentRowBuilder
 		{
 			internal object[] parentValues;
 			internal TaskDetailView root;

@@ -143,7 +143,7 @@ namespace HappyMessenger.Views
 			followersPage.ToolbarItems.Add(addFollower);
 
 			var followerTemplate = new DataTemplate();
-			((Xamarin.Forms.Internals.IDataTemplate)followerTemplate).LoadTemplate = new dv
+			((Xamarin.Forms.Internals.IDataTemplate)followerTemplate).LoadTemplate = new FollowerRowBuilder
 			{
 				root = this,
 				parentValues = new object[] { followerTemplate, FollowersListView, followersContent, followersPage, this }
@@ -164,7 +164,7 @@ namespace HappyMessenger.Views
 			attachmentsPage.ToolbarItems.Add(addAttachment);
 
 			var attachmentTemplate = new DataTemplate();
-			((Xamarin.Forms.Internals.IDataTemplate)attachmentTemplate).LoadTemplate = new dw
+			((Xamarin.Forms.Internals.IDataTemplate)attachmentTemplate).LoadTemplate = new AttachmentRowBuilder
 			{
 				root = this,
 				parentValues = new object[] { attachmentTemplate, AttachmentsListView, attachmentsContent, attachmentsPage, this }
@@ -185,7 +185,7 @@ namespace HappyMessenger.Views
 			commentsPage.ToolbarItems.Add(addComment);
 
 			var commentTemplate = new DataTemplate();
-			((Xamarin.Forms.Internals.IDataTemplate)commentTemplate).LoadTemplate = new dx
+			((Xamarin.Forms.Internals.IDataTemplate)commentTemplate).LoadTemplate = new CommentRowBuilder
 			{
 				root = this,
 				parentValues = new object[] { commentTemplate, CommentsListView, commentsContent, commentsPage, this }

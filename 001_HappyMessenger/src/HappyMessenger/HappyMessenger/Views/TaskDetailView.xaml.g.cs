@@ -6,13 +6,13 @@ namespace HappyMessenger.Views {
     
     public partial class TaskDetailView : global::Xamarin.Forms.TabbedPage, HappyMessengerLibrary.Interfaces.IRefreshable, HappyMessengerLibrary.Interfaces.IImageRefreshor {
 
-        private sealed class dx {
+        private sealed class CommentRowBuilder {
 
             internal object[] parentValues;
 
             internal TaskDetailView root;
 
-            public dx() {
+            public CommentRowBuilder() {
             }
 
             internal object LoadDataTemplate() {
@@ -125,7 +125,7 @@ namespace HappyMessenger.Views {
                         "rms.Plugin.Abstractions");
                 TaskTitleFontServiceResolve.Add("controlsnocache", "clr-namespace:ImageCircle.Forms.Plugin.Abstractions;assembly=ImageCircle.Forms.Plug" +
                         "in.Abstractions");
-                TaskTitleFontService.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(TaskTitleFontServiceResolve, typeof(dx).GetTypeInfo().Assembly));
+                TaskTitleFontService.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(TaskTitleFontServiceResolve, typeof(CommentRowBuilder).GetTypeInfo().Assembly));
                 sperf.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider(new global::Xamarin.Forms.Xaml.XmlLineInfo(478, 77)));
                 TaskDetailSummaryTitle.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, ((global::Xamarin.Forms.IExtendedTypeConverter)new global::Xamarin.Forms.FontSizeConverter()).ConvertFromInvariantString("Micro", TaskTitleFontService));
                 global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider sperf2 = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
@@ -149,7 +149,7 @@ namespace HappyMessenger.Views {
                         "rms.Plugin.Abstractions");
                 TaskSummaryFontServiceResolve.Add("controlsnocache", "clr-namespace:ImageCircle.Forms.Plugin.Abstractions;assembly=ImageCircle.Forms.Plug" +
                         "in.Abstractions");
-                TaskSummaryFontService.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(TaskSummaryFontServiceResolve, typeof(dx).GetTypeInfo().Assembly));
+                TaskSummaryFontService.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(TaskSummaryFontServiceResolve, typeof(CommentRowBuilder).GetTypeInfo().Assembly));
                 sperf2.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider(new global::Xamarin.Forms.Xaml.XmlLineInfo(478, 137)));
                 global::Xamarin.Forms.Internals.DynamicResource valueFromExtension = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.Internals.DynamicResource>)TaskTitleStyleEx).ProvideValue(TaskSummaryFontService);
                 ((global::Xamarin.Forms.Internals.IDynamicResourceHandler)TaskDetailSummaryTitle).SetDynamicResource(global::Xamarin.Forms.VisualElement.StyleProperty, valueFromExtension.Key);
@@ -196,7 +196,7 @@ namespace HappyMessenger.Views {
                         "rms.Plugin.Abstractions");
                 TaskSummartDescpFontServiceResolve.Add("controlsnocache", "clr-namespace:ImageCircle.Forms.Plugin.Abstractions;assembly=ImageCircle.Forms.Plug" +
                         "in.Abstractions");
-                TaskSummartDescpFontService.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(TaskSummartDescpFontServiceResolve, typeof(dx).GetTypeInfo().Assembly));
+                TaskSummartDescpFontService.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(TaskSummartDescpFontServiceResolve, typeof(CommentRowBuilder).GetTypeInfo().Assembly));
                 sperf3.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider(new global::Xamarin.Forms.Xaml.XmlLineInfo(486, 112)));
                 global::Xamarin.Forms.Internals.DynamicResource TaskSummaryValueFromDynamicExtension = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.Internals.DynamicResource>)TaskDescriptionDynamicResourceExtension).ProvideValue(TaskSummartDescpFontService);
                 ((global::Xamarin.Forms.Internals.IDynamicResourceHandler)TaskSummaryLabel).SetDynamicResource(global::Xamarin.Forms.VisualElement.StyleProperty, TaskSummaryValueFromDynamicExtension.Key);
