@@ -1,14 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Data;
-using Telerik.XamarinForms.Common;
-using Telerik.XamarinForms.Input;
 using HappyMessengerLibrary.Interfaces;
-using Newtonsoft.Json;
-using Plugin.Geolocator;
-using Plugin.Geolocator.Abstractions;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

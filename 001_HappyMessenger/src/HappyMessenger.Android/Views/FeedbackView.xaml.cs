@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Models;
 

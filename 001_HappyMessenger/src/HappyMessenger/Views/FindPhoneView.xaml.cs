@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using System.Runtime.CompilerServices;
 
 using HappyMessengerLibrary.ViewModels;
 using HappyMessengerLibrary.Controllers;

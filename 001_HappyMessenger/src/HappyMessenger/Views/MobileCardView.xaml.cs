@@ -1,9 +1,6 @@
 using System.Threading.Tasks;
 using HappyMessengerLibrary.Controllers;
-using HappyMessengerLibrary.Models;
-using Newtonsoft.Json;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace HappyMessenger.Views
 {

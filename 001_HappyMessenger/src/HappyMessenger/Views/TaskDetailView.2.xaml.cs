@@ -7,15 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Threading.Tasks;
 using HappyMessengerLibrary.Base;
-using Plugin.MediaManager;
-using Plugin.MediaManager.Abstractions;
-using Plugin.MediaManager.Abstractions.Implementations;
-using Plugin.MediaManager.Abstractions.EventArguments;
-using Plugin.MediaManager.Forms;
-using Telerik.XamarinForms.Input;
 using HappyMessengerLibrary.Utils;
 using HappyMessengerLibrary.Interfaces;
-using Plugin.Geolocator;
 
 namespace HappyMessenger.Views
 {

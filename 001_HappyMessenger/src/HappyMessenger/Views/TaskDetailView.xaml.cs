@@ -2,16 +2,10 @@ using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
-using Plugin.MediaManager;
-using Plugin.MediaManager.Abstractions.Enums;
-using Plugin.Permissions.Abstractions;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using static Plugin.Permissions.CrossPermissions;
-using Permission = Plugin.Permissions.Abstractions.Permission;
 
 namespace HappyMessenger.Views
 {

@@ -3,7 +3,6 @@ using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.ViewModels;
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Forms;

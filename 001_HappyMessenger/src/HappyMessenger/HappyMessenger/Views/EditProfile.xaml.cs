@@ -1,4 +1,3 @@
-using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Interfaces;

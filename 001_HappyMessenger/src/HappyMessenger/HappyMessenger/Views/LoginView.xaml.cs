@@ -1,7 +1,5 @@
-using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Utils;
 using System;
-using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,5 @@
-using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Interfaces;
-using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

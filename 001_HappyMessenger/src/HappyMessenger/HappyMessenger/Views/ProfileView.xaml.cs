@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using HappyMessengerLibrary.Models;

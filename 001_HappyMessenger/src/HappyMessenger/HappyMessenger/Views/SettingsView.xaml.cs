@@ -4,7 +4,6 @@ using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
 using System;
-using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

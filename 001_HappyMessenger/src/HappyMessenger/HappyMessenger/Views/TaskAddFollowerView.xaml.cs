@@ -1,4 +1,3 @@
-using HappyMessengerLibrary;
 using HappyMessengerLibrary.Models;
 using System;
 using System.Linq;

@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
-using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
-using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Threading.Tasks;

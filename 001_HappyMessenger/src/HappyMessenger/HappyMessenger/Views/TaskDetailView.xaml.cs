@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using System.Threading.Tasks;
 using HappyMessengerLibrary.Interfaces;
 
 namespace HappyMessenger.Views
