@@ -52,8 +52,7 @@ namespace HappyMessenger.Views
         }
         private async void OnImageTapped(View view, object sender)
         {
-            var imageTask = DependencyService.Get<IMultimediaUtil>().uploadImage(groupID.ToString(), true, false);
-            var image = await imageTask;
+            var image = await DependencyService.Get<IMultimediaUtil>().uploadImage(groupID.ToString(), true, false);
             if (image != null)
             {
                 await DependencyService.Get<IMultimediaUtil>().ResizeAndUploadImage(image.FileBytes, groupID.ToString(), true, false, this);
@@ -62,8 +61,7 @@ namespace HappyMessenger.Views
         void loadContacts()
         {
             // adding values in list view
-            ContactsController contactsCon = new ContactsController();
-            contactsCon.GetContacts(this, false);
+            new ContactsController().GetContacts(this, false);
         }
         private async void saveGroup()
         {

@@ -42,18 +42,17 @@ namespace HappyMessenger.Views
 
                 try
                 {
-                    FindPersonController fpc = new FindPersonController();
-                    CommonViewModel cvm = new CommonViewModel();
+                    CommonViewModel viewModel = new CommonViewModel();
 
-                    var list = fpc.FindPerson(Util.GetCorrectPhoneFormat(this.searchPhoneInput.Text)).EliminatePhoneNumbers().Take(1);
+                    var list = new FindPersonController().FindPerson(Util.GetCorrectPhoneFormat(this.searchPhoneInput.Text)).EliminatePhoneNumbers().Take(1);
 
                     synced = true;
 
-                    cvm.List = new ObservableCollection<ListModel>(list.Select(x => new ListModel { Image = x.Image, PhoneNumber = x.PhoneNumber, Title = x.DisplayName, Summary = x.PhoneNumber }));
+                    viewModel.List = new ObservableCollection<ListModel>(list.Select(x => new ListModel { Image = x.Image, PhoneNumber = x.PhoneNumber, Title = x.DisplayName, Summary = x.PhoneNumber }));
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        BindingContext = cvm;
+                        BindingContext = viewModel;
                     });
                 }
                 catch

@@ -61,16 +61,13 @@ namespace HappyMessenger.Views
 
         private void loadMembers()
         {
-            GroupController gc = new GroupController();
-            gc.GetNotGroupMembers(groupID, this);
+            new GroupController().GetNotGroupMembers(groupID, this);
         }
 
         private void save()
         {
     
-            GroupController gc = new GroupController();
-
-            gc.AddGroupMember(groupID, selectedItems.Select(x => new GroupMembersModel
+            new GroupController().AddGroupMember(groupID, selectedItems.Select(x => new GroupMembersModel
             {
                 ID = Guid.NewGuid(),
                 PhoneNumber = x.PhoneNumber,

@@ -57,20 +57,17 @@ namespace HappyMessenger.Views
 		private async void loadProfile()
 		{
 			var profile = await new ProfileController().GetProfile(Constants.USERPHONENUMBER, true);
-			var profileModel = profile;
-			profileDisplayName.Text = profileModel.DisplayName;
-			profileStatus.Text = profileModel.Status;
-			profilePhone.Text = profileModel.PhoneNumber;
-			profileImage.Source = Constants.STORAGEURL + "Profile%2F" + profileModel.PhoneNumber + "_thumb.jpg?alt=media&ignoreCache=" + Guid.NewGuid().ToString();
+			profileDisplayName.Text = profile.DisplayName;
+			profileStatus.Text = profile.Status;
+			profilePhone.Text = profile.PhoneNumber;
+			profileImage.Source = Constants.STORAGEURL + "Profile%2F" + profile.PhoneNumber + "_thumb.jpg?alt=media&ignoreCache=" + Guid.NewGuid().ToString();
 
 			var items = new System.Collections.ObjectModel.ObservableCollection<ListModel>();
 			items.Add(new ListModel { Image = "editprofile.png", Title = "Profili Düzenle",PhoneNumber="editProfile" });
 			items.Add(new ListModel { Image = "feedback.png", Title = "Geri Bildirim", PhoneNumber = "feedback" });
 			items.Add(new ListModel { Image = "search.png", Title = "Numara Sorgula", PhoneNumber = "findPhone" });
 			items.Add(new ListModel { Image = "about.png", Title = "Hakkında", PhoneNumber = "about" });
-			var Viewmodels = new CommonViewModel {List = items };
-			
-			this.BindingContext =Viewmodels;
+			this.BindingContext = new CommonViewModel {List = items };
 
 
 

@@ -45,8 +45,7 @@ namespace HappyMessenger.Views
                     }
                 }
 
-                HappyMessengerLibrary.Controllers.TaskController tc = new HappyMessengerLibrary.Controllers.TaskController();
-                if (await tc.AddTask(_taskReference, "addfollower"))
+                if (await new HappyMessengerLibrary.Controllers.TaskController().AddTask(_taskReference, "addfollower"))
                 {
                     loadingCompleted = true;
                     loadingPanel.IsVisible = false;
@@ -69,8 +68,7 @@ namespace HappyMessenger.Views
 
         private void loadContacts()
         {
-            HappyMessengerLibrary.Controllers.ContactsController lc = new HappyMessengerLibrary.Controllers.ContactsController();
-            this.Followers.ItemsSource = lc.GetContactsExpectMe();
+            this.Followers.ItemsSource = new HappyMessengerLibrary.Controllers.ContactsController().GetContactsExpectMe();
         }
 
         private async void animateLoading()

@@ -76,8 +76,7 @@ namespace HappyMessenger.Views {
         }
 
         private void loadAssignList() {
-            ContactsController cc = new ContactsController();
-            Assigned.ItemsSource = cc.GetContactsExpectMe();
+            Assigned.ItemsSource = new ContactsController().GetContactsExpectMe();
         }
 
         private async void animateLoading() {

@@ -80,8 +80,7 @@ namespace HappyMessenger.Views
             list.Add(new AppointmentsViewModel() {ID = Guid.Empty, StartDate = selectedDate, EndDate = selectedDate, Title = "Görev Ekle", Color = Color.Green });
             var res=  appointments.Where(x => (selectedDate.Date >= x.StartDate.Date) && (selectedDate.Date <= x.EndDate.Date)).ToList();
             list.AddRange(res);
-            ObservableCollection<AppointmentsViewModel> t = new ObservableCollection<AppointmentsViewModel>(list);
-            AppointmentsListView.ItemsSource = t;
+            AppointmentsListView.ItemsSource = new ObservableCollection<AppointmentsViewModel>(list);
 
         }
 
