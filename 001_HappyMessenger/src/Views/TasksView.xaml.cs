@@ -21,7 +21,7 @@ namespace HappyMessenger.Views
         private void bindEvents()
         {
             add.Clicked += Add_Clicked;
-            taskSearch.Clicked += Task_Search_Clicked;
+            taskSearch.Clicked += TaskSearch_Clicked;
             TasksListView.ItemTapped += TasksListView_ItemTapped;
             calendar.Clicked += Calendar_Clicked;
         }
@@ -31,7 +31,7 @@ namespace HappyMessenger.Views
             Navigation.PushAsync(new AddTaskView(this));
         }
 
-        private void Task_Search_Clicked(object sender, EventArgs e)
+        private void TaskSearch_Clicked(object sender, EventArgs e)
         {
             toggleSearchBar();
         }

@@ -71,13 +71,13 @@ namespace HappyMessenger.Views
                 loadingPanel.IsVisible = true;
                 this.animate();
 
-                int result = 0;
+                int errorCount = 0;
                 String groupName = addGroupInput.Text;
 
                 if (String.IsNullOrEmpty(groupName))
                 {
                     addGroupInput.BackgroundColor = Color.Red;
-                    result++;
+                    errorCount++;
                 }
                 else
                 {
@@ -86,14 +86,14 @@ namespace HappyMessenger.Views
 
                 if (selectedItems.Count < 2)
                 {
-                    result++;
+                    errorCount++;
                     personsLabel.BackgroundColor = Color.Red;
                 }
                 else
                 {
                     personsLabel.BackgroundColor = Color.Default;
                 }
-                if (result > 0)
+                if (errorCount > 0)
                 {
                     this.animating = false;
                     loadingPanel.IsVisible = false;
@@ -126,12 +126,12 @@ namespace HappyMessenger.Views
                 }
             }
         }
-        private GroupMembersModel ToMember(ListModel x)
+        private GroupMembersModel ToMember(ListModel contact)
         {
             GroupMembersModel member = new GroupMembersModel();
             member.ID = Guid.NewGuid();
-            member.DisplayName = x.Title;
-            member.PhoneNumber = x.PhoneNumber;
+            member.DisplayName = contact.Title;
+            member.PhoneNumber = contact.PhoneNumber;
             member.GroupID = groupID;
             return member;
         }

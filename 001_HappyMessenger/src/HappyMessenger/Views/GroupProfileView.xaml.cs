@@ -75,21 +75,21 @@ namespace HappyMessenger.Views
         private async void loadGroupInfo()
         {
             var groupController = new GroupController();
-            GroupsModel result = groupController.GetGroup(_groupID);
+            GroupsModel group = groupController.GetGroup(_groupID);
 
 
-            if (result == null)
+            if (group == null)
             {
                 await DisplayAlert("Hata", "Grup bilgileri alınamadı! Grup silinmiş olabilir", "Tamam");
                 this.Navigation.RemovePage(this);
                 return;
             }
 
-            owner = result.Owner;
+            owner = group.Owner;
 
            
            
-            profileDisplayName.Text = result.GroupName;
+            profileDisplayName.Text = group.GroupName;
              profileImage.Source = Constants.STORAGEURL + "Profile%2F" + _groupID.ToString() + ".jpg?alt=media&random=" +Guid.NewGuid();
 
             groupController.LoadGroupMembers(_groupID,this);

@@ -11,7 +11,7 @@ namespace HappyMessenger.Views
 {
     public partial class TaskDetailView : TabbedPage, IRefreshable, IImageRefreshor
     {
-        #region Biehavior
+        #region Behavior
         private async Task onCompletedTask()
         {
             if (isCompleteSaving)

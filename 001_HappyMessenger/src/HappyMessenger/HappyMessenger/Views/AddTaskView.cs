@@ -201,7 +201,7 @@ namespace HappyMessenger.Views
                     }
                 }
             }
-            catch (Exception _ex)
+            catch (Exception)
             {
                 loadingCompleted = true;
                 loadingPanel.IsVisible = false;

@@ -33,14 +33,14 @@ namespace HappyMessenger.Views
                 isSaving = true;
                 loadingCompleted = false;
                 loadingPanel.IsVisible = true;
-                foreach (ListModel t in this.Followers.Tokens)
+                foreach (ListModel follower in this.Followers.Tokens)
                 {
-                    if (_taskReference.Followers.Where(x => x.PhoneNumber == t.PhoneNumber).Count() == 0)
+                    if (_taskReference.Followers.Where(x => x.PhoneNumber == follower.PhoneNumber).Count() == 0)
                     {
                         _taskReference.Followers.Add(new TaskFollowersModel
                         {
-                            PhoneNumber = t.PhoneNumber,
-                            DisplayName = t.Title
+                            PhoneNumber = follower.PhoneNumber,
+                            DisplayName = follower.Title
                         });
                     }
                 }

@@ -31,22 +31,22 @@ namespace HappyMessenger.Views
 
         private void calendar_SelectionChanged(object sender, ValueChangedEventArgs<object> e)
         {
-            DateTime ed = (DateTime)e.NewValue;
-            loadAppointmentList(ed);
+            DateTime selectedDate = (DateTime)e.NewValue;
+            loadAppointmentList(selectedDate);
         }
 
         private void AppointmentsListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            AppointmentsViewModel a = (AppointmentsViewModel)e.Item;
+            AppointmentsViewModel appointment = (AppointmentsViewModel)e.Item;
 
-            if(a.ID == Guid.Empty)
+            if(appointment.ID == Guid.Empty)
             {
-                AddTaskView._date = a.StartDate;
+                AddTaskView._date = appointment.StartDate;
                 Navigation.PushAsync(new AddTaskView(this));
             }
             else
             {
-                TaskDetailView._taskID = a.ID;
+                TaskDetailView._taskID = appointment.ID;
                 Navigation.PushAsync(new TaskDetailView(this));
             }
         }
