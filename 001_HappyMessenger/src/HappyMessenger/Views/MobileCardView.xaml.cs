@@ -1,11 +1,12 @@
 using System.Threading.Tasks;
 using HappyMessengerLibrary.Controllers;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace HappyMessenger.Views
 {
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class MobileCardView : global::Xamarin.Forms.ContentPage
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MobileCardView : ContentPage
     {
         public MobileCardView()
         {
