@@ -130,14 +130,14 @@ namespace HappyMessenger.Views
         public void StatusBarColor()
         {
 
-            Type typTemp = this.CurrentPage.GetType();
+            Type pageType = this.CurrentPage.GetType();
 
-            if (typTemp == typeof(MessagesView))
+            if (pageType == typeof(MessagesView))
             {
                 BarColor = Color.White;
                 BarTextColor = Color.Black;
             }
-            else if (typTemp == typeof(CalendarView))
+            else if (pageType == typeof(CalendarView))
             {
                 if (TaskManager.CurrentTask != null)
                 {
@@ -174,45 +174,45 @@ namespace HappyMessenger.Views
                 {
                     if (i < assignedEmps.Count())
                     {
-                        AppEmployeeJob contractorName = assignedEmps[i];
+                        AppEmployeeJob assignedJob = assignedEmps[i];
                         
                         switch (i)
                         {
                             case 0:
-                                if (!Helpers.IsEqual(contractorName?.Employee?.FullName, Label1.Text))
+                                if (!Helpers.IsEqual(assignedJob?.Employee?.FullName, Label1.Text))
                                 {
-                                    ContractorImage1.Source = contractorName?.Employee?.ProfilePictureUrl;
-                                    Label1.Text = contractorName?.Employee?.FullName;
+                                    ContractorImage1.Source = assignedJob?.Employee?.ProfilePictureUrl;
+                                    Label1.Text = assignedJob?.Employee?.FullName;
                                 }
                                     
                                 break;
                             case 1:
-                                if (!Helpers.IsEqual(contractorName?.Employee?.FullName, Label2.Text))
+                                if (!Helpers.IsEqual(assignedJob?.Employee?.FullName, Label2.Text))
                                 {
-                                    ContractorImage2.Source = contractorName?.Employee?.ProfilePictureUrl;
-                                    Label2.Text = contractorName?.Employee?.FullName;
+                                    ContractorImage2.Source = assignedJob?.Employee?.ProfilePictureUrl;
+                                    Label2.Text = assignedJob?.Employee?.FullName;
                                 }
                                 
                                 break;
                             case 2:
-                                if (!Helpers.IsEqual(contractorName?.Employee?.FullName, Label3.Text))
+                                if (!Helpers.IsEqual(assignedJob?.Employee?.FullName, Label3.Text))
                                 {
-                                    ContractorImage3.Source = contractorName?.Employee?.ProfilePictureUrl;
-                                    Label3.Text = contractorName?.Employee?.FullName;
+                                    ContractorImage3.Source = assignedJob?.Employee?.ProfilePictureUrl;
+                                    Label3.Text = assignedJob?.Employee?.FullName;
                                 }
                                 break;
                             case 3:
-                                if (!Helpers.IsEqual(contractorName?.Employee?.FullName, Label4.Text))
+                                if (!Helpers.IsEqual(assignedJob?.Employee?.FullName, Label4.Text))
                                 {
-                                    ContractorImage4.Source = contractorName?.Employee?.ProfilePictureUrl;
-                                    Label4.Text = contractorName?.Employee?.FullName;
+                                    ContractorImage4.Source = assignedJob?.Employee?.ProfilePictureUrl;
+                                    Label4.Text = assignedJob?.Employee?.FullName;
                                 }
                                 break;
                             case 4:
-                                if (!Helpers.IsEqual(contractorName?.Employee?.FullName, Label5.Text))
+                                if (!Helpers.IsEqual(assignedJob?.Employee?.FullName, Label5.Text))
                                 {
-                                    ContractorImage5.Source = contractorName?.Employee?.ProfilePictureUrl;
-                                    Label5.Text = contractorName?.Employee?.FullName;
+                                    ContractorImage5.Source = assignedJob?.Employee?.ProfilePictureUrl;
+                                    Label5.Text = assignedJob?.Employee?.FullName;
                                 }
                                 break;
                         }
