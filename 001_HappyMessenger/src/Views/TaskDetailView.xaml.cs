@@ -33,7 +33,7 @@ namespace HappyMessenger.Views
 
             InitializeComponent();
 
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 detailPage.Icon = "tasks.png";
                 followersPage.Icon = "followers.png";

@@ -58,7 +58,7 @@ namespace HappyMessenger.Views
         //click event : hit the user on the contacts list to start to a new messages
         private void ContactsListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            if(Xamarin.Forms.Device.RuntimePlatform == "Android")
+            if(Device.RuntimePlatform == Device.Android)
             {
                 MessagesView._messageData = (HappyMessengerLibrary.Models.ListModel)e.Item;
 
