@@ -32,7 +32,7 @@ namespace HappyMessenger.Views
         }
         private void ContactsListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var items = ((ContactsViewModel)(BindingContext)).List;
+            var items = ((ContactsViewModel)BindingContext).List;
             var member = (ListModel)e.Item;
             //If there is no selected item with same phone number then the selection should be fine
             if (selectedItems.Where(x => x.PhoneNumber == member.PhoneNumber).Count() == 0)

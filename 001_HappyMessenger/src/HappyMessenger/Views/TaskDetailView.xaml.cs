@@ -82,7 +82,7 @@ namespace HappyMessenger.Views
                 }
                 else if(model != null)
                 {
-                    if (await DisplayAlert("", "Seçtiğiniz dosya yüklenecek devam edilsin mi?", "Evet", "Hayır") == true)
+                    if (await DisplayAlert("", "Seçtiğiniz dosya yüklenecek devam edilsin mi?", "Evet", "Hayır"))
                     {
                         attachmentsCompleted = false;
                         attachmentsLoadingPanel.IsVisible = true;
