@@ -10,7 +10,7 @@ namespace HappyMessenger.Views
 
         private static DataTemplate CreateTaskTemplate()
         {
-            DataTemplate template = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
                 Grid container = new Grid()
                 {
@@ -45,22 +45,22 @@ namespace HappyMessenger.Views
                 };
                 image.SetBinding(Image.SourceProperty, new Binding("Image"));
 
-                Grid result = new Grid()
+                Grid textGrid = new Grid()
                 {
                     BackgroundColor = Color.Transparent,
                     Padding = new Thickness(5, 1, 5, 1),
                     RowSpacing = 0
                 };
-                Grid.SetColumn(result, 1);
-                Grid.SetRow(result, 0);
-                Grid.SetRowSpan(result, 2);
+                Grid.SetColumn(textGrid, 1);
+                Grid.SetRow(textGrid, 0);
+                Grid.SetRowSpan(textGrid, 2);
 
-                result.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) });
-                result.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Auto) });
-                result.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) });
-                result.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) });
+                textGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) });
+                textGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Auto) });
+                textGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) });
+                textGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) });
 
-                Label label1 = new Label()
+                Label titleLabel = new Label()
                 {
                     Font = Font.SystemFontOfSize(NamedSize.Small).WithAttributes(FontAttributes.Bold),
                     FontFamily = new OnPlatform<string>()
@@ -69,14 +69,14 @@ namespace HappyMessenger.Views
                         iOS = "Segoe Print",
                     },
                 };
-                Grid.SetRow(label1, 0);
-                Grid.SetColumn(label1, 0);
-                Grid.SetColumnSpan(label1, 2);
-                label1.SetDynamicResource(VisualElement.StyleProperty, "SubtitleStyle");
-                label1.SetBinding(Label.TextProperty, new Binding("Title"));
-                label1.TextColor = new Color(0.2, 0.2, 0.2, 1.0);
+                Grid.SetRow(titleLabel, 0);
+                Grid.SetColumn(titleLabel, 0);
+                Grid.SetColumnSpan(titleLabel, 2);
+                titleLabel.SetDynamicResource(VisualElement.StyleProperty, "SubtitleStyle");
+                titleLabel.SetBinding(Label.TextProperty, new Binding("Title"));
+                titleLabel.TextColor = new Color(0.2, 0.2, 0.2, 1.0);
 
-                Label label2 = new Label()
+                Label summaryLabel = new Label()
                 {
                     Font = Font.SystemFontOfSize(NamedSize.Micro),
                     FontFamily = new OnPlatform<string>()
@@ -85,13 +85,13 @@ namespace HappyMessenger.Views
                         iOS = "Segoe Print",
                     },
                 };
-                Grid.SetRow(label2, 1);
-                Grid.SetColumn(label2, 0);
-                label2.SetDynamicResource(VisualElement.StyleProperty, "SubtitleStyle");
-                label2.SetBinding(Label.TextProperty, new Binding("Summary"));
-                label2.SetBinding(Label.TextColorProperty, new Binding("LateColor"));
+                Grid.SetRow(summaryLabel, 1);
+                Grid.SetColumn(summaryLabel, 0);
+                summaryLabel.SetDynamicResource(VisualElement.StyleProperty, "SubtitleStyle");
+                summaryLabel.SetBinding(Label.TextProperty, new Binding("Summary"));
+                summaryLabel.SetBinding(Label.TextColorProperty, new Binding("LateColor"));
 
-                Label label3 = new Label()
+                Label dateLabel = new Label()
                 {
                     Font = Font.SystemFontOfSize(NamedSize.Micro),
                     FontFamily = new OnPlatform<string>()
@@ -100,15 +100,15 @@ namespace HappyMessenger.Views
                         iOS = "Segoe Print",
                     },
                 };
-                Grid.SetRow(label3, 0);
-                Grid.SetColumn(label3, 1);
-                label3.SetDynamicResource(VisualElement.StyleProperty, "SubtitleStyle");
-                label3.SetBinding(Label.TextProperty, new Binding("Date"));
-                label3.TextColor = new Color(0.4, 0.4, 0.4, 1.0);
+                Grid.SetRow(dateLabel, 0);
+                Grid.SetColumn(dateLabel, 1);
+                dateLabel.SetDynamicResource(VisualElement.StyleProperty, "SubtitleStyle");
+                dateLabel.SetBinding(Label.TextProperty, new Binding("Date"));
+                dateLabel.TextColor = new Color(0.4, 0.4, 0.4, 1.0);
 
-                result.Children.Add(label1);
-                result.Children.Add(label2);
-                result.Children.Add(label3);
+                textGrid.Children.Add(titleLabel);
+                textGrid.Children.Add(summaryLabel);
+                textGrid.Children.Add(dateLabel);
 
                 BoxView separator = new BoxView()
                 {
@@ -120,10 +120,10 @@ namespace HappyMessenger.Views
                 Grid.SetColumn(separator, 1);
 
                 container.Children.Add(image);
-                container.Children.Add(result);
+                container.Children.Add(textGrid);
                 container.Children.Add(separator);
 
-                StackLayout assembly = new StackLayout()
+                StackLayout cellLayout = new StackLayout()
                 {
                     Padding = new Thickness(0, 0),
                     HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -131,10 +131,9 @@ namespace HappyMessenger.Views
                 };
                 return new ViewCell
                 {
-                    View = assembly,
+                    View = cellLayout,
                 };
             });
-            return template;
         }
 
         #endregion
