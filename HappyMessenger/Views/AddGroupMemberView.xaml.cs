@@ -3,7 +3,6 @@ using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.ViewModels;
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Forms;
@@ -62,16 +61,13 @@ namespace HappyMessenger.Views
 
         private void loadMembers()
         {
-            GroupController gc = new GroupController();
-            gc.GetNotGroupMembers(groupID, this);
+            new GroupController().GetNotGroupMembers(groupID, this);
         }
 
         private void save()
         {
     
-            GroupController gc = new GroupController();
-
-            gc.AddGroupMember(groupID, selectedItems.Select(x => new GroupMembersModel
+            new GroupController().AddGroupMember(groupID, selectedItems.Select(x => new GroupMembersModel
             {
                 ID = Guid.NewGuid(),
                 PhoneNumber = x.PhoneNumber,

@@ -32,7 +32,7 @@ namespace HappyMessenger.Views
         }
         private void ContactsListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var items = ((ContactsViewModel)(BindingContext)).List;
+            var items = ((ContactsViewModel)BindingContext).List;
             var member = (ListModel)e.Item;
             //If there is no selected item with same phone number then the selection should be fine
             if (selectedItems.Where(x => x.PhoneNumber == member.PhoneNumber).Count() == 0)
@@ -52,8 +52,7 @@ namespace HappyMessenger.Views
         }
         private async void OnImageTapped(View view, object sender)
         {
-            var imageTask = DependencyService.Get<IMultimediaUtil>().uploadImage(groupID.ToString(), true, false);
-            var image = await imageTask;
+            var image = await DependencyService.Get<IMultimediaUtil>().uploadImage(groupID.ToString(), true, false);
             if (image != null)
             {
                 await DependencyService.Get<IMultimediaUtil>().ResizeAndUploadImage(image.FileBytes, groupID.ToString(), true, false, this);
@@ -62,8 +61,7 @@ namespace HappyMessenger.Views
         void loadContacts()
         {
             // adding values in list view
-            ContactsController contactsCon = new ContactsController();
-            contactsCon.GetContacts(this, false);
+            new ContactsController().GetContacts(this, false);
         }
         private async void saveGroup()
         {
@@ -73,13 +71,13 @@ namespace HappyMessenger.Views
                 loadingPanel.IsVisible = true;
                 this.animate();
 
-                int result = 0;
+                int errorCount = 0;
                 String groupName = addGroupInput.Text;
 
                 if (String.IsNullOrEmpty(groupName))
                 {
                     addGroupInput.BackgroundColor = Color.Red;
-                    result++;
+                    errorCount++;
                 }
                 else
                 {
@@ -88,14 +86,14 @@ namespace HappyMessenger.Views
 
                 if (selectedItems.Count < 2)
                 {
-                    result++;
+                    errorCount++;
                     personsLabel.BackgroundColor = Color.Red;
                 }
                 else
                 {
                     personsLabel.BackgroundColor = Color.Default;
                 }
-                if (result > 0)
+                if (errorCount > 0)
                 {
                     this.animating = false;
                     loadingPanel.IsVisible = false;
@@ -128,12 +126,12 @@ namespace HappyMessenger.Views
                 }
             }
         }
-        private GroupMembersModel ToMember(ListModel x)
+        private GroupMembersModel ToMember(ListModel contact)
         {
             GroupMembersModel member = new GroupMembersModel();
             member.ID = Guid.NewGuid();
-            member.DisplayName = x.Title;
-            member.PhoneNumber = x.PhoneNumber;
+            member.DisplayName = contact.Title;
+            member.PhoneNumber = contact.PhoneNumber;
             member.GroupID = groupID;
             return member;
         }

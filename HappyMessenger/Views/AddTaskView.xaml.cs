@@ -1,4 +1,3 @@
-using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Interfaces;
@@ -202,7 +201,7 @@ namespace HappyMessenger.Views
                     }
                 }
             }
-            catch (Exception _ex)
+            catch (Exception)
             {
                 loadingCompleted = true;
                 loadingPanel.IsVisible = false;

@@ -1,4 +1,3 @@
-using HappyMessengerLibrary;
 using HappyMessengerLibrary.Models;
 using System;
 using System.Linq;
@@ -34,20 +33,19 @@ namespace HappyMessenger.Views
                 isSaving = true;
                 loadingCompleted = false;
                 loadingPanel.IsVisible = true;
-                foreach (ListModel t in this.Followers.Tokens)
+                foreach (ListModel follower in this.Followers.Tokens)
                 {
-                    if (_taskReference.Followers.Where(x => x.PhoneNumber == t.PhoneNumber).Count() == 0)
+                    if (_taskReference.Followers.Where(x => x.PhoneNumber == follower.PhoneNumber).Count() == 0)
                     {
                         _taskReference.Followers.Add(new TaskFollowersModel
                         {
-                            PhoneNumber = t.PhoneNumber,
-                            DisplayName = t.Title
+                            PhoneNumber = follower.PhoneNumber,
+                            DisplayName = follower.Title
                         });
                     }
                 }
 
-                HappyMessengerLibrary.Controllers.TaskController tc = new HappyMessengerLibrary.Controllers.TaskController();
-                if (await tc.AddTask(_taskReference, "addfollower"))
+                if (await new HappyMessengerLibrary.Controllers.TaskController().AddTask(_taskReference, "addfollower"))
                 {
                     loadingCompleted = true;
                     loadingPanel.IsVisible = false;
@@ -70,8 +68,7 @@ namespace HappyMessenger.Views
 
         private void loadContacts()
         {
-            HappyMessengerLibrary.Controllers.ContactsController lc = new HappyMessengerLibrary.Controllers.ContactsController();
-            this.Followers.ItemsSource = lc.GetContactsExpectMe();
+            this.Followers.ItemsSource = new HappyMessengerLibrary.Controllers.ContactsController().GetContactsExpectMe();
         }
 
         private async void animateLoading()

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Telerik.XamarinForms.Common;
-using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -32,22 +31,22 @@ namespace HappyMessenger.Views
 
         private void calendar_SelectionChanged(object sender, ValueChangedEventArgs<object> e)
         {
-            DateTime ed = (DateTime)e.NewValue;
-            loadAppointmentList(ed);
+            DateTime selectedDate = (DateTime)e.NewValue;
+            loadAppointmentList(selectedDate);
         }
 
         private void AppointmentsListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            AppointmentsViewModel a = (AppointmentsViewModel)e.Item;
+            AppointmentsViewModel appointment = (AppointmentsViewModel)e.Item;
 
-            if(a.ID == Guid.Empty)
+            if(appointment.ID == Guid.Empty)
             {
-                AddTaskView._date = a.StartDate;
+                AddTaskView._date = appointment.StartDate;
                 Navigation.PushAsync(new AddTaskView(this));
             }
             else
             {
-                TaskDetailView._taskID = a.ID;
+                TaskDetailView._taskID = appointment.ID;
                 Navigation.PushAsync(new TaskDetailView(this));
             }
         }
@@ -81,8 +80,7 @@ namespace HappyMessenger.Views
             list.Add(new AppointmentsViewModel() {ID = Guid.Empty, StartDate = selectedDate, EndDate = selectedDate, Title = "Görev Ekle", Color = Color.Green });
             var res=  appointments.Where(x => (selectedDate.Date >= x.StartDate.Date) && (selectedDate.Date <= x.EndDate.Date)).ToList();
             list.AddRange(res);
-            ObservableCollection<AppointmentsViewModel> t = new ObservableCollection<AppointmentsViewModel>(list);
-            AppointmentsListView.ItemsSource = t;
+            AppointmentsListView.ItemsSource = new ObservableCollection<AppointmentsViewModel>(list);
 
         }
 

@@ -2,22 +2,16 @@ using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
-using Plugin.MediaManager;
-using Plugin.MediaManager.Abstractions.Enums;
-using Plugin.Permissions.Abstractions;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using static Plugin.Permissions.CrossPermissions;
-using Permission = Plugin.Permissions.Abstractions.Permission;
 
 namespace HappyMessenger.Views
 {
     public partial class TaskDetailView : TabbedPage, IRefreshable, IImageRefreshor
     {
-        #region Biehavior
+        #region Behavior
         private async Task onCompletedTask()
         {
             if (isCompleteSaving)
@@ -88,7 +82,7 @@ namespace HappyMessenger.Views
                 }
                 else if(model != null)
                 {
-                    if (await DisplayAlert("", "Seçtiğiniz dosya yüklenecek devam edilsin mi?", "Evet", "Hayır") == true)
+                    if (await DisplayAlert("", "Seçtiğiniz dosya yüklenecek devam edilsin mi?", "Evet", "Hayır"))
                     {
                         attachmentsCompleted = false;
                         attachmentsLoadingPanel.IsVisible = true;
