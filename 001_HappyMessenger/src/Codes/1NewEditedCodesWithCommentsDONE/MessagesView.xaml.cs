@@ -1,4 +1,3 @@
-using System;
 using Xamarin.Forms;
 using FFImageLoading.Forms;
 using HappyMessengerLibrary.Interfaces;

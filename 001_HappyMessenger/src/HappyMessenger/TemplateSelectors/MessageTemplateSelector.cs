@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using HappyMessengerLibrary.Models;
-using HappyMessengerLibrary;
 
 namespace HappyMessenger.TemplateSelectors
 {

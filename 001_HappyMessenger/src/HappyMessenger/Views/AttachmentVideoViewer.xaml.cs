@@ -2,13 +2,10 @@ using System;
 using Plugin.MediaManager;
 using Plugin.MediaManager.Abstractions;
 using Xamarin.Forms;
-using HappyMessenger.Views;
 using HappyMessengerLibrary.Interfaces;
 using Plugin.MediaManager.Abstractions.Enums;
 using Plugin.MediaManager.Abstractions.EventArguments;
-using FFImageLoading.Forms;
 using Xamarin.Forms.Xaml;
-using Plugin.MediaManager.Forms;
 
 namespace HappyMessenger.Views
 {

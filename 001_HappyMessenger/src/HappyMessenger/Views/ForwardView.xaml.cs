@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 using Xamarin.Forms;
@@ -7,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.ViewModels;
 using System.Collections.ObjectModel;
-using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
 

@@ -2,9 +2,6 @@
 
 using System;
 using Xamarin.Forms;
-using FFImageLoading.Forms;
-using Telerik.XamarinForms.Input;
-using FFImageLoading.Work;
 using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Controllers;

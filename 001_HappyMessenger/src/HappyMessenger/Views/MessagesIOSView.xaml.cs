@@ -1,4 +1,3 @@
-using FFImageLoading.Forms;
 using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;

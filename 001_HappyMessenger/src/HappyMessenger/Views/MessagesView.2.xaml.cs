@@ -4,10 +4,7 @@ using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.ViewModels;
-using Newtonsoft.Json;
-using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
-using Plugin.MediaManager;
 using System.Threading.Tasks;
 using System.Linq;
 

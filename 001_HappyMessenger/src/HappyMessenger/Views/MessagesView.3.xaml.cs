@@ -1,19 +1,9 @@
-using FFImageLoading.Forms;
 using HappyMessenger.CustomControls;
-using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
-using ImageCircle.Forms.Plugin.Abstractions;
-using Plugin.Geolocator;
-using Plugin.MediaManager;
-using Plugin.MediaManager.Forms;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using System;
-using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using HappyMessengerLibrary.ViewModels;
 
 namespace HappyMessenger.Views

@@ -1,18 +1,11 @@
 using FFImageLoading.Forms;
 using HappyMessenger.CustomControls;
-using HappyMessengerLibrary;
 using HappyMessengerLibrary.Interfaces;
-using HappyMessengerLibrary.Models;
-using System;
-using System.Diagnostics;
-using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace HappyMessenger.Views
 {
-    using System.IO;
-
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MessagesView : MessagePage, IRefreshable, IImageRefreshor
     {

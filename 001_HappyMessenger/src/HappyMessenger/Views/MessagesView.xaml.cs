@@ -1,14 +1,8 @@
-using System.Collections.Generic;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 using HappyMessenger.CustomControls;
 using HappyMessenger.TemplateSelectors;
-using HappyMessengerLibrary.Utils;
-using System.Windows.Input;
 using HappyMessengerLibrary.Interfaces;
-using Plugin.Permissions.Abstractions;
-using Plugin.Geolocator;
-using Plugin.Permissions;
 
 namespace HappyMessenger.Views
 {

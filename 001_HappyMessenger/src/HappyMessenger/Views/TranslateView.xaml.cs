@@ -1,9 +1,6 @@
-using HappyMessenger.CustomControls;
-using HappyMessenger.Views;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
-using HappyMessengerLibrary.Utils;
 using HappyMessengerLibrary.ViewModels;
 using System;
 using System.Net;

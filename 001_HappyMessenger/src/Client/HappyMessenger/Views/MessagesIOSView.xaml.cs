@@ -1,18 +1,11 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using System;
-
-using Plugin.Geolocator.Abstractions;
-
-
-using FFImageLoading.Forms;
 
 using HappyMessenger.CustomControls;
 
 using HappyMessengerLibrary.ViewModels;
 using HappyMessengerLibrary.Controllers;
-using HappyMessengerLibrary;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.Interfaces;

@@ -3,16 +3,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using HappyMessenger.CustomControls;
-using HappyMessengerLibrary.Controllers;
-using HappyMessengerLibrary.ViewModels;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.Interfaces;
-using Plugin.Permissions.Abstractions;
-using Plugin.Permissions;
-using Plugin.MediaManager.Forms;
-using Plugin.Geolocator;
-using CachedImageCircle.Forms.Plugin.Abstractions;
-using ImageCircle.Forms.Plugin.Abstractions;
 
 namespace HappyMessenger.Views
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using HappyMessengerLibrary.Interfaces;
 using Xamarin.Forms;
-using HappyMessengerLibrary.ViewModels;
 
 namespace HappyMessenger.Views
 {

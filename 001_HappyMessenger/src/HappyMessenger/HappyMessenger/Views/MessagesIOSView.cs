@@ -2,7 +2,6 @@ using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Interfaces;
 using System;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace HappyMessenger.Views
 {

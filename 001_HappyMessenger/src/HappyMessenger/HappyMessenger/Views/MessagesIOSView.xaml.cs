@@ -1,10 +1,6 @@
-using System.Collections.Generic;
-using System.Net.Http;
 using HappyMessenger.CustomControls;
 using HappyMessenger.TemplateSelectors;
 using HappyMessengerLibrary.Interfaces;
-using Plugin.Geolocator;
-using Plugin.Geolocator.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

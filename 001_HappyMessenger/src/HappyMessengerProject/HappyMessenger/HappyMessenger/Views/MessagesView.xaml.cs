@@ -1,7 +1,5 @@
 using HappyMessenger.CustomControls;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Telerik.XamarinForms.Input;
 using HappyMessengerLibrary.Interfaces;
 
 namespace HappyMessenger.Views

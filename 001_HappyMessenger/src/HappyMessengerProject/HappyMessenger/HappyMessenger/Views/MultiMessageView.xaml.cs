@@ -1,7 +1,6 @@
 using HappyMessengerLibrary.Models;
 using System;
 using System.Collections.ObjectModel;
-using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
