@@ -7,7 +7,7 @@ namespace HappyMessenger.Views
 {
     public partial class MessagesIOSView : MessagePage, IRefreshable, IImageRefreshor
     {
-        private sealed partial class br
+        private sealed partial class IncomingMessageTemplate
         {
             internal MessagesIOSView root;
 

@@ -54,7 +54,7 @@ namespace HappyMessenger.Views
 
             // Resources
             var resources = new ResourceDictionary();
-            var opTemplate = new DataTemplate(new br { root = this }.LoadDataTemplate);
+            var opTemplate = new DataTemplate(new IncomingMessageTemplate { root = this }.LoadDataTemplate);
             var meTemplate = new DataTemplate(CreateOwnMessageCell);
             resources.Add("op", opTemplate);
             resources.Add("me", meTemplate);
