@@ -14,7 +14,7 @@ namespace HappyMessenger.Views
 {
 	#region MessagesIOSView
 	/// <summary>
-	/// Xamarin.Iso.View
+	/// Messages page used on iOS
 	/// </summary>
 	public partial class MessagesIOSView : MessagePage, IRefreshable, IImageRefreshor
 	{
@@ -25,11 +25,11 @@ namespace HappyMessenger.Views
 		/// </summary>
 		private async void closeAttachmentPanel()
 		{
-		    msgInput.Unfocus();//@1
-		    await atCloseBtn.RotateTo(-360, 100);//@2 >>>animate close
-		    await attachmentPanel.ScaleTo(0, 100);//@3.0 Scale in to 0
-		    await attachmentPanel.FadeTo(0, 100);//@3.1 Fade in to 0
-		    attachmentPanel.IsVisible = false;//@4 make invisible
+		    msgInput.Unfocus();
+		    await atCloseBtn.RotateTo(-360, 100); // animate close
+		    await attachmentPanel.ScaleTo(0, 100); // Scale in to 0
+		    await attachmentPanel.FadeTo(0, 100); // Fade in to 0
+		    attachmentPanel.IsVisible = false; // make invisible
 		}
 		#endregion
 		#region cameraAnimation
@@ -181,25 +181,25 @@ namespace HappyMessenger.Views
 		private async void togglePanel()
 		{
 		    msgInput.Unfocus();
-		    if (deletePanel.IsVisible)//@1 check if visibility is true then false or otherwise
+		    if (deletePanel.IsVisible) // check if visibility is true then false or otherwise
 		    {
-		        await deletePanel.ScaleTo(0, 100);//@1.0 Scale in to 0
-		        await deletePanel.FadeTo(0, 100);//@1.1 Fade in to 0                             
-		        deletePanel.IsVisible = false;//@1.2 make invisible 
-		        deleteEnabled = false;//@1.3 Disable delete
+		        await deletePanel.ScaleTo(0, 100); // Scale in to 0
+		        await deletePanel.FadeTo(0, 100); // Fade in to 0
+		        deletePanel.IsVisible = false; // make invisible
+		        deleteEnabled = false; // Disable delete
 		    }
 		    else
 		    {
-		        deleteEnabled = true;//@2.0 Enable delete
-		        deletePanel.IsVisible = true;//@2.1 make visible
+		        deleteEnabled = true; // Enable delete
+		        deletePanel.IsVisible = true; // make visible
 
-		        await deletePanel.ScaleTo(1, 100);//@2.2.0 Scale in to 1
-		        await deletePanel.FadeTo(1, 100);//@2.2.1 Fade in to 1
+		        await deletePanel.ScaleTo(1, 100); // Scale in to 1
+		        await deletePanel.FadeTo(1, 100); // Fade in to 1
 
-		        await translatePanel.ScaleTo(0, 100);//@2.3.0 Scale in to 0
-		        await translatePanel.FadeTo(0, 100);//@2.3.1 Fade in to 0                             
-		        translatePanel.IsVisible = false;//@2.4 make invisible
-		        translateEnabled = false;//@2.5 Disable translate
+		        await translatePanel.ScaleTo(0, 100); // Scale in to 0
+		        await translatePanel.FadeTo(0, 100); // Fade in to 0
+		        translatePanel.IsVisible = false; // make invisible
+		        translateEnabled = false; // Disable translate
 
 		        isSendTranslateSwitch.IsToggled = false;
 		    }
