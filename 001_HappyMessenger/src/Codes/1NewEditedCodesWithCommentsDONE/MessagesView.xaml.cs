@@ -186,10 +186,10 @@ namespace HappyMessenger.Views
                 Grid.SetRow(statusView, 2);
                 var statusImage = new Image();
                 statusImage.SetBinding(Image.IsVisibleProperty,
-                    new Binding() { Path = "IsGroup".ToString(), Converter = new ReadedShowHideConverter()}
+                    new Binding() { Path = "IsGroup", Converter = new ReadedShowHideConverter()}
                 );
                 statusImage.SetBinding(Image.SourceProperty,
-                    new Binding() { Path = "Status".ToString(), Converter = new StatusEmojiConverter() }
+                    new Binding() { Path = "Status", Converter = new StatusEmojiConverter() }
                 );
                 statusImage.HorizontalOptions = LayoutOptions.End;
                 statusView.Children.Add(statusImage);

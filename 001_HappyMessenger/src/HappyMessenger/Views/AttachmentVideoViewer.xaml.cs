@@ -60,12 +60,12 @@ namespace HappyMessenger.Views
 
         private void Current_MediaFinished(object sender, MediaFinishedEventArgs e)
         {
-            playOrPause.Image = (FileImageSource)"play";
+            playOrPause.Image = "play";
         }
 
         private void VideoPlayer_MediaFinished(object sender, MediaFinishedEventArgs e)
         {
-            playOrPause.Image = (FileImageSource)"play";
+            playOrPause.Image = "play";
         }
 
         async public void ImageUploadedRefresh()
@@ -89,18 +89,18 @@ namespace HappyMessenger.Views
             if (CrossMediaManager.Current.Status == MediaPlayerStatus.Playing)
             {
                 PlaybackController.Pause();
-                playOrPause.Image = (FileImageSource)"play";
+                playOrPause.Image = "play";
             }
             else
             {
                 PlaybackController.Play();
-                playOrPause.Image = (FileImageSource)"pause";
+                playOrPause.Image = "pause";
             }
         }
 
         private void Current_PlayingChanged(object sender, PlayingChangedEventArgs e)
         {
-            playOrPause.Image = (FileImageSource)"pause";
+            playOrPause.Image = "pause";
             playingChanged = true;
             slider.Maximum = e.Duration.TotalSeconds < 1 ? 1 : e.Duration.TotalSeconds;
             slider.Value = e.Position.TotalSeconds;

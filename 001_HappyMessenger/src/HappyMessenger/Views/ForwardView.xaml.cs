@@ -42,14 +42,14 @@ namespace HappyMessenger.Views
             if(selectedItems.Where(x => (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISNOTGROUP && x.PhoneNumber == listItem.PhoneNumber) ||
                                     (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISGROUP && x.ID == listItem.ID)).Count() == 0)
             {
-                selectedItems.Add((ListModel)e.Item);
+                selectedItems.Add(listItem);
 
                 list.Where(x => (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISNOTGROUP && x.PhoneNumber == listItem.PhoneNumber) || 
                               (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISGROUP && x.ID == listItem.ID)).FirstOrDefault().Selected = true;
             }
             else
             {
-                selectedItems.Remove((ListModel)e.Item);
+                selectedItems.Remove(listItem);
                 list.Where(x => (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISNOTGROUP && x.PhoneNumber == listItem.PhoneNumber) ||
                               (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISGROUP && x.ID == listItem.ID)).FirstOrDefault().Selected = false;
             }

@@ -169,7 +169,7 @@ namespace HappyMessenger.Views
 		            msg.Message = translate(msg.Message).Text;
 		        }
 
-		        controller.SendMessage(msg, (MessagesViewModel)this.BindingContext, this as IRefreshable);
+		        controller.SendMessage(msg, (MessagesViewModel)this.BindingContext, this);
 		        reset();
 		    }
 		}

@@ -43,7 +43,7 @@ namespace HappyMessenger.Views
         void ContactsListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             var list = ((ContactsViewModel)BindingContext).List;
-            var item = ((ListModel)(e.Item));
+            var item = (ListModel)e.Item;
 
             if (selectedItems.Where(x => x.PhoneNumber == item.PhoneNumber).Count() == 0)
             {
