@@ -39,11 +39,11 @@ namespace HappyMessenger.Views
 
 		private void SwitchBtn_Clicked(object sender, EventArgs e)
 		{
-			object o = this.source.SelectedItem;
-			object x = this.target.SelectedItem;
+			object sourceItem = this.source.SelectedItem;
+			object targetItem = this.target.SelectedItem;
 
-			this.source.SelectedItem = x;
-			this.target.SelectedItem = o;
+			this.source.SelectedItem = targetItem;
+			this.target.SelectedItem = sourceItem;
 		}
 
 		private void TranslateBtn_Clicked(object sender, EventArgs e)
