@@ -115,7 +115,7 @@ namespace HappyMessenger.Views
 
             foreach (var listModel in selectedItems)
             {
-                MessagesModel MessagesModel = new MessagesModel()
+                MessagesModel message = new MessagesModel()
                 {
                     AudioFile = isAudio ? attachmentFile : null,
                     Date = DateTime.Now,
@@ -136,7 +136,7 @@ namespace HappyMessenger.Views
                     VideoFile = isVideo ? attachmentFile : null
                 };
 
-                new MessagesController().SendMessage(MessagesModel, null, null);
+                new MessagesController().SendMessage(message, null, null);
             }
             
             animateStarted = false;
