@@ -150,23 +150,23 @@ namespace HappyMessenger.Views
         {
             Xamarin.Forms.Image theImage = (Xamarin.Forms.Image)sender;
             string latitude = null;
-            string logitude = null;
+            string longitude = null;
             locationData = TagSetter.GetTag(theImage);
             if (locationData != null)
             {
                 LocationModel loc = JsonConvert.DeserializeObject<LocationModel>(locationData);
                 latitude = loc.Lat.ToString().Replace(",", ".");
-                logitude = loc.Lng.ToString().Replace(",", ".");
+                longitude = loc.Lng.ToString().Replace(",", ".");
             }
 
             if (Device.RuntimePlatform == Device.iOS)
             {
-                Device.OpenUri(new Uri("http://maps.apple.com/?daddr=" + latitude + "," + logitude));
+                Device.OpenUri(new Uri("http://maps.apple.com/?daddr=" + latitude + "," + longitude));
             }
 
             if (Device.RuntimePlatform == Device.Android)
             {
-                Device.OpenUri(new Uri("http://maps.google.com/?daddr=" + latitude + "," + logitude));
+                Device.OpenUri(new Uri("http://maps.google.com/?daddr=" + latitude + "," + longitude));
             }
         }
 
@@ -319,8 +319,8 @@ namespace HappyMessenger.Views
         #region MessagesView General UI Functions
         public void loadMessages()
         {
-            MessagesController contorller = new MessagesController();
-            contorller.LoadMessages(this, MessagesIOSView._messageData, this);
+            MessagesController controller = new MessagesController();
+            controller.LoadMessages(this, MessagesIOSView._messageData, this);
         }
 
         private void reset()
@@ -524,7 +524,7 @@ namespace HappyMessenger.Views
         }
         #endregion
 
-        #region Messages Serice
+        #region Messages Service
         private HappyMessengerLibrary.Models.TranslateModel translate(string text)
         {
             LanguageModel source = (LanguageModel)this.source.SelectedItem;
