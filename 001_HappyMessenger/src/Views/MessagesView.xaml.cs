@@ -341,9 +341,7 @@ namespace HappyMessenger.Views
             var items = MessageListView.ItemsSource as System.Collections.IList;
             if (items != null)
             {
-                int messages_count = items.Count;
-
-                if (messages_count > 0)
+                if (items.Count > 0)
                 {
                     if (timeOutRequired)
                         await Task.Delay(100);
@@ -397,9 +395,8 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Button cameraImage = cameraBtn;
-                    await cameraImage.RotateTo(-360, 500, Easing.Linear);
-                    cameraImage.Rotation = 0;
+                    await cameraBtn.RotateTo(-360, 500, Easing.Linear);
+                    cameraBtn.Rotation = 0;
                 });
         }
 
@@ -408,9 +405,8 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Button galleryImage = imageBtn;
-                    await galleryImage.RotateTo(360, 500, Easing.Linear);
-                    galleryImage.Rotation = 0;
+                    await imageBtn.RotateTo(360, 500, Easing.Linear);
+                    imageBtn.Rotation = 0;
                 });
 
         }
@@ -420,9 +416,8 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Button locationImage = locationBtn;
-                    await locationImage.RotateTo(360, 500, Easing.Linear);
-                    locationImage.Rotation = 0;
+                    await locationBtn.RotateTo(360, 500, Easing.Linear);
+                    locationBtn.Rotation = 0;
                 });
 
         }
@@ -432,9 +427,8 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Button microphoneImage = microphoneBtn;
-                    await microphoneImage.RotateTo(45, 100, Easing.Linear);
-                    microphoneImage.Rotation = 0;
+                    await microphoneBtn.RotateTo(45, 100, Easing.Linear);
+                    microphoneBtn.Rotation = 0;
                 });
         }
 
@@ -443,9 +437,8 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Button microphoneImage = microphoneBtn;
-                    await microphoneImage.RotateTo(360, 1000, Easing.Linear);
-                    microphoneImage.Rotation = 0;
+                    await microphoneBtn.RotateTo(360, 1000, Easing.Linear);
+                    microphoneBtn.Rotation = 0;
                 });
         }
 

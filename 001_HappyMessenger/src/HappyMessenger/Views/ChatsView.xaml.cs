@@ -61,8 +61,7 @@ namespace HappyMessenger.Views
 
                     if (chatItem.IsGroup != 0)
                     {
-                        Guid groupId = chatItem.ID;
-                        from = groupId.ToString();
+                        from = chatItem.ID.ToString();
 
                     }
                     else

@@ -440,7 +440,6 @@ namespace HappyMessenger.Views
         private async void sendMessage()
         {
             sendBtn.IsEnabled = false;
-            MessagesController controller = new MessagesController();
             if (Constants.BadWords.Where(a => (msgInput.Text ?? "").Contains(a)).ToList().Count == 0)
             {
                 sendTap(sendBtn, EventArgs.Empty);
