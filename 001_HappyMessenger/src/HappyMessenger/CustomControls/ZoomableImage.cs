@@ -33,7 +33,7 @@ namespace HappyMessenger.CustomControls
 			panGesture.PanUpdated += OnPanUpdated;
 			GestureRecognizers.Add(panGesture);
 
-			// Tap da ze
+			// Double tap to zoom
 			var tapGestureRecognizer = new TapGestureRecognizer();
 			tapGestureRecognizer.NumberOfTapsRequired = 2;
 			tapGestureRecognizer.Tapped += OnTapped;
@@ -55,16 +55,16 @@ namespace HappyMessenger.CustomControls
 
 		void OnTapped(object sender, EventArgs e)
 		{
-			if (this.Scale > 1)
+			if (this.Scale > MIN_SCALE)
 			{
-				this.ScaleTo(1, 250, Easing.CubicInOut);
+				this.ScaleTo(MIN_SCALE, 250, Easing.CubicInOut);
 				this.TranslateTo(0, 0, 250, Easing.CubicInOut);
 			}
 			else
 			{
                 
 				this.AnchorX = this.AnchorY = 0.5;
-				this.ScaleTo(4, 250, Easing.CubicInOut);
+				this.ScaleTo(MAX_SCALE, 250, Easing.CubicInOut);
 			}
 		}
 
