@@ -42,9 +42,9 @@ namespace HappyMessenger.Views
         public MessagesView()
         {
             InitializeComponent();
-            MessagesController.currentKey = _messageData.IsGroup == 0 ? _messageData.PhoneNumber : _messageData.ID.ToString();
+            MessagesController.currentKey = _messageData.IsGroup == Constants.ISNOTGROUP ? _messageData.PhoneNumber : _messageData.ID.ToString();
 
-            if(_messageData.IsGroup == 0)
+            if(_messageData.IsGroup == Constants.ISNOTGROUP)
             {
                 checkDisablity();
             }
@@ -90,9 +90,9 @@ namespace HappyMessenger.Views
 
         protected override void OnAppearing()
         {
-            App.currentKey = _messageData.IsGroup == 0 ? _messageData.PhoneNumber : _messageData.ID.ToString();
+            App.currentKey = _messageData.IsGroup == Constants.ISNOTGROUP ? _messageData.PhoneNumber : _messageData.ID.ToString();
             Constants.CURRENTWINDOW = App.currentKey;
-            MessagesController.currentKey = _messageData.IsGroup == 0 ? _messageData.PhoneNumber : _messageData.ID.ToString();
+            MessagesController.currentKey = _messageData.IsGroup == Constants.ISNOTGROUP ? _messageData.PhoneNumber : _messageData.ID.ToString();
             base.OnAppearing();
         }
 
@@ -221,7 +221,7 @@ namespace HappyMessenger.Views
 
         private void UserInfo_Clicked(object sender, EventArgs e)
         {
-            if (_messageData.IsGroup == 0)
+            if (_messageData.IsGroup == Constants.ISNOTGROUP)
             {
                 ProfileView._phoneNumber = _messageData.PhoneNumber;
                 Navigation.PushAsync(new ProfileView());
@@ -607,7 +607,7 @@ namespace HappyMessenger.Views
 
         private void readMessage()
         {
-            new MessagesController().readMessages(_messageData.IsGroup == 0 ? _messageData.PhoneNumber : _messageData.ID.ToString(), this);
+            new MessagesController().readMessages(_messageData.IsGroup == Constants.ISNOTGROUP ? _messageData.PhoneNumber : _messageData.ID.ToString(), this);
         }
 
         

@@ -1,4 +1,5 @@
 using System;
+using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -59,7 +60,7 @@ namespace HappyMessenger.Views
 
                     String from = "";
 
-                    if (chatItem.IsGroup != 0)
+                    if (chatItem.IsGroup != Constants.ISNOTGROUP)
                     {
                         from = chatItem.ID.ToString();
 
@@ -163,7 +164,7 @@ namespace HappyMessenger.Views
 
 
                     HappyMessengerLibrary.Models.ListModel data = new HappyMessengerLibrary.Models.ListModel();
-                    data.IsGroup = 0;
+                    data.IsGroup = Constants.ISNOTGROUP;
                     data.PhoneNumber = _from;
                     data.Title = new ContactsController().getDisplayName(_from, 0, _from);
                     data.ID = System.Guid.Empty;
@@ -189,7 +190,7 @@ namespace HappyMessenger.Views
                 if (_isGroup == 1)
                 {
                     HappyMessengerLibrary.Models.ListModel data = new HappyMessengerLibrary.Models.ListModel();
-                    data.IsGroup = 1;
+                    data.IsGroup = Constants.ISGROUP;
                     data.PhoneNumber = null;
                     data.Title = new ContactsController().getDisplayName(_groupID.ToString(), 1, "Grup");
                     data.ID = _groupID;

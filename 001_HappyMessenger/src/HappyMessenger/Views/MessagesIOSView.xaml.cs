@@ -46,8 +46,8 @@ namespace HappyMessenger.Views
             InitializeComponent();
 
 
-            MessagesController.currentKey = MessagesIOSView._messageData.IsGroup == 0 ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
-            if (MessagesIOSView._messageData.IsGroup == 0)
+            MessagesController.currentKey = MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
+            if (MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP)
             {
                 checkDisablity();
             }
@@ -91,9 +91,9 @@ namespace HappyMessenger.Views
         protected override void OnAppearing()
         {
             msgInput.Unfocus();
-            App.currentKey = MessagesIOSView._messageData.IsGroup == 0 ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
+            App.currentKey = MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
             Constants.CURRENTWINDOW = App.currentKey;
-            MessagesController.currentKey = MessagesIOSView._messageData.IsGroup == 0 ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
+            MessagesController.currentKey = MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
             base.OnAppearing();
         }
 
@@ -200,7 +200,7 @@ namespace HappyMessenger.Views
 
         private void UserInfo_Clicked(object sender, EventArgs e)
         {
-            if (MessagesIOSView._messageData.IsGroup == 0)
+            if (MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP)
             {
                 ProfileView._phoneNumber = MessagesIOSView._messageData.PhoneNumber;
                 Navigation.PushAsync(new ProfileView());
@@ -580,7 +580,7 @@ namespace HappyMessenger.Views
         private void readMessage()
         {
             MessagesController messageController = new MessagesController();
-            string personKey = MessagesIOSView._messageData.IsGroup == 0 ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
+            string personKey = MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
             messageController.readMessages(personKey, this);
         }
 

@@ -119,7 +119,7 @@ namespace HappyMessenger.Views
                         model.ID = Guid.NewGuid();
                         model.ImageFile = null;
                         model.IsAudio = false;
-                        model.IsGroup = 0;
+                        model.IsGroup = Constants.ISNOTGROUP;
                         model.IsImage = false;
                         model.IsLocation = false;
                         model.IsMe = true;
