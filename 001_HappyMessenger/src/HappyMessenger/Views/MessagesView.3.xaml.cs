@@ -24,7 +24,7 @@ namespace HappyMessenger.Views
             attachmentPanel.IsVisible = false;
         }
 
-        private async void doCameraClick()
+        private async void cameraAnimation()
         {
             while (!cameraCompleted)
             {
@@ -40,7 +40,7 @@ namespace HappyMessenger.Views
             }
         }
 
-        private async void doGalleryClick()
+        private async void galleryAnimation()
         {
             while (!galleryCompleted)
             {
@@ -56,7 +56,7 @@ namespace HappyMessenger.Views
             }
         }
 
-        private async void doLocationClick()
+        private async void locationAnimation()
         {
             while (!locationCompleted)
             {
@@ -72,7 +72,7 @@ namespace HappyMessenger.Views
             }
         }
 
-        private async void doMicrophoneClick()
+        private async void recordingAnimation()
         {
             while (!audioRecorded)
             {
@@ -87,7 +87,7 @@ namespace HappyMessenger.Views
                 }
             }
         }
-        private async void doMicrophoneStopClick()
+        private async void uploadingAudioAnimation()
         {
             while (!audioUploaded)
             {
@@ -103,7 +103,7 @@ namespace HappyMessenger.Views
             }
         }
 
-        private async void OnAttachmentTapEvent(object sender, EventArgs e)
+        private async void OnDeleteTapEvent(object sender, EventArgs e)
         {
             if (deletePanel.IsVisible)
             {
