@@ -83,19 +83,19 @@ namespace HappyMessenger.Views
                     RowSpacing = 0,
                     ColumnSpacing = 0,
                 };
-                var imageViewM = new CachedImage();
-                imageViewM.SetBinding(FFImageLoading.Forms.CachedImage.IsVisibleProperty, new Binding("IsImage"));
-                Grid.SetColumn(imageViewM, 0);
-                Grid.SetRow(imageViewM, 0);
-                Grid.SetColumnSpan(imageViewM, 3);
-                imageViewM.WidthRequest = 150;
-                imageViewM.HeightRequest = 150;
-                imageViewM.Aspect = Aspect.AspectFill;
-                imageViewM.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, new Binding("ImageFile"));
+                var imageViewPicture = new CachedImage();
+                imageViewPicture.SetBinding(FFImageLoading.Forms.CachedImage.IsVisibleProperty, new Binding("IsImage"));
+                Grid.SetColumn(imageViewPicture, 0);
+                Grid.SetRow(imageViewPicture, 0);
+                Grid.SetColumnSpan(imageViewPicture, 3);
+                imageViewPicture.WidthRequest = 150;
+                imageViewPicture.HeightRequest = 150;
+                imageViewPicture.Aspect = Aspect.AspectFill;
+                imageViewPicture.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, new Binding("ImageFile"));
                 var tapGestureRecognizer = new TapGestureRecognizer();
                 tapGestureRecognizer.Tapped += TapGestureRecognizer_Tapped;
-                imageViewM.GestureRecognizers.Add(tapGestureRecognizer);
-                imageGrid.Children.Add(imageViewM);
+                imageViewPicture.GestureRecognizers.Add(tapGestureRecognizer);
+                imageGrid.Children.Add(imageViewPicture);
                 var imageViewLocation = new Image();
                 imageViewLocation.SetBinding(Image.IsVisibleProperty, new Binding("IsLocation"));
                 Grid.SetColumn(imageViewLocation, 0);
