@@ -138,32 +138,32 @@ namespace HappyMessenger.Views
             }
 
             MessagesController msgController = new MessagesController();
-            MessagesModel li = new MessagesModel();
-            li.AudioFile = audioFileName;
-            li.Date = DateTime.Now;
-            li.From = HappyMessengerLibrary.Base.Constants.USERPHONENUMBER;
-            li.FromName = HappyMessengerLibrary.Base.Constants.USERDISPLAYNAME;
-            li.To = _messageData.PhoneNumber;
-            li.GroupID = _messageData.ID;
-            li.ID = Guid.NewGuid();
-            li.ImageFile = attachmentFileName;
-            li.IsAudio = isAudio;
-            li.IsGroup = _messageData.IsGroup;
-            li.IsImage = isImage;
-            li.IsLocation = isLocation;
-            li.IsMe = true;
-            li.IsVideo = isVideo;
-            li.LocationData = locationData;
-            li.Message = msgInput.Text;
-            li.Readed = true;
-            li.VideoFile = attachmentFileName;
+            MessagesModel message = new MessagesModel();
+            message.AudioFile = audioFileName;
+            message.Date = DateTime.Now;
+            message.From = HappyMessengerLibrary.Base.Constants.USERPHONENUMBER;
+            message.FromName = HappyMessengerLibrary.Base.Constants.USERDISPLAYNAME;
+            message.To = _messageData.PhoneNumber;
+            message.GroupID = _messageData.ID;
+            message.ID = Guid.NewGuid();
+            message.ImageFile = attachmentFileName;
+            message.IsAudio = isAudio;
+            message.IsGroup = _messageData.IsGroup;
+            message.IsImage = isImage;
+            message.IsLocation = isLocation;
+            message.IsMe = true;
+            message.IsVideo = isVideo;
+            message.LocationData = locationData;
+            message.Message = msgInput.Text;
+            message.Readed = true;
+            message.VideoFile = attachmentFileName;
 
             if (isSendTranslateSwitch.IsToggled == true)
             {
-                li.Message = translate(li.Message).Text;
+                message.Message = translate(message.Message).Text;
             }
 
-            msgController.SendMessage(li, (MessagesViewModel)BindingContext, this);
+            msgController.SendMessage(message, (MessagesViewModel)BindingContext, this);
 
 
             reset();
