@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 using Xamarin.Forms;
@@ -7,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using HappyMessengerLibrary.Models;
 using HappyMessengerLibrary.ViewModels;
 using System.Collections.ObjectModel;
-using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
 
@@ -44,14 +42,14 @@ namespace HappyMessenger.Views
             if(selectedItems.Where(x => (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISNOTGROUP && x.PhoneNumber == listItem.PhoneNumber) ||
                                     (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISGROUP && x.ID == listItem.ID)).Count() == 0)
             {
-                selectedItems.Add((ListModel)e.Item);
+                selectedItems.Add(listItem);
 
                 list.Where(x => (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISNOTGROUP && x.PhoneNumber == listItem.PhoneNumber) || 
                               (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISGROUP && x.ID == listItem.ID)).FirstOrDefault().Selected = true;
             }
             else
             {
-                selectedItems.Remove((ListModel)e.Item);
+                selectedItems.Remove(listItem);
                 list.Where(x => (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISNOTGROUP && x.PhoneNumber == listItem.PhoneNumber) ||
                               (x.IsGroup == HappyMessengerLibrary.Base.Constants.ISGROUP && x.ID == listItem.ID)).FirstOrDefault().Selected = false;
             }
@@ -117,7 +115,7 @@ namespace HappyMessenger.Views
 
             foreach (var listModel in selectedItems)
             {
-                MessagesModel MessagesModel = new MessagesModel()
+                MessagesModel message = new MessagesModel()
                 {
                     AudioFile = isAudio ? attachmentFile : null,
                     Date = DateTime.Now,
@@ -138,7 +136,7 @@ namespace HappyMessenger.Views
                     VideoFile = isVideo ? attachmentFile : null
                 };
 
-                new MessagesController().SendMessage(MessagesModel, null, null);
+                new MessagesController().SendMessage(message, null, null);
             }
             
             animateStarted = false;

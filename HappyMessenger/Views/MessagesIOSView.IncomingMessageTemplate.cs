@@ -2,13 +2,12 @@ using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Interfaces;
 using System;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace HappyMessenger.Views
 {
     public partial class MessagesIOSView : MessagePage, IRefreshable, IImageRefreshor
     {
-        private sealed partial class br
+        private sealed partial class IncomingMessageTemplate
         {
             internal MessagesIOSView root;
 

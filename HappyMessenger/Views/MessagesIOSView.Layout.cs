@@ -1,10 +1,6 @@
-using System.Collections.Generic;
-using System.Net.Http;
 using HappyMessenger.CustomControls;
 using HappyMessenger.TemplateSelectors;
 using HappyMessengerLibrary.Interfaces;
-using Plugin.Geolocator;
-using Plugin.Geolocator.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -58,7 +54,7 @@ namespace HappyMessenger.Views
 
             // Resources
             var resources = new ResourceDictionary();
-            var opTemplate = new DataTemplate(new br { root = this }.LoadDataTemplate);
+            var opTemplate = new DataTemplate(new IncomingMessageTemplate { root = this }.LoadDataTemplate);
             var meTemplate = new DataTemplate(CreateOwnMessageCell);
             resources.Add("op", opTemplate);
             resources.Add("me", meTemplate);

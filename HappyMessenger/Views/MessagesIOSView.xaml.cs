@@ -1,4 +1,3 @@
-using FFImageLoading.Forms;
 using HappyMessenger.CustomControls;
 using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
@@ -47,8 +46,8 @@ namespace HappyMessenger.Views
             InitializeComponent();
 
 
-            MessagesController.currentKey = MessagesIOSView._messageData.IsGroup == 0 ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
-            if (MessagesIOSView._messageData.IsGroup == 0)
+            MessagesController.currentKey = MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
+            if (MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP)
             {
                 checkDisablity();
             }
@@ -92,9 +91,9 @@ namespace HappyMessenger.Views
         protected override void OnAppearing()
         {
             msgInput.Unfocus();
-            App.currentKey = MessagesIOSView._messageData.IsGroup == 0 ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
+            App.currentKey = MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
             Constants.CURRENTWINDOW = App.currentKey;
-            MessagesController.currentKey = MessagesIOSView._messageData.IsGroup == 0 ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
+            MessagesController.currentKey = MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
             base.OnAppearing();
         }
 
@@ -151,23 +150,23 @@ namespace HappyMessenger.Views
         {
             Xamarin.Forms.Image theImage = (Xamarin.Forms.Image)sender;
             string latitude = null;
-            string logitude = null;
+            string longitude = null;
             locationData = TagSetter.GetTag(theImage);
             if (locationData != null)
             {
                 LocationModel loc = JsonConvert.DeserializeObject<LocationModel>(locationData);
                 latitude = loc.Lat.ToString().Replace(",", ".");
-                logitude = loc.Lng.ToString().Replace(",", ".");
+                longitude = loc.Lng.ToString().Replace(",", ".");
             }
 
             if (Device.RuntimePlatform == Device.iOS)
             {
-                Device.OpenUri(new Uri("http://maps.apple.com/?daddr=" + latitude + "," + logitude));
+                Device.OpenUri(new Uri("http://maps.apple.com/?daddr=" + latitude + "," + longitude));
             }
 
             if (Device.RuntimePlatform == Device.Android)
             {
-                Device.OpenUri(new Uri("http://maps.google.com/?daddr=" + latitude + "," + logitude));
+                Device.OpenUri(new Uri("http://maps.google.com/?daddr=" + latitude + "," + longitude));
             }
         }
 
@@ -201,7 +200,7 @@ namespace HappyMessenger.Views
 
         private void UserInfo_Clicked(object sender, EventArgs e)
         {
-            if (MessagesIOSView._messageData.IsGroup == 0)
+            if (MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP)
             {
                 ProfileView._phoneNumber = MessagesIOSView._messageData.PhoneNumber;
                 Navigation.PushAsync(new ProfileView());
@@ -320,8 +319,8 @@ namespace HappyMessenger.Views
         #region MessagesView General UI Functions
         public void loadMessages()
         {
-            MessagesController contorller = new MessagesController();
-            contorller.LoadMessages(this, MessagesIOSView._messageData, this);
+            MessagesController controller = new MessagesController();
+            controller.LoadMessages(this, MessagesIOSView._messageData, this);
         }
 
         private void reset()
@@ -441,7 +440,6 @@ namespace HappyMessenger.Views
         private async void sendMessage()
         {
             sendBtn.IsEnabled = false;
-            MessagesController controller = new MessagesController();
             if (Constants.BadWords.Where(a => (msgInput.Text ?? "").Contains(a)).ToList().Count == 0)
             {
                 sendTap(sendBtn, EventArgs.Empty);
@@ -525,7 +523,7 @@ namespace HappyMessenger.Views
         }
         #endregion
 
-        #region Messages Serice
+        #region Messages Service
         private HappyMessengerLibrary.Models.TranslateModel translate(string text)
         {
             LanguageModel source = (LanguageModel)this.source.SelectedItem;
@@ -582,7 +580,7 @@ namespace HappyMessenger.Views
         private void readMessage()
         {
             MessagesController messageController = new MessagesController();
-            string personKey = MessagesIOSView._messageData.IsGroup == 0 ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
+            string personKey = MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
             messageController.readMessages(personKey, this);
         }
 

@@ -1,19 +1,9 @@
-using FFImageLoading.Forms;
 using HappyMessenger.CustomControls;
-using HappyMessengerLibrary.Base;
 using HappyMessengerLibrary.Controllers;
 using HappyMessengerLibrary.Interfaces;
 using HappyMessengerLibrary.Models;
-using ImageCircle.Forms.Plugin.Abstractions;
-using Plugin.Geolocator;
-using Plugin.MediaManager;
-using Plugin.MediaManager.Forms;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using System;
-using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using HappyMessengerLibrary.ViewModels;
 
 namespace HappyMessenger.Views
@@ -34,7 +24,7 @@ namespace HappyMessenger.Views
             attachmentPanel.IsVisible = false;
         }
 
-        private async void doCameraClick()
+        private async void cameraAnimation()
         {
             while (!cameraCompleted)
             {
@@ -50,7 +40,7 @@ namespace HappyMessenger.Views
             }
         }
 
-        private async void doGalleryClick()
+        private async void galleryAnimation()
         {
             while (!galleryCompleted)
             {
@@ -66,7 +56,7 @@ namespace HappyMessenger.Views
             }
         }
 
-        private async void doLocationClick()
+        private async void locationAnimation()
         {
             while (!locationCompleted)
             {
@@ -82,7 +72,7 @@ namespace HappyMessenger.Views
             }
         }
 
-        private async void doMicrophoneClick()
+        private async void recordingAnimation()
         {
             while (!audioRecorded)
             {
@@ -97,7 +87,7 @@ namespace HappyMessenger.Views
                 }
             }
         }
-        private async void doMicrophoneStopClick()
+        private async void uploadingAudioAnimation()
         {
             while (!audioUploaded)
             {
@@ -113,7 +103,7 @@ namespace HappyMessenger.Views
             }
         }
 
-        private async void OnAttachmentTapEvent(object sender, EventArgs e)
+        private async void OnDeleteTapEvent(object sender, EventArgs e)
         {
             if (deletePanel.IsVisible)
             {
@@ -148,32 +138,32 @@ namespace HappyMessenger.Views
             }
 
             MessagesController msgController = new MessagesController();
-            MessagesModel li = new MessagesModel();
-            li.AudioFile = audioFileName;
-            li.Date = DateTime.Now;
-            li.From = HappyMessengerLibrary.Base.Constants.USERPHONENUMBER;
-            li.FromName = HappyMessengerLibrary.Base.Constants.USERDISPLAYNAME;
-            li.To = _messageData.PhoneNumber;
-            li.GroupID = _messageData.ID;
-            li.ID = Guid.NewGuid();
-            li.ImageFile = attachmentFileName;
-            li.IsAudio = isAudio;
-            li.IsGroup = _messageData.IsGroup;
-            li.IsImage = isImage;
-            li.IsLocation = isLocation;
-            li.IsMe = true;
-            li.IsVideo = isVideo;
-            li.LocationData = locationData;
-            li.Message = msgInput.Text;
-            li.Readed = true;
-            li.VideoFile = attachmentFileName;
+            MessagesModel message = new MessagesModel();
+            message.AudioFile = audioFileName;
+            message.Date = DateTime.Now;
+            message.From = HappyMessengerLibrary.Base.Constants.USERPHONENUMBER;
+            message.FromName = HappyMessengerLibrary.Base.Constants.USERDISPLAYNAME;
+            message.To = _messageData.PhoneNumber;
+            message.GroupID = _messageData.ID;
+            message.ID = Guid.NewGuid();
+            message.ImageFile = attachmentFileName;
+            message.IsAudio = isAudio;
+            message.IsGroup = _messageData.IsGroup;
+            message.IsImage = isImage;
+            message.IsLocation = isLocation;
+            message.IsMe = true;
+            message.IsVideo = isVideo;
+            message.LocationData = locationData;
+            message.Message = msgInput.Text;
+            message.Readed = true;
+            message.VideoFile = attachmentFileName;
 
             if (isSendTranslateSwitch.IsToggled == true)
             {
-                li.Message = translate(li.Message).Text;
+                message.Message = translate(message.Message).Text;
             }
 
-            msgController.SendMessage(li, (MessagesViewModel)BindingContext, this);
+            msgController.SendMessage(message, (MessagesViewModel)BindingContext, this);
 
 
             reset();

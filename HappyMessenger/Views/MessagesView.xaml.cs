@@ -9,9 +9,7 @@ using Newtonsoft.Json;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using Plugin.Media;
-using Plugin.Media.Abstractions;
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -44,9 +42,9 @@ namespace HappyMessenger.Views
         public MessagesView()
         {
             InitializeComponent();
-            MessagesController.currentKey = _messageData.IsGroup == 0 ? _messageData.PhoneNumber : _messageData.ID.ToString();
+            MessagesController.currentKey = _messageData.IsGroup == Constants.ISNOTGROUP ? _messageData.PhoneNumber : _messageData.ID.ToString();
 
-            if(_messageData.IsGroup == 0)
+            if(_messageData.IsGroup == Constants.ISNOTGROUP)
             {
                 checkDisablity();
             }
@@ -92,9 +90,9 @@ namespace HappyMessenger.Views
 
         protected override void OnAppearing()
         {
-            App.currentKey = _messageData.IsGroup == 0 ? _messageData.PhoneNumber : _messageData.ID.ToString();
+            App.currentKey = _messageData.IsGroup == Constants.ISNOTGROUP ? _messageData.PhoneNumber : _messageData.ID.ToString();
             Constants.CURRENTWINDOW = App.currentKey;
-            MessagesController.currentKey = _messageData.IsGroup == 0 ? _messageData.PhoneNumber : _messageData.ID.ToString();
+            MessagesController.currentKey = _messageData.IsGroup == Constants.ISNOTGROUP ? _messageData.PhoneNumber : _messageData.ID.ToString();
             base.OnAppearing();
         }
 
@@ -223,7 +221,7 @@ namespace HappyMessenger.Views
 
         private void UserInfo_Clicked(object sender, EventArgs e)
         {
-            if (_messageData.IsGroup == 0)
+            if (_messageData.IsGroup == Constants.ISNOTGROUP)
             {
                 ProfileView._phoneNumber = _messageData.PhoneNumber;
                 Navigation.PushAsync(new ProfileView());
@@ -343,9 +341,7 @@ namespace HappyMessenger.Views
             var items = MessageListView.ItemsSource as System.Collections.IList;
             if (items != null)
             {
-                int messages_count = items.Count;
-
-                if (messages_count > 0)
+                if (items.Count > 0)
                 {
                     if (timeOutRequired)
                         await Task.Delay(100);
@@ -399,9 +395,8 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Button cameraImage = cameraBtn;
-                    await cameraImage.RotateTo(-360, 500, Easing.Linear);
-                    cameraImage.Rotation = 0;
+                    await cameraBtn.RotateTo(-360, 500, Easing.Linear);
+                    cameraBtn.Rotation = 0;
                 });
         }
 
@@ -410,9 +405,8 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Button galleryImage = imageBtn;
-                    await galleryImage.RotateTo(360, 500, Easing.Linear);
-                    galleryImage.Rotation = 0;
+                    await imageBtn.RotateTo(360, 500, Easing.Linear);
+                    imageBtn.Rotation = 0;
                 });
 
         }
@@ -422,9 +416,8 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Button locationImage = locationBtn;
-                    await locationImage.RotateTo(360, 500, Easing.Linear);
-                    locationImage.Rotation = 0;
+                    await locationBtn.RotateTo(360, 500, Easing.Linear);
+                    locationBtn.Rotation = 0;
                 });
 
         }
@@ -434,9 +427,8 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Button microphoneImage = microphoneBtn;
-                    await microphoneImage.RotateTo(45, 100, Easing.Linear);
-                    microphoneImage.Rotation = 0;
+                    await microphoneBtn.RotateTo(45, 100, Easing.Linear);
+                    microphoneBtn.Rotation = 0;
                 });
         }
 
@@ -445,9 +437,8 @@ namespace HappyMessenger.Views
             Device.BeginInvokeOnMainThread(
                 async () =>
                 {
-                    Button microphoneImage = microphoneBtn;
-                    await microphoneImage.RotateTo(360, 1000, Easing.Linear);
-                    microphoneImage.Rotation = 0;
+                    await microphoneBtn.RotateTo(360, 1000, Easing.Linear);
+                    microphoneBtn.Rotation = 0;
                 });
         }
 
@@ -616,7 +607,7 @@ namespace HappyMessenger.Views
 
         private void readMessage()
         {
-            new MessagesController().readMessages(_messageData.IsGroup == 0 ? _messageData.PhoneNumber : _messageData.ID.ToString(), this);
+            new MessagesController().readMessages(_messageData.IsGroup == Constants.ISNOTGROUP ? _messageData.PhoneNumber : _messageData.ID.ToString(), this);
         }
 
         

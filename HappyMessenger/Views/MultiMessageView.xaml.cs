@@ -1,7 +1,6 @@
 using HappyMessengerLibrary.Models;
 using System;
 using System.Collections.ObjectModel;
-using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -44,7 +43,7 @@ namespace HappyMessenger.Views
         void ContactsListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             var list = ((ContactsViewModel)BindingContext).List;
-            var item = ((ListModel)(e.Item));
+            var item = (ListModel)e.Item;
 
             if (selectedItems.Where(x => x.PhoneNumber == item.PhoneNumber).Count() == 0)
             {
@@ -120,7 +119,7 @@ namespace HappyMessenger.Views
                         model.ID = Guid.NewGuid();
                         model.ImageFile = null;
                         model.IsAudio = false;
-                        model.IsGroup = 0;
+                        model.IsGroup = Constants.ISNOTGROUP;
                         model.IsImage = false;
                         model.IsLocation = false;
                         model.IsMe = true;
