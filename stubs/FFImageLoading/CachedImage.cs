@@ -17,13 +17,3 @@ namespace FFImageLoading.Cache
 {
     public enum CacheType { }
 }
-
-namespace FFImageLoading.Work
-{
-    public enum LoadingResult { }
-}
-
-namespace FFImageLoading.Helpers
-{
-    public interface IMiniLogger { }
-}
