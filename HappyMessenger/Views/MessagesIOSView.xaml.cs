@@ -49,7 +49,7 @@ namespace HappyMessenger.Views
             MessagesController.currentKey = MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP ? MessagesIOSView._messageData.PhoneNumber : MessagesIOSView._messageData.ID.ToString();
             if (MessagesIOSView._messageData.IsGroup == Constants.ISNOTGROUP)
             {
-                checkDisablity();
+                checkDisability();
             }
             _classReference = this;
             Title = MessagesIOSView._messageData.Title;
@@ -584,7 +584,7 @@ namespace HappyMessenger.Views
             messageController.readMessages(personKey, this);
         }
 
-        private async void checkDisablity()
+        private async void checkDisability()
         {
             if (await new ContactsController().IsDisabledMe(MessagesIOSView._messageData.PhoneNumber))
             {

@@ -46,7 +46,7 @@ namespace HappyMessenger.Views
 
             if(_messageData.IsGroup == Constants.ISNOTGROUP)
             {
-                checkDisablity();
+                checkDisability();
             }
            
 
@@ -611,7 +611,7 @@ namespace HappyMessenger.Views
         }
 
         
-        private async void checkDisablity()
+        private async void checkDisability()
         {
             isDisabledUser = await new ContactsController().IsDisabledMe(_messageData.PhoneNumber);
         }

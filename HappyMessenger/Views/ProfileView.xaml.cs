@@ -20,7 +20,7 @@ namespace HappyMessenger.Views
 
             loadProfile();
 
-            checkDisablity();
+            checkDisability();
         }
 
         public void bindEvents()
@@ -52,7 +52,7 @@ namespace HappyMessenger.Views
             Title = profile.DisplayName;
         }
 
-        async void checkDisablity()
+        async void checkDisability()
         {
             if (await new ContactsController().IsDisabled(_phoneNumber))
             {
