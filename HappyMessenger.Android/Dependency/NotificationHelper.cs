@@ -33,7 +33,7 @@ namespace HappyMessenger.Droid.Dependency
             }
         }
 
-        public void Unsubcscribe(string phoneNumber)
+        public void Unsubscribe(string phoneNumber)
         {
             try
             {

@@ -93,7 +93,7 @@ namespace HappyMessenger.Tests
             notifications.RegisterFCM("905550000013");
             var info = _device.Server.Url + "iid/info/" + Firebase.Iid.FirebaseInstanceId.Instance.Token;
             Assert.NotNull(JObject.Parse(_device.Server.Http.GetStringAsync(info).Result)["rel"]["topics"]["905550000013"]);
-            ((HappyMessenger.Droid.Dependency.NotificationHelper)notifications).Unsubcscribe("905550000013");
+            ((HappyMessenger.Droid.Dependency.NotificationHelper)notifications).Unsubscribe("905550000013");
             Assert.Null(JObject.Parse(_device.Server.Http.GetStringAsync(info).Result)["rel"]?["topics"]?["905550000013"]);
 
             var options = Firebase.FirebaseApp.Instance.Options;
