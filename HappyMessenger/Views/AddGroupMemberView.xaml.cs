@@ -61,13 +61,16 @@ namespace HappyMessenger.Views
 
         private void loadMembers()
         {
-            new GroupController().GetNotGroupMembers(groupID, this);
+            GroupController gc = new GroupController();
+            gc.GetNotGroupMembers(groupID, this);
         }
 
         private void save()
         {
     
-            new GroupController().AddGroupMember(groupID, selectedItems.Select(x => new GroupMembersModel
+            GroupController gc = new GroupController();
+
+            gc.AddGroupMember(groupID, selectedItems.Select(x => new GroupMembersModel
             {
                 ID = Guid.NewGuid(),
                 PhoneNumber = x.PhoneNumber,

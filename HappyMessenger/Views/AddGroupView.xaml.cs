@@ -61,7 +61,8 @@ namespace HappyMessenger.Views
         void loadContacts()
         {
             // adding values in list view
-            new ContactsController().GetContacts(this, false);
+            ContactsController contactsCon = new ContactsController();
+            contactsCon.GetContacts(this, false);
         }
         private async void saveGroup()
         {

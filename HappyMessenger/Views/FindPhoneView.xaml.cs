@@ -42,9 +42,10 @@ namespace HappyMessenger.Views
 
                 try
                 {
+                    FindPersonController fpc = new FindPersonController();
                     CommonViewModel viewModel = new CommonViewModel();
 
-                    var list = new FindPersonController().FindPerson(Util.GetCorrectPhoneFormat(this.searchPhoneInput.Text)).EliminatePhoneNumbers().Take(1);
+                    var list = fpc.FindPerson(Util.GetCorrectPhoneFormat(this.searchPhoneInput.Text)).EliminatePhoneNumbers().Take(1);
 
                     synced = true;
 

@@ -45,7 +45,8 @@ namespace HappyMessenger.Views
                     }
                 }
 
-                if (await new HappyMessengerLibrary.Controllers.TaskController().AddTask(_taskReference, "addfollower"))
+                HappyMessengerLibrary.Controllers.TaskController tc = new HappyMessengerLibrary.Controllers.TaskController();
+                if (await tc.AddTask(_taskReference, "addfollower"))
                 {
                     loadingCompleted = true;
                     loadingPanel.IsVisible = false;
@@ -68,7 +69,8 @@ namespace HappyMessenger.Views
 
         private void loadContacts()
         {
-            this.Followers.ItemsSource = new HappyMessengerLibrary.Controllers.ContactsController().GetContactsExpectMe();
+            HappyMessengerLibrary.Controllers.ContactsController lc = new HappyMessengerLibrary.Controllers.ContactsController();
+            this.Followers.ItemsSource = lc.GetContactsExpectMe();
         }
 
         private async void animateLoading()

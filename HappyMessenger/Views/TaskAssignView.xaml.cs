@@ -76,7 +76,8 @@ namespace HappyMessenger.Views {
         }
 
         private void loadAssignList() {
-            Assigned.ItemsSource = new ContactsController().GetContactsExpectMe();
+            ContactsController cc = new ContactsController();
+            Assigned.ItemsSource = cc.GetContactsExpectMe();
         }
 
         private async void animateLoading() {
