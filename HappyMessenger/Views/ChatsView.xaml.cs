@@ -166,7 +166,7 @@ namespace HappyMessenger.Views
                     HappyMessengerLibrary.Models.ListModel data = new HappyMessengerLibrary.Models.ListModel();
                     data.IsGroup = Constants.ISNOTGROUP;
                     data.PhoneNumber = _from;
-                    data.Title = new ContactsController().getDisplayName(_from, 0, _from);
+                    data.Title = new ContactsController().getDisplayName(_from, Constants.ISNOTGROUP, _from);
                     data.ID = System.Guid.Empty;
 
                     if (Device.RuntimePlatform == "Android")
@@ -192,7 +192,7 @@ namespace HappyMessenger.Views
                     HappyMessengerLibrary.Models.ListModel data = new HappyMessengerLibrary.Models.ListModel();
                     data.IsGroup = Constants.ISGROUP;
                     data.PhoneNumber = null;
-                    data.Title = new ContactsController().getDisplayName(_groupID.ToString(), 1, "Grup");
+                    data.Title = new ContactsController().getDisplayName(_groupID.ToString(), Constants.ISGROUP, "Grup");
                     data.ID = _groupID;
 
                     if (Device.RuntimePlatform == "Android")

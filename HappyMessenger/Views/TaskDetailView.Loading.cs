@@ -33,8 +33,8 @@ namespace HappyMessenger.Views
             startDate.Text = loadedTask.StartDate.ToString("dd MMM yyyy HH:mm");
             endDate.Text = loadedTask.EndDate.ToString("dd MMM yyyy HH:mm");
             remainig.Text = await Util.GetDueString(loadedTask.StartDate, loadedTask.EndDate, loadedTask.IsCompleted);
-            assigner.Text = loadedTask.Assigner == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME : contacts.getDisplayName(loadedTask.Assigner, 0, loadedTask.Assigner);
-            assigned.Text = loadedTask.Assigned == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME : contacts.getDisplayName(loadedTask.Assigned, 0, loadedTask.Assigned);
+            assigner.Text = loadedTask.Assigner == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME : contacts.getDisplayName(loadedTask.Assigner, Constants.ISNOTGROUP, loadedTask.Assigner);
+            assigned.Text = loadedTask.Assigned == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME : contacts.getDisplayName(loadedTask.Assigned, Constants.ISNOTGROUP, loadedTask.Assigned);
             description.Text = loadedTask.Description;
             Title = loadedTask.Title;
 
@@ -42,13 +42,13 @@ namespace HappyMessenger.Views
 
             FollowersListView.ItemsSource = loadedTask.Followers.Select(x => new ListModel
             {
-                Title = contacts.getDisplayName(x.PhoneNumber, 0, x.DisplayName) == Constants.USERDISPLAYNAME ? Constants.USERDISPLAYNAME + " (" + x.PhoneNumber + ")" : contacts.getDisplayName(x.PhoneNumber, 0, x.DisplayName),
+                Title = contacts.getDisplayName(x.PhoneNumber, Constants.ISNOTGROUP, x.DisplayName) == Constants.USERDISPLAYNAME ? Constants.USERDISPLAYNAME + " (" + x.PhoneNumber + ")" : contacts.getDisplayName(x.PhoneNumber, Constants.ISNOTGROUP, x.DisplayName),
                 PhoneNumber = x.PhoneNumber,
                 Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.PhoneNumber),
             });
             if(loadedTask.Attachments != null) { AttachmentsListView.ItemsSource = loadedTask.Attachments.Select(x => new ListModel
             {
-                Title = x.AddedBy == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME + " (" + x.AddedBy + ")" : contacts.getDisplayName(x.AddedBy, 0, x.AddedBy),
+                Title = x.AddedBy == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME + " (" + x.AddedBy + ")" : contacts.getDisplayName(x.AddedBy, Constants.ISNOTGROUP, x.AddedBy),
                 Summary = x.FileName,
                 Image = Constants.TASKATTACHMENTURI + x.FileName + "_thumb.jpg?alt=media",
                 OrderDate = x.AddedDate,
@@ -58,7 +58,7 @@ namespace HappyMessenger.Views
             {
                 CommentsListView.ItemsSource = loadedTask.Comments.Select(x => new ListModel
                 {
-                    Title = x.AddedBy == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME + " (" + x.AddedBy + ")" : contacts.getDisplayName(x.AddedBy, 0, x.AddedBy),
+                    Title = x.AddedBy == Constants.USERPHONENUMBER ? Constants.USERDISPLAYNAME + " (" + x.AddedBy + ")" : contacts.getDisplayName(x.AddedBy, Constants.ISNOTGROUP, x.AddedBy),
                     Summary = x.Comment,
                     Image = DependencyService.Get<IMultimediaUtil>().getProfileImage(x.AddedBy),
                     OrderDate = x.AddedDate
